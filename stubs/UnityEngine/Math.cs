@@ -124,6 +124,7 @@ namespace UnityEngine
     }
 
     /// <summary>A layout group's padding (only the sides the game sets).</summary>
+    [Serializable]
     public class RectOffset
     {
         public int left, right;

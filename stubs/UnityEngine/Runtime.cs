@@ -75,6 +75,7 @@ namespace UnityEngine
             objects.Clear(); toDestroy.Clear(); sceneBuilders.Clear(); prefabBuilders.Clear();
             prefabRoot = null; pendingLoad = null; ActiveSceneName = "";
             SceneManager.ResetEvents();
+            Debug.Errors.Clear();
             Time.Reset();
             Input.Reset();
             PlayerPrefs.Load();
