@@ -109,6 +109,7 @@ namespace DG.Tweening
         static DOTween()
         {
             Runtime.Tickers += Update;
+            Runtime.Resetting += running.Clear;
         }
 
         internal static T Add<T>(T t, object target, float duration) where T : Tween

@@ -132,6 +132,31 @@ namespace UnityEngine
             return true;
         }
 
+        /// <summary>As Unity's serializer leaves a scene's component: serialized strings, arrays, lists, events and
+        /// serializable classes are never null; object references stay null until set.</summary>
+        internal static void FillSerializedDefaults(Component c)
+        {
+            if (c.GetType().Assembly == typeof(Object).Assembly) return;
+            for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!Serialized(f) || f.GetValue(c) != null) continue;
+                    Type ft = f.FieldType;
+                    if (ft == typeof(string)) f.SetValue(c, "");
+                    else if (ft.IsArray && UnitySerializable(ft.GetElementType())) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && UnitySerializable(ft.GetGenericArguments()[0]))
+                        f.SetValue(c, Activator.CreateInstance(ft));
+                    else if (!typeof(Object).IsAssignableFrom(ft) && !ft.IsAbstract && UnitySerializable(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+                        f.SetValue(c, Activator.CreateInstance(ft));
+                }
+        }
+
+        static bool UnitySerializable(Type t)
+        {
+            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+            return t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && !(t.Namespace ?? "").StartsWith("System");
+        }
+
         internal static object CopyValue(object v, Dictionary<object, object> map)
         {
             if (v == null || v is string || v.GetType().IsValueType) return v;
@@ -226,7 +251,7 @@ namespace UnityEngine
         // Runs Awake/OnEnable for every component of this hierarchy that has become active.
         internal void Activate()
         {
-            if (!activeInHierarchy) return;
+            if (!activeInHierarchy || Runtime.deferActivation) return;
             foreach (var c in components.ToArray()) c.OnActivated();
             foreach (Transform child in transform.children.ToArray()) child.gameObject.Activate();
         }
@@ -251,8 +276,9 @@ namespace UnityEngine
                     if (rt != null && GetComponent(rt) == null) AddComponent(rt);
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = this;
+            FillSerializedDefaults(c);
             components.Add(c);
-            if (activeInHierarchy) c.OnActivated();
+            if (activeInHierarchy && !Runtime.deferActivation) c.OnActivated();
             return c;
         }
 

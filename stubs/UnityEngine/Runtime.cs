@@ -21,11 +21,14 @@ namespace UnityEngine
 
         internal static string ActiveSceneName = "";
         internal static AsyncOperation pendingLoad;
+        internal static bool deferActivation;
 
         /// <summary>Called after the frame's LateUpdate, with the frame's delta time (DOTween and the like).</summary>
         public static event Action<float> Tickers;
         /// <summary>Called at the start of a frame, before Start and Update (mouse events on colliders).</summary>
         public static event Action EarlyTickers;
+        /// <summary>Called by Reset, for stand-ins that keep state of their own (running tweens).</summary>
+        public static event Action Resetting;
 
         /// <summary>Registers what builds a scene's objects when it is loaded.</summary>
         public static void RegisterScene(string name, Action builder) { sceneBuilders[name] = builder; }
@@ -63,8 +66,16 @@ namespace UnityEngine
                 DestroyNow(root);
             var previous = new Scene(ActiveSceneName);
             ActiveSceneName = name;
-            if (sceneBuilders.TryGetValue(name, out var builder)) builder();
-            else Debug.LogError("Scene '" + name + "' couldn't be loaded: no builder registered");
+            // As a scene file loads whole before any Awake runs, the builder's objects wake when it has finished.
+            int before = objects.Count;
+            deferActivation = true;
+            try
+            {
+                if (sceneBuilders.TryGetValue(name, out var builder)) builder();
+                else Debug.LogError("Scene '" + name + "' couldn't be loaded: no builder registered");
+            }
+            finally { deferActivation = false; }
+            foreach (var go in objects.Skip(before).Where(o => o.transform.parent == null).ToList()) go.Activate();
             SceneManager.RaiseLoaded(previous, new Scene(name));
         }
 
@@ -73,8 +84,9 @@ namespace UnityEngine
         {
             foreach (var go in objects.ToList()) if (go.transform.parent == null) DestroyNow(go);
             objects.Clear(); toDestroy.Clear(); sceneBuilders.Clear(); prefabBuilders.Clear();
-            prefabRoot = null; pendingLoad = null; ActiveSceneName = "";
+            prefabRoot = null; pendingLoad = null; deferActivation = false; ActiveSceneName = "";
             SceneManager.ResetEvents();
+            Resetting?.Invoke();
             Debug.Errors.Clear();
             Time.Reset();
             Input.Reset();

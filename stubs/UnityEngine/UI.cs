@@ -27,6 +27,7 @@ namespace UnityEngine.UI
         public Sprite overrideSprite { get { return _overrideSprite ?? sprite; } set { _overrideSprite = value; } }
         public Type type { get; set; }
         public float fillAmount { get; set; } = 1f;
+        public bool fillClockwise { get; set; } = true;
 
         /// <summary>Sizes the rect to the shown sprite's pixels (at 100 pixels per unit, the canvas default).</summary>
         public void SetNativeSize()
