@@ -1,4 +1,3 @@
-using ELBELIA;
 using UnityEngine;
 
 public class HintsButtonManager : MonoBehaviour

@@ -1,4 +1,3 @@
-using ELBELIA;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ELBELIA;
 using I2.Loc;
 using SecPlayerPrefs;
 using TMPro;

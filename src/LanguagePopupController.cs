@@ -40,11 +40,11 @@ public class LanguagePopupController : MonoBehaviour
 
 	void UpdateButtonsState()
 	{
-		_leftButton.State = _currentLanguageIndex == 0 ? UILeftRightButtonController.ButtonState.LeftDisabled : UILeftRightButtonController.ButtonState.LeftNormal;
+		_leftButton.State = _currentLanguageIndex == 0 ? UILeftRightButtonController.ButtonState.LeftDisabled : UILeftRightButtonController.ButtonState.LeftEnabled;
 		_rightButton.State
 			= _currentLanguageIndex == _maxLanguages - 1
-				? UILeftRightButtonController.ButtonState.Disabled
-				: UILeftRightButtonController.ButtonState.Normal;
+				? UILeftRightButtonController.ButtonState.RightDisabled
+				: UILeftRightButtonController.ButtonState.RightEnabled;
 	}
 
 	public event System.Action onAppear;

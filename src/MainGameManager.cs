@@ -5,15 +5,13 @@ using System.Linq;
 using DG.Tweening;
 using EasyButtons;
 using ELBELIA;
-using ELBELIA.UI;
-using ELBELIA.UI.Popup;
 using I2.Loc;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
 using WordWhisker.Boards;
-using WWConstants;
+using static WWConstants;
 using Random = UnityEngine.Random;
 
 /// <summary>

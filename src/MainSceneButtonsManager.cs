@@ -9,7 +9,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using UsefulPlugins;
 using VoxelBusters.NativePlugins;
 
 

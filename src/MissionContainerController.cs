@@ -1,7 +1,6 @@
 using DG.Tweening;
 using HM;
 using I2.Loc;
-using Plugins.MyFonts;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

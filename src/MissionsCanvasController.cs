@@ -1,5 +1,4 @@
 using DG.Tweening;
-using ELBELIA;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using ELBELIA;
 using I2.Loc;
 using System.Collections;
 using UnityEngine;

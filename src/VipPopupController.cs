@@ -1,4 +1,3 @@
-using ELBELIA;
 using System;
 using I2.Loc;
 using UnityEngine;
@@ -122,7 +121,7 @@ public class VipPopupController : MonoBehaviour {
     /// </summary>
     public void ClosePressed() {
         // The close event is logged only while the tutorial is on its subscription step.
-        if (Toolbox.Instance.tutorialManager.currentTutorialStep == TutorialManager.TutorialSteps.PopupSubscription) {
+        if (Toolbox.Instance.tutorialManager.currentTutorialStep == WWConstants.TutorialStep.PopupSubscription) {
             Toolbox.Instance.facebookManager.RegisterEventStartSubscriptionPressedClose();
         }
 
@@ -134,7 +133,7 @@ public class VipPopupController : MonoBehaviour {
     }
 
     public void BuyWeeekPressed() {
-        if (Toolbox.Instance.tutorialManager.currentTutorialStep == TutorialManager.TutorialSteps.PopupSubscription) {
+        if (Toolbox.Instance.tutorialManager.currentTutorialStep == WWConstants.TutorialStep.PopupSubscription) {
             Toolbox.Instance.facebookManager.RegisterEventStartSubscriptionPressedWeek();
         }
 

@@ -1,0 +1,59 @@
+// The host's bottom button block (DownUIBlockController) that StartScene and LevelsScene hold, built in code.
+using Spine.Unity;
+using UnityEngine;
+
+namespace Host
+{
+    public static class DownUIBlock
+    {
+        /// <summary>
+        /// The block with its four buttons (BonusPuzzleButton, BagButton, VideoADButton, BuyHintsButton), their
+        /// timers, dividers and potions. The scene's builder gives it mainCanvas and rotationManager, and points
+        /// BuyHintsButton's ButtonReaction at its buttons manager's ShopButtonPressed.
+        /// </summary>
+        public static DownUIBlockController Build(Transform parent)
+        {
+            var block = Scenes.Make("DownUIBlock", parent, typeof(ObjectAppear));
+            block.transform.localPosition = new Vector3(0f, -4f, 0f);
+            var down = block.AddComponent<DownUIBlockController>();
+            down.bonusPuzzleButton = Button(down, "BonusPuzzleButton", -3.75f, "BonusPuzzleButtonPressed");
+            down.bagButton = Button(down, "BagButton", -1.25f, "BagButtonPressed");
+            down.videoADButton = Button(down, "VideoADButton", 1.25f, "VideoADButtonPressed");
+            down.buyHintsButton = Button(down, "BuyHintsButton", 3.75f, null);
+            down.bonusPuzzleButtonTimer = Timer(down.bonusPuzzleButton, "BonusPuzzleButtonTimerFinished");
+            down.bagButtonTimer = Timer(down.bagButton, "BagButtonTimerFinished");
+            down.videoADButtonTimer = Timer(down.videoADButton, "VideoADButtonTimerFinished");
+            down.videoAdButtonSign = Scenes.Make("VideoAdButtonSign", down.videoADButton.transform);
+            down.videoSAnim = down.videoADButton.AddComponent<SkeletonAnimation>();
+            Scenes.Fill(down.buyHintsButton.AddComponent<ShopHintsButtonController>(), 1);
+            down.sprToScale = Scenes.Make("Bulb", down.buyHintsButton.transform);
+            Scenes.Fill(down, 0);
+            down.potionPrefab = Scenes.Prefab("HintPotion", () => Scenes.Make("HintPotion", Runtime.PrefabRoot, typeof(Animator), typeof(RemoveObject)));
+            down.potionPrefabUI = Scenes.Prefab("HintPotionUI", () => Scenes.Make("HintPotionUI", Runtime.PrefabRoot, typeof(RectTransform), typeof(Animator), typeof(RemoveObject)));
+            return down;
+        }
+
+        /// <summary>A collider button whose ButtonReaction sends message to the block; a tap is its pointer's
+        /// down and up, as the scene's pointer events call them.</summary>
+        static GameObject Button(DownUIBlockController down, string name, float x, string message)
+        {
+            var button = Scenes.MakeButton(name, down.transform, null, null);
+            button.gameObject.AddComponent<BoxCollider2D>();
+            var reaction = button.gameObject.AddComponent<ButtonReaction>();
+            reaction.targetObject = down.gameObject;
+            reaction.targetMessage = message;
+            button.onClick.AddPersistentListener(reaction, "PointerDown");
+            button.onClick.AddPersistentListener(reaction, "PointerUp");
+            button.transform.localPosition = new Vector3(x, 0f, 0f);
+            return button.gameObject;
+        }
+
+        static ButtonTimerController Timer(GameObject button, string finished)
+        {
+            var timer = Scenes.Fill(Scenes.Make("Timer", button.transform).AddComponent<ButtonTimerController>(), 1);
+            timer.whoToNotify = new[] { button.transform.parent.gameObject };
+            timer.notifyCommmand = finished;
+            return timer;
+        }
+    }
+}

@@ -1,0 +1,240 @@
+using System;
+using HM;
+using Host;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class PopupsTests
+{
+    static StatePersister Sp { get { return Toolbox.Instance.statePersister; } }
+    static PopupManager Pm { get { return Toolbox.Instance.popupManager; } }
+
+    static string TextAt(string path) { return GameHost.Find(path).GetComponent<Text>().text; }
+
+    /// <summary>The start screen after the first start's language popup, closed; then, for a player past the
+    /// tutorial (setup run before the screen loads again), the start screen once more.</summary>
+    static GameHost Start(bool tutorialFinished, Action setup = null)
+    {
+        var host = Play.Start();
+        host.Wait(StartScene.EntryTime + 0.5f);
+        host.Click("MainCanvas/LanguagePopup(Clone)/CloseButton");
+        host.Wait(1f);
+        if (!tutorialFinished) return host;
+        Sp.TutorialFinishedAll = true;
+        setup?.Invoke();
+        Toolbox.Instance.sceneSwitcher.SwitchToStartScene();
+        host.Wait(StartScene.EntryTime + 0.5f);
+        return host;
+    }
+
+    [Fact]
+    public void RouletteFirstSpinWinsHintsThatItsRewardPopupAddsOnce()
+    {
+        var host = Start(true);
+        host.Click("MainCanvas/RouletteButton");
+        host.Wait(0.5f);
+        Assert.Equal(1, Sp.NumberOfSpins);
+        Assert.Equal("You have 1 spin", TextAt("MainCanvas/RoulettePopup(Clone)/YouHaveText"));
+        int hints = Sp.NumberOfHints;
+
+        host.Click("MainCanvas/RoulettePopup(Clone)/SpinButton");
+        Assert.Equal(0, Sp.NumberOfSpins);
+        host.Wait(15f);
+        const string reward = "PortraitCanvas/NewHintsPortraitPopup(Clone)";
+        int won = int.Parse(TextAt(reward + "/FreeHintsBlock/FreeHints").Split(' ')[0]);
+        Assert.True(won > 0);
+        Assert.Equal(hints, Sp.NumberOfHints);
+        host.Click(reward + "/OkButton");
+        host.Click(reward + "/OkButton");
+        host.Wait(1f);
+        Assert.Equal(hints + won, Sp.NumberOfHints);
+        Assert.Null(GameObject.Find(reward));
+        Assert.True(Debug.Errors.Count == 0, string.Join("\n", Debug.Errors));
+    }
+
+    [Fact]
+    public void RouletteSpinsComeBackOnlyOnceTheRefillTimeHasPassed()
+    {
+        var host = Start(true);
+        Sp.RouletteTimeToAddSpins = 60;
+        host.Click("MainCanvas/RouletteButton");
+        host.Click("MainCanvas/RoulettePopup(Clone)/SpinButton");
+        host.Wait(15f);
+        host.Click("PortraitCanvas/NewHintsPortraitPopup(Clone)/OkButton");
+        host.Wait(1f);
+        const string spin = "MainCanvas/RoulettePopup(Clone)/SpinButton";
+        Assert.False(GameHost.Find(spin).GetComponent<Button>().interactable);
+        Assert.StartsWith("0:00:", TextAt(spin + "/Timer"));
+        Assert.Equal("No free spins", TextAt("MainCanvas/RoulettePopup(Clone)/YouDontHaveText"));
+
+        host.Wait(40f);
+        Assert.Equal(0, Sp.NumberOfSpins);
+        host.Wait(5f);
+        Assert.Equal(1, Sp.NumberOfSpins);
+        Assert.True(GameHost.Find(spin).GetComponent<Button>().interactable);
+
+        // Closed, the wheel gives the next spin when it opens again after the refill time.
+        host.Click(spin);
+        host.Wait(15f);
+        host.Click("PortraitCanvas/NewHintsPortraitPopup(Clone)/OkButton");
+        host.Wait(1f);
+        host.Click("MainCanvas/RoulettePopup(Clone)/CloseButton");
+        host.Wait(1f);
+        Assert.Null(GameObject.Find("MainCanvas/RoulettePopup(Clone)"));
+        host.Wait(61f);
+        Assert.Equal(0, Sp.NumberOfSpins);
+        host.Click("MainCanvas/RouletteButton");
+        Assert.Equal(1, Sp.NumberOfSpins);
+        Assert.True(Debug.Errors.Count == 0, string.Join("\n", Debug.Errors));
+    }
+
+    [Fact]
+    public void DailyPuzzlePopupGivesTheSolvedDaysRewardAndCountsDownToTheNextPuzzle()
+    {
+        string day = null;
+        var host = Start(true, () =>
+        {
+            // As a daily puzzle solved on the first day leaves it: the next one in DailyPuzzlePeriodTime.
+            Sp.dailyLevelJustSolved = true;
+            Pm.dayForDaily = 0;
+            Sp.PlayingDailyPuzzleDayNumber = 1;
+            day = Sp.LanguageStr + "DailyTimerTimer";
+            TimeManager.Instance.ResetTimeStampForKey(day, 10 - Sp.DailyPuzzlePeriodTime);
+        });
+        const string portrait = "PortraitCanvas/DailyPuzzlePortraitPopup(Clone)";
+        Assert.Equal("You won 1 hint!", TextAt(portrait + "/SolvedContainer/Caption"));
+        Assert.Equal("Tomorrow: 2 hints", TextAt(portrait + "/SolvedContainer/SubCaption"));
+        int hints = Sp.NumberOfHints;
+        host.Click(portrait + "/SolvedContainer/OkButton");
+        host.Wait(1f);
+        Assert.Null(GameObject.Find(portrait));
+        Assert.Equal(hints + Sp.DailyPuzzleRewards[0], Sp.NumberOfHints);
+
+        host.Click("DownUIBlock/BonusPuzzleButton");
+        host.Wait(1f);
+        Assert.StartsWith("0:00:0", TextAt(portrait + "/SoonContainer/Timer"));
+        Assert.Null(GameObject.Find(portrait + "/SoonContainer/SoonOkButton"));
+        host.Wait(10f);
+        host.Click(portrait + "/SoonContainer/SoonOkButton");
+        host.Wait(1f);
+        Assert.Null(GameObject.Find(portrait));
+
+        host.Click("DownUIBlock/BonusPuzzleButton");
+        host.Wait(2f);
+        Assert.Equal("MainScene", host.ActiveScene);
+        Assert.True(Sp.playingDailyPuzzle);
+        Assert.True(Debug.Errors.Count == 0, string.Join("\n", Debug.Errors));
+    }
+
+    [Fact]
+    public void PotPopupPagesLeftAndRightTurnsLeavesIntoHintsAndSwapsToTheInbox()
+    {
+        var host = Start(false);
+        host.Click("MainCanvas/PlayButton");
+        host.Wait(1.5f);
+        Assert.Equal("MainScene", host.ActiveScene);
+        Sp.AllLeaves = 25;
+        var pot = UnityEngine.Object.FindObjectOfType<PotButtonController>();
+        var buttons = UnityEngine.Object.FindObjectOfType<MainSceneButtonsManager>();
+        int hints = Sp.NumberOfHints;
+
+        Pm.ShowPotPopup(pot, buttons);
+        host.Wait(0.5f);
+        const string popup = "Canvas/PotPopup(Clone)";
+        Assert.Equal("25/10", GameHost.Find(popup + "/Page1/Number").GetComponent<TextMeshProUGUI>().text);
+        Assert.False(GameHost.Find(popup + "/LeftButton").GetComponent<Button>().interactable);
+        host.Click(popup + "/RightButton");
+        Assert.Null(GameObject.Find(popup + "/Page1"));
+        GameHost.Find(popup + "/Page2");
+        host.Click(popup + "/LeftButton");
+        Assert.Null(GameObject.Find(popup + "/Page2"));
+        host.Click(popup + "/Page1/YesButton");
+        host.Wait(1f);
+        Assert.Null(GameObject.Find(popup));
+        Assert.Equal(5, Sp.AllLeaves);
+        Assert.Equal(hints + 2, Sp.NumberOfHints);
+        Assert.Equal(WWConstants.GameState.WaitingTurn, Sp.gameState);
+
+        Pm.ShowPotPopup(pot, buttons);
+        host.Wait(0.5f);
+        Assert.Equal("<#FFFEC0>5</color>/10", GameHost.Find(popup + "/Page1/Number").GetComponent<TextMeshProUGUI>().text);
+        Assert.False(GameHost.Find(popup + "/Page1/YesButton").GetComponent<Button>().interactable);
+        host.Click(popup + "/RightButton");
+        host.Click(popup + "/Page2/SwapButton");
+        host.Wait(1f);
+        Assert.Null(GameObject.Find(popup));
+        GameHost.Find("Canvas/InboxCanvas(Clone)");
+        Assert.True(Debug.Errors.Count == 0, string.Join("\n", Debug.Errors));
+    }
+
+    [Fact]
+    public void QueuedPopupsShowOneAfterAnotherAndDoWhatTheirButtonsSay()
+    {
+        var host = Start(true, () =>
+        {
+            Sp.UnlockNewLevelPack();
+            Pm.ShowAskNotificationPermissionPopupWhenPossible();
+            Pm.ShowRateUsPopupWhenPossible();
+            // The pause before the first special offer (two days) is over.
+            TimeManager.Instance.ResetTimeStampForKey("SpecialOfferTime", -2 * 24 * 60 * 60);
+            Toolbox.Instance.specialOfferManager.CheckAndSwitchDiscountState();
+        });
+        host.Click("MainCanvas/NotifyPopup(Clone)/AllowButton");
+        host.Wait(1f);
+        Assert.True(Sp.NotificationPermissionsAsked);
+
+        host.Click("MainCanvas/RatePopup(Clone)/RateButton");
+        host.Wait(1f);
+        Assert.Contains(Sp.ShareAndroidURL, Application.OpenedURLs);
+        Assert.False(Sp.RateUsCanShowStars);
+
+        const string offer = "MainCanvas/OfferPopup(Clone)";
+        Assert.StartsWith("23:59:", TextAt(offer + "/Timer/Text"));
+        host.Click(offer + "/BuyButton");
+        host.Wait(1f);
+        GameHost.Find(offer);
+        host.Click(offer + "/CloseButton");
+        host.Wait(1f);
+        Assert.Null(GameObject.Find(offer));
+
+        Assert.Equal("New level packs are here! Open the book and play.", TextAt("MainCanvas/NewsPopup(Clone)/Text"));
+        host.Click("MainCanvas/NewsPopup(Clone)/OkButton");
+        host.Wait(1f);
+        Assert.Null(GameObject.Find("MainCanvas/NewsPopup(Clone)"));
+
+        Pm.ShowNoInternetPopup();
+        host.Click("MainCanvas/NoInternetPopup(Clone)/OkButton");
+        host.Wait(1f);
+        Pm.ShowWentWrongPopup();
+        host.Click("MainCanvas/WentWrongPopup(Clone)/CloseButton");
+        host.Wait(1f);
+        Assert.Null(GameObject.Find("MainCanvas/WentWrongPopup(Clone)"));
+        Assert.True(Debug.Errors.Count == 0, string.Join("\n", Debug.Errors));
+    }
+
+    [Fact]
+    public void LanguagePopupPreviewsEachLanguageAndOnlyYesKeepsIt()
+    {
+        var host = Play.Start();
+        host.Wait(StartScene.EntryTime + 0.5f);
+        const string popup = "MainCanvas/LanguagePopup(Clone)";
+        Assert.False(GameHost.Find(popup + "/LeftButton").GetComponent<Button>().interactable);
+        host.Click(popup + "/RightButton");
+        Assert.Equal(WWConstants.Languages.Russian, Sp.currentLanguage);
+        host.Click(popup + "/CloseButton");
+        host.Wait(1f);
+        Assert.Equal(WWConstants.Languages.English, Sp.currentLanguage);
+
+        Pm.ShowLanguagePopup();
+        host.Wait(0.5f);
+        host.Click(popup + "/RightButton");
+        host.Click(popup + "/RightButton");
+        host.Click(popup + "/YesButton");
+        host.Wait(1f);
+        Assert.Null(GameObject.Find(popup));
+        Assert.Equal(WWConstants.Languages.Belarusian, Sp.currentLanguage);
+        Assert.True(Debug.Errors.Count == 0, string.Join("\n", Debug.Errors));
+    }
+}
