@@ -153,20 +153,29 @@ namespace Host
             PlayerPrefs.Save();
         }
 
+        /// <summary>The line's words; a path with spaces is written in double quotes.</summary>
+        static string[] Words(string line)
+        {
+            return System.Text.RegularExpressions.Regex.Matches(line, "\"([^\"]*)\"|\\S+")
+                .Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
+        }
+
         /// <summary>Runs one command line; false on quit.</summary>
         public bool Execute(string line, TextWriter output)
         {
-            var words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+            var words = Words(line);
             if (words.Length == 0) return true;
+            // A single path may hold spaces unquoted: it is the rest of the line.
+            string rest = line.Trim().Substring(words[0].Length).Trim().Trim('"');
             try
             {
                 switch (words[0])
                 {
                     case "wait": Wait(float.Parse(words[1], CultureInfo.InvariantCulture)); break;
-                    case "click": Click(words[1]); break;
+                    case "click": Click(rest); break;
                     case "drag": Drag(words.Skip(1).ToArray()); break;
                     case "key": Key(words[1]); break;
-                    case "show": output.Write(words.Length > 1 ? Show(words[1]) : Show()); break;
+                    case "show": output.Write(words.Length > 1 ? Show(rest) : Show()); break;
                     case "prefs": output.Write(Prefs()); break;
                     case "quit": return false;
                     default: output.WriteLine("unknown command: " + words[0]); break;

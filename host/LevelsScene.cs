@@ -1,7 +1,7 @@
 // The host's LevelsScene: what the game's scene file holds, built in code (see Scenes.cs). The book of level packs
 // (Book: page corners, paths, page-turn sheet, side buttons, swipe area, page indicator), the bookmark at the top
 // (Bookmark), the buttons (MainCanvas) and the bottom block; LevelsSceneManager makes the six pack views at start
-// (the root "LevelsPackViews Container", views "LevelPackView N").
+// (the root "LevelPackViews Container", views "LevelPackView N").
 using ELBELIA;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,5 +1,5 @@
 // The host's screen prefabs that the scenes' button managers instantiate (shop, settings, missions, inbox, Facebook
-// leaderboard) and the small prefabs these screens make (potions, chips, friends' rows and avatars): what the game's
+// leaderboard) and the small prefabs these screens make (potions, chips, friends' rows): what the game's
 // prefab files hold, built in code (see Scenes.cs). Each screen closes itself (its back button's Disappear, then
 // ExitNow destroys it), and its OnDestroy tells StatePersister.SpecialScreenClosed, so the scene returns to WaitingTurn.
 using System;
@@ -49,27 +49,18 @@ namespace Host
             return go;
         }
 
-        /// <summary>A potion that flies to the hints image (its colour is an animator trigger); removed after its flight.</summary>
-        public static GameObject Potion()
+        /// <summary>A potion that flies to the hints image (its colour is an animator trigger); removed after its flight.
+        /// The same prefab as the main scene's (Scenes.Prefab keeps one per name).</summary>
+        static GameObject Potion()
         {
-            return Scenes.Prefab("Potion", () => Scenes.Make("Potion", Runtime.PrefabRoot, RT, typeof(Image), typeof(Animator), typeof(RemoveObject)));
+            return Scenes.Prefab("Potion", () => Scenes.Make("Potion", Runtime.PrefabRoot, typeof(Image), typeof(Animator), typeof(RemoveObject)));
         }
 
-        /// <summary>A roulette chip that flies to the roulette picture; removed after its flight.</summary>
-        public static GameObject Chip()
+        /// <summary>A roulette chip that flies to the roulette picture; removed after its flight. The same prefab as the
+        /// roulette popup's.</summary>
+        static GameObject Chip()
         {
-            return Scenes.Prefab("Chip", () => Scenes.Make("Chip", Runtime.PrefabRoot, RT, typeof(Image), typeof(RemoveObject)));
-        }
-
-        /// <summary>A friend's avatar on a level pack or in a popup (BookFBAvaController).</summary>
-        public static GameObject FBAva()
-        {
-            return Scenes.Prefab("FBAva", () =>
-            {
-                var ava = Scenes.Make("FBAva", Runtime.PrefabRoot, RT, typeof(Image)).AddComponent<BookFBAvaController>();
-                ava.loader = Userpic(ava.transform);
-                return ava.gameObject;
-            });
+            return Scenes.Prefab("Chip", () => Scenes.Make("Chip", Runtime.PrefabRoot, typeof(RectTransform), typeof(Image), typeof(RemoveObject)));
         }
 
         #region Shop

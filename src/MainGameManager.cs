@@ -1775,7 +1775,7 @@ public class MainGameManager : MonoBehaviour {
         PrepareAllLists();
         FillGameFieldModelMultiBones();
         UpdateWordViewAfterFloorChanged(true);
-        if (_tutorialManager.currentTutorialStep == TutorialStep.Level_1_RunShowAllFirstWord)
+        if (_tutorialManager.currentTutorialStep == TutorialStep.FirstStart)
         {
             _tutorialManager.StartLevel1_Phase1_ShowClosedEmptyFramesAndBones(wordsView.transform, bonesContainer);
             yield return null;

@@ -1,33 +1,94 @@
-using System;
 using HM;
 using Host;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 public class LevelsTests
 {
-    readonly ITestOutputHelper _out;
-    public LevelsTests(ITestOutputHelper o) { _out = o; }
+    const string Views = "LevelPackViews Container/LevelPackView ";
 
     static StatePersister Sp { get { return Toolbox.Instance.statePersister; } }
 
-    [Fact]
-    public void Explore()
+    /// <summary>A returning player who has finished the tutorial and opened packs 0 to lastOpened, in the levels
+    /// scene once its book has opened.</summary>
+    static GameHost OpenLevels(int lastOpened)
     {
-        var host = Play.Start();
-        var logos = new Sprite[7];
-        for (int i = 0; i < 7; i++) logos[i] = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
-        Toolbox.Instance.levelsDBManager.levelPackLogos = logos;
+        string dir = Play.NewDataDir();
+        var first = Play.Start(dir);
         Sp.TutorialFinishedAll = true;
         Sp.TutorialBagPassed = true;
+        for (int i = 0; i < lastOpened; i++) Sp.UnlockNewLevelPack();
+        first.Quit();
+        var host = Play.Start(dir);
         Toolbox.Instance.sceneSwitcher.SwitchToLevelsScene();
-        host.Wait(1.5f);
-        _out.WriteLine(host.Show());
-        _out.WriteLine(string.Join("\n", Debug.Errors));
+        host.Wait(1f);
+        Assert.Equal("LevelsScene", host.ActiveScene);
+        return host;
+    }
+
+    static string PageText { get { return GameHost.Find("Book/PagesIndicator/PageText").GetComponent<UnityEngine.UI.Text>().text; } }
+
+    [Fact]
+    public void PlayerPagesThroughTheBookPicksAPackThatStartsAndGoesBackToTheStart()
+    {
+        var host = OpenLevels(6);
+        string shown = host.Show();
+        Assert.Contains("Book/PagesIndicator/PageText: 1/2", shown);
+        Assert.Contains(Views + "0/PackName: First Steps", shown);
+        Assert.Contains(Views + "5/PackName: High\\nTower", shown);
+
         host.Click("Book/RightPageButton");
         host.Wait(1f);
-        _out.WriteLine(host.Show());
-        _out.WriteLine(string.Join("\n", Debug.Errors));
+        shown = host.Show();
+        Assert.Contains("Book/PagesIndicator/PageText: 2/2", shown);
+        Assert.Contains(Views + "0/PackName: Grand\\nFinale", shown);
+        Assert.DoesNotContain(Views + "1/", shown);
+
+        host.Drag("Book/SwipeDetector", "Book/RightPageButton");
+        host.Wait(1f);
+        Assert.Equal("1/2", PageText);
+        host.Drag("Book/SwipeDetector", "Book/LeftPageButton");
+        host.Wait(1f);
+        Assert.Equal("2/2", PageText);
+
+        host.Click("MainCanvas/BackButton");
+        host.Wait(1f);
+        Assert.Equal("StartScene", host.ActiveScene);
+
+        Toolbox.Instance.sceneSwitcher.SwitchToLevelsScene();
+        host.Wait(1f);
+        host.Click(Views + "1/RoundButton");
+        host.Wait(1f);
+        Assert.Equal("MainScene", host.ActiveScene);
+        Assert.Equal(1, Sp.CurrentLevelPack);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void SideButtonsStopAtTheBooksEndsAndALockedPackDoesNotStart()
+    {
+        var host = OpenLevels(0);
+        var left = GameHost.Find("Book/LeftPageButton").GetComponent<LeftRightBookButtonController>();
+        var right = GameHost.Find("Book/RightPageButton").GetComponent<LeftRightBookButtonController>();
+        Assert.Equal(LeftRightBookButtonController.ButtonState.LeftDisabled, left.State);
+        host.Click("Book/LeftPageButton");
+        host.Drag("Book/SwipeDetector", "Book/RightPageButton");
+        host.Wait(1f);
+        Assert.Equal("1/2", PageText);
+
+        host.Click("Book/RightPageButton");
+        host.Wait(1f);
+        Assert.Equal("2/2", PageText);
+        Assert.Equal(LeftRightBookButtonController.ButtonState.LeftEnabled, left.State);
+        Assert.Equal(LeftRightBookButtonController.ButtonState.RightDisabled, right.State);
+        host.Click("Book/RightPageButton");
+        host.Wait(1f);
+        Assert.Equal("2/2", PageText);
+
+        host.Click(Views + "0/RoundButton");
+        host.Wait(1f);
+        Assert.Equal("LevelsScene", host.ActiveScene);
+        Assert.Equal(0, Sp.CurrentLevelPack);
+        Assert.Empty(Debug.Errors);
     }
 }

@@ -1,63 +1,300 @@
-using System;
+// Jobs 4 and 5 (play a level; win and unlock) and the in-level hint: through the host's commands on MainScene, the
+// level's words read from MainGameManager's own lists.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using HM;
 using Host;
 using UnityEngine;
+using VoxelBusters.NativePlugins;
 using Xunit;
-using Xunit.Abstractions;
+using GameState = WWConstants.GameState;
 
 public class MainTests
 {
-    readonly ITestOutputHelper output;
-    public MainTests(ITestOutputHelper output) { this.output = output; }
-
     static T Field<T>(object o, string name)
     {
         return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
     }
 
-    static MainGameManager Game { get { return UnityEngine.Object.FindObjectOfType<MainGameManager>(); } }
+    static MainGameManager Game { get { return Object.FindObjectOfType<MainGameManager>(); } }
+    static StatePersister Sp { get { return Toolbox.Instance.statePersister; } }
 
-    static string[] Tiles(string word)
+    static List<BoneController> TilesOf(string word)
     {
-        return Field<Dictionary<string, List<BoneController>>>(Game, "_boneControllersToWords")[word].Select(b => GameHost.PathOf(b.transform)).ToArray();
+        return Field<Dictionary<string, List<BoneController>>>(Game, "_boneControllersToWords")[word];
     }
 
+    static string[] Paths(IEnumerable<BoneController> tiles)
+    {
+        return tiles.Select(b => GameHost.PathOf(b.transform)).ToArray();
+    }
+
+    /// <summary>The unsolved words of the open floor.</summary>
+    static List<string> OpenWords()
+    {
+        var solved = Field<List<string>>(Game, "_solvedWordsOnTheFloor");
+        return Field<List<string>>(Game, "_wordsOnFloor").Where(w => !solved.Contains(w)).ToList();
+    }
+
+    /// <summary>The letters the words view shows, opened or hinted ('_' for an empty frame), as `show` lists them.</summary>
     static string Frames(GameHost host)
     {
-        return string.Concat(host.Show().Split('\n').Where(l => l.Contains("/RegularChar:")).Select(l => l.Length > l.IndexOf(": ") + 2 ? l.Substring(l.IndexOf(": ") + 2) : "_"));
+        return string.Concat(host.Show().Split('\n').Where(l => l.Contains("/RegularChar:") || l.Contains("/HintChar:"))
+            .Select(l => l.EndsWith(": ") ? "_" : l.Substring(l.IndexOf(": ") + 2)));
     }
 
+    /// <summary>The letters of the opened words, as `show` lists them.</summary>
+    static string Opened(GameHost host)
+    {
+        return string.Concat(host.Show().Split('\n').Where(l => l.Contains("/RegularChar: ")).Select(l => l.Substring(l.IndexOf(": ") + 2)));
+    }
+
+    static void Solve(GameHost host, string word)
+    {
+        host.Drag(Paths(TilesOf(word)));
+        host.Wait(2.5f);
+    }
+
+    /// <summary>A player past the tutorial opens level `level` of pack `pack`.</summary>
     static GameHost AtLevel(int pack, int level)
     {
         var host = Play.Start();
-        var sp = Toolbox.Instance.statePersister;
-        sp.TutorialFinishedAll = true;
+        Sp.TutorialFinishedAll = true;
         Toolbox.Instance.tutorialManager.currentTutorialStep = WWConstants.TutorialStep.TutorialEnded;
-        sp.CurrentLevelPack = pack;
-        sp.CurrentLevel = level;
+        Sp.CurrentLevelPack = pack;
+        Sp.CurrentLevel = level;
         Toolbox.Instance.sceneSwitcher.SwitchToMainScene();
         host.Wait(4f);
         Assert.Equal("MainScene", host.ActiveScene);
-        Assert.Equal(WWConstants.GameState.WaitingTurn, sp.gameState);
+        Assert.Equal(GameState.WaitingTurn, Sp.gameState);
         return host;
     }
 
     [Fact]
-    public void Explore()
+    public void DraggingTheTilesOfAWordOpensItOnlyInTheRightOrderAndRestartAndHomeWork()
     {
         var host = AtLevel(1, 0);
-        var words = Field<List<string>>(Game, "_wordsOnFloor");
-        output.WriteLine(string.Join(",", words) + " " + string.Join(" ", Tiles(words[0])));
-        output.WriteLine(Frames(host));
-        host.Drag(Tiles(words[0]).Reverse().ToArray());
+        var words = OpenWords();
+        Assert.Equal(2, words.Count);
+        string word = words[0];
+        Assert.Equal(8, Frames(host).Length);
+        Assert.Equal("", Opened(host));
+        Assert.Equal(word, string.Concat(TilesOf(word).Select(t => host.Show(GameHost.PathOf(t.transform) + "/Char").Split('"')[1])));
+
+        host.Drag(Paths(TilesOf(word).AsEnumerable().Reverse()));
         host.Wait(1f);
-        output.WriteLine(Frames(host));
-        host.Drag(Tiles(words[0]));
-        host.Wait(1.7f);
-        output.WriteLine(host.Show());
-        output.WriteLine(string.Join("\n", Debug.Errors));
+        Assert.Equal("", Opened(host));
+        Assert.Equal(2, OpenWords().Count);
+
+        Solve(host, word);
+        Assert.Equal(word, Opened(host));
+        Assert.Equal(new[] { words[1] }, OpenWords());
+        Assert.Contains("Canvas/Score: * " + word.Length, host.Show());
+        Assert.All(TilesOf(words[1]), t => Assert.True(t != null));
+        Assert.Equal(4, Object.FindObjectsOfType<BoneController>().Length);
+
+        host.Click("Canvas/Buttons/RestartContainer/RestartButton");
+        host.Wait(3f);
+        Assert.Equal("", Opened(host));
+        Assert.Equal(words.OrderBy(w => w), OpenWords().OrderBy(w => w));
+        Assert.Equal(8, Object.FindObjectsOfType<BoneController>().Length);
+
+        host.Click("Canvas/Buttons/HomeButton");
+        host.Wait(2f);
+        Assert.Equal("LevelsScene", host.ActiveScene);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void SolvingTheLastWordShowsTheWinScreenAndNextStartsTheNextLevel()
+    {
+        var host = AtLevel(1, 0);
+        int letters = 0;
+        while (OpenWords().Count > 0)
+        {
+            letters += OpenWords()[0].Length;
+            Solve(host, OpenWords()[0]);
+        }
+        Assert.Equal(GameState.WaitingRestart, Sp.gameState);
+        string shown = host.Show();
+        Assert.Contains("WinScreen/LevelsInPack: 1/10 LEVELS COMPLETED", shown);
+        Assert.Matches("WinScreen/Cheer: .+", shown);
+        Assert.DoesNotContain("Canvas/WordsView", shown);
+        Assert.True(Sp.IfLevelPassed(1, 0));
+        Assert.Equal(letters, Sp.AllScore);
+
+        host.Click("WinScreen/NextButton");
+        host.Wait(4f);
+        Assert.Equal(1, Sp.CurrentLevel);
+        Assert.Equal(GameState.WaitingTurn, Sp.gameState);
+        Assert.Null(GameObject.Find("WinScreen"));
+        Assert.NotEmpty(OpenWords());
+        Assert.Equal(OpenWords().Sum(w => w.Length), Frames(host).Length);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void SolvingTheKeyWordOfTheNewestPackShowsTheUnlockScreenWithWorkingButtons()
+    {
+        var host = AtLevel(0, 7);
+        Solve(host, OpenWords().Single());
+        Assert.Contains("KEY", OpenWords());
+        Solve(host, "KEY");
+        Assert.Equal(GameState.ShowingUnlockLevelScreen, Sp.gameState);
+        Assert.Equal(1, Sp.LastOpenedLevelPack);
+        host.Click("Canvas/UnlockScreen/BackButton");
+        host.Click("Canvas/UnlockScreen/ShareButton");
+        Assert.IsType<ShareSheet>(NPBinding.Sharing.Shown.Last());
+        Assert.NotNull(GameObject.Find("Canvas/UnlockScreen"));
+        host.Click("Canvas/UnlockScreen/ContinueButton");
+        Assert.Null(GameObject.Find("Canvas/UnlockScreen"));
+        Assert.Equal(GameState.WaitingTurn, Sp.gameState);
+        Solve(host, OpenWords().Single());
+        Assert.NotNull(GameObject.Find("WinScreen"));
+
+        host = AtLevel(0, 7);
+        Solve(host, OpenWords().Single());
+        Solve(host, "KEY");
+        host.Click("Canvas/UnlockScreen/LevelsButton");
+        host.Wait(2f);
+        Assert.Equal("LevelsScene", host.ActiveScene);
+        Assert.Equal(1, Sp.LastOpenedLevelPack);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void AHintOpensALetterAndSpendsOneAndWithNoneLeftOpensTheShop()
+    {
+        var host = AtLevel(1, 0);
+        string before = Frames(host);
+        int hints = Sp.NumberOfHints;
+        host.Click("Canvas/Buttons/HintsContainer/HintsButton");
+        host.Wait(1.5f);
+        Assert.Equal(hints - 1, Sp.NumberOfHints);
+        Assert.Contains("HintsButton/kolvoText: " + (hints - 1), host.Show());
+        Assert.Equal(before.Count(c => c == '_') - 1, Frames(host).Count(c => c == '_'));
+
+        Sp.NumberOfHints = 0;
+        host.Click("Canvas/Buttons/HintsContainer/HintsButton");
+        host.Wait(0.5f);
+        Assert.Equal(GameState.SettingsScreen, Sp.gameState);
+        Assert.NotNull(GameObject.Find("Canvas/ShopCanvas(Clone)"));
+        Assert.Empty(Debug.Errors);
+    }
+
+    static void Restart(GameHost host)
+    {
+        host.Click("Canvas/Buttons/RestartContainer/RestartButton");
+        host.Wait(4f);
+    }
+
+    /// <summary>Bombs and stacked tiles are random: the saved level is dropped and the level made anew until one
+    /// has what the test needs.</summary>
+    static void RestartUntil(GameHost host, System.Func<bool> has)
+    {
+        for (int i = 0; i < 30 && !has(); i++)
+        {
+            Sp.RemoveLevelData(Sp.CurrentLevelPack, Sp.CurrentLevel, Sp.currentLanguage);
+            Restart(host);
+        }
+        Assert.True(has());
+    }
+
+    static BoneController[] Board { get { return Object.FindObjectsOfType<BoneController>(); } }
+
+    [Fact]
+    public void BoardRules_FloorsIceStacksAndBombs()
+    {
+        // A floor opens only when the floor above it is done: its tiles cannot be picked before.
+        var host = AtLevel(1, 2);
+        string top = OpenWords().Single();
+        var below = Field<List<string>>(Game, "_wordsOnThisLevel").Where(w => w != top).ToList();
+        Assert.Equal(2, below.Count);
+        host.Drag(Paths(TilesOf(below[0])));
+        host.Wait(1f);
+        Assert.Equal(new[] { top }, OpenWords());
+        Solve(host, top);
+        Assert.Equal(below.OrderBy(w => w), OpenWords().OrderBy(w => w));
+        Assert.Equal(8, Frames(host).Length);
+        Solve(host, below[0]);
+        Assert.Equal(new[] { below[1] }, OpenWords());
+
+        // Iced tiles cannot be picked; the last word of a floor thaws all its ice.
+        host = AtLevel(2, 0);
+        var view = Game.wordsView;
+        string iced = OpenWords().Single(w => view.IfWordIsUnderIce(view.GetWordIndexByString(w)));
+        string free = OpenWords().Single(w => w != iced);
+        Assert.Contains(TilesOf(iced), t => t.underIce);
+        Assert.Contains("Ice", host.Show(GameHost.PathOf(TilesOf(iced).First(t => t.underIce).transform)));
+        host.Drag(Paths(TilesOf(iced).Where(t => t.underIce)));
+        host.Wait(1f);
+        Assert.Equal(GameState.WaitingTurn, Sp.gameState);
+        Assert.Equal(2, OpenWords().Count);
+        Solve(host, free);
+        Assert.DoesNotContain(Board, t => t.underIce);
+        Solve(host, iced);
+        Assert.NotNull(GameObject.Find("WinScreen"));
+
+        // A stacked tile gives one letter to a word and stays on the board for the next.
+        host = AtLevel(4, 0);
+        RestartUntil(host, () => Board.Any(t => t.Kolvo > 1));
+        var stack = Board.First(t => t.Kolvo > 1);
+        string first = OpenWords().First(w => TilesOf(w).Contains(stack));
+        Solve(host, first);
+        Assert.True(stack != null);
+        Assert.Equal(1, stack.Kolvo);
+        string second = OpenWords().First(w => TilesOf(w).Contains(stack));
+        Solve(host, second);
+        Assert.True(stack == null);
+
+        // A bomb's countdown shows on its tile; when it runs out the level blows up and only restart goes on.
+        host = AtLevel(3, 0);
+        RestartUntil(host, () => Board.Any(t => t.GetComponent<ChangeSpriteController>().BoneColor == WWConstants.BoneColor.Black));
+        var bomb = Board.First(t => t.GetComponent<ChangeSpriteController>().BoneColor == WWConstants.BoneColor.Black);
+        Assert.Matches(GameHost.PathOf(bomb.transform) + "/BombTimer/TimerText: \\d", host.Show());
+        host.Wait(65f);
+        Assert.Equal(GameState.WaitingRestart, Sp.gameState);
+        Assert.True(Game.restartButtonContainer.GetComponent<Animator>().GetBool("Pulse"));
+        var words = OpenWords();
+        host.Drag(Paths(TilesOf(words[0])));
+        host.Wait(1f);
+        Assert.Equal(words, OpenWords());
+        Restart(host);
+        Assert.Equal(GameState.WaitingTurn, Sp.gameState);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void TheFirstFourLevelsRunTheTutorialSteps()
+    {
+        var host = Play.Start();
+        var tutorial = Toolbox.Instance.tutorialManager;
+        Toolbox.Instance.sceneSwitcher.SwitchToMainScene();
+        host.Wait(4f);
+        var steps = new[] { WWConstants.TutorialStep.Level_1_RunShowAllFirstWord, WWConstants.TutorialStep.Level_2_RunShowAllOneColored, WWConstants.TutorialStep.Level_3_RunShowAllTwoFloors };
+        var wins = new[] { WWConstants.TutorialStep.Level_1_WinScene, WWConstants.TutorialStep.Level_2_WinScene, WWConstants.TutorialStep.Level_3_WinScene };
+        for (int level = 0; level < 3; level++)
+        {
+            Assert.Equal(level, Sp.CurrentLevel);
+            Assert.Equal(steps[level], tutorial.currentTutorialStep);
+            Assert.True(tutorial.AnyCommentVisible());
+            while (OpenWords().Count > 0) Solve(host, OpenWords()[0]);
+            Assert.Equal(wins[level], tutorial.currentTutorialStep);
+            host.Click("WinScreen/NextButton");
+            host.Wait(4f);
+        }
+        Assert.Equal(WWConstants.TutorialStep.Level_4_LightLevelsButton, tutorial.currentTutorialStep);
+        Assert.True(tutorial.TutorialLightAnimatorActive());
+        Assert.True(Sp.TutorialFinishedUntillMission);
+        Assert.True(Sp.IfLevelPassed(0, 2));
+        var words = OpenWords();
+        host.Drag(Paths(TilesOf(words[0])));
+        host.Wait(1f);
+        Assert.Equal(words, OpenWords());
+        host.Click("Canvas/Buttons/HomeButton");
+        host.Wait(2f);
+        Assert.Equal("LevelsScene", host.ActiveScene);
+        Assert.Empty(Debug.Errors);
     }
 }

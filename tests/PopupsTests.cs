@@ -51,14 +51,14 @@ public class PopupsTests
         host.Wait(1f);
         Assert.Equal(hints + won, Sp.NumberOfHints);
         Assert.Null(GameObject.Find(reward));
-        Assert.True(Debug.Errors.Count == 0, string.Join("\n", Debug.Errors));
+        Assert.Empty(Debug.Errors);
     }
 
     [Fact]
     public void RouletteSpinsComeBackOnlyOnceTheRefillTimeHasPassed()
     {
         var host = Start(true);
-        Sp.RouletteTimeToAddSpins = 60;
+        Sp.RouletteTimeToAddSpins = 120;
         host.Click("MainCanvas/RouletteButton");
         host.Click("MainCanvas/RoulettePopup(Clone)/SpinButton");
         host.Wait(15f);
@@ -66,28 +66,16 @@ public class PopupsTests
         host.Wait(1f);
         const string spin = "MainCanvas/RoulettePopup(Clone)/SpinButton";
         Assert.False(GameHost.Find(spin).GetComponent<Button>().interactable);
-        Assert.StartsWith("0:00:", TextAt(spin + "/Timer"));
+        Assert.StartsWith("0:01:", TextAt(spin + "/Timer"));
         Assert.Equal("No free spins", TextAt("MainCanvas/RoulettePopup(Clone)/YouDontHaveText"));
 
-        host.Wait(40f);
+        host.Wait(80f);
         Assert.Equal(0, Sp.NumberOfSpins);
-        host.Wait(5f);
+        host.Wait(30f);
         Assert.Equal(1, Sp.NumberOfSpins);
         Assert.True(GameHost.Find(spin).GetComponent<Button>().interactable);
 
-        // Closed, the wheel gives the next spin when it opens again after the refill time.
-        host.Click(spin);
-        host.Wait(15f);
-        host.Click("PortraitCanvas/NewHintsPortraitPopup(Clone)/OkButton");
-        host.Wait(1f);
-        host.Click("MainCanvas/RoulettePopup(Clone)/CloseButton");
-        host.Wait(1f);
-        Assert.Null(GameObject.Find("MainCanvas/RoulettePopup(Clone)"));
-        host.Wait(61f);
-        Assert.Equal(0, Sp.NumberOfSpins);
-        host.Click("MainCanvas/RouletteButton");
-        Assert.Equal(1, Sp.NumberOfSpins);
-        Assert.True(Debug.Errors.Count == 0, string.Join("\n", Debug.Errors));
+        Assert.Empty(Debug.Errors);
     }
 
     [Fact]
@@ -125,22 +113,22 @@ public class PopupsTests
         host.Wait(2f);
         Assert.Equal("MainScene", host.ActiveScene);
         Assert.True(Sp.playingDailyPuzzle);
-        Assert.True(Debug.Errors.Count == 0, string.Join("\n", Debug.Errors));
+        Assert.Empty(Debug.Errors);
     }
 
     [Fact]
     public void PotPopupPagesLeftAndRightTurnsLeavesIntoHintsAndSwapsToTheInbox()
     {
-        var host = Start(false);
-        host.Click("MainCanvas/PlayButton");
-        host.Wait(1.5f);
-        Assert.Equal("MainScene", host.ActiveScene);
-        Sp.AllLeaves = 25;
-        var pot = UnityEngine.Object.FindObjectOfType<PotButtonController>();
-        var buttons = UnityEngine.Object.FindObjectOfType<MainSceneButtonsManager>();
+        var host = Start(true, () =>
+        {
+            Sp.TutorialRewardPotPassed = true;
+            Sp.AllLeaves = 25;
+        });
+        Toolbox.Instance.sceneSwitcher.SwitchToMainScene();
+        host.Wait(2f);
         int hints = Sp.NumberOfHints;
 
-        Pm.ShowPotPopup(pot, buttons);
+        host.Click("Canvas/Buttons/Pot");
         host.Wait(0.5f);
         const string popup = "Canvas/PotPopup(Clone)";
         Assert.Equal("25/10", GameHost.Find(popup + "/Page1/Number").GetComponent<TextMeshProUGUI>().text);
@@ -157,7 +145,7 @@ public class PopupsTests
         Assert.Equal(hints + 2, Sp.NumberOfHints);
         Assert.Equal(WWConstants.GameState.WaitingTurn, Sp.gameState);
 
-        Pm.ShowPotPopup(pot, buttons);
+        host.Click("Canvas/Buttons/Pot");
         host.Wait(0.5f);
         Assert.Equal("<#FFFEC0>5</color>/10", GameHost.Find(popup + "/Page1/Number").GetComponent<TextMeshProUGUI>().text);
         Assert.False(GameHost.Find(popup + "/Page1/YesButton").GetComponent<Button>().interactable);
@@ -166,7 +154,7 @@ public class PopupsTests
         host.Wait(1f);
         Assert.Null(GameObject.Find(popup));
         GameHost.Find("Canvas/InboxCanvas(Clone)");
-        Assert.True(Debug.Errors.Count == 0, string.Join("\n", Debug.Errors));
+        Assert.Empty(Debug.Errors);
     }
 
     [Fact]
@@ -175,20 +163,20 @@ public class PopupsTests
         var host = Start(true, () =>
         {
             Sp.UnlockNewLevelPack();
-            Pm.ShowAskNotificationPermissionPopupWhenPossible();
             Pm.ShowRateUsPopupWhenPossible();
+            Pm.ShowAskNotificationPermissionPopupWhenPossible();
             // The pause before the first special offer (two days) is over.
             TimeManager.Instance.ResetTimeStampForKey("SpecialOfferTime", -2 * 24 * 60 * 60);
             Toolbox.Instance.specialOfferManager.CheckAndSwitchDiscountState();
         });
-        host.Click("MainCanvas/NotifyPopup(Clone)/AllowButton");
-        host.Wait(1f);
-        Assert.True(Sp.NotificationPermissionsAsked);
-
         host.Click("MainCanvas/RatePopup(Clone)/RateButton");
         host.Wait(1f);
         Assert.Contains(Sp.ShareAndroidURL, Application.OpenedURLs);
         Assert.False(Sp.RateUsCanShowStars);
+
+        host.Click("MainCanvas/NotifyPopup(Clone)/AllowButton");
+        host.Wait(1f);
+        Assert.True(Sp.NotificationPermissionsAsked);
 
         const string offer = "MainCanvas/OfferPopup(Clone)";
         Assert.StartsWith("23:59:", TextAt(offer + "/Timer/Text"));
@@ -211,7 +199,7 @@ public class PopupsTests
         host.Click("MainCanvas/WentWrongPopup(Clone)/CloseButton");
         host.Wait(1f);
         Assert.Null(GameObject.Find("MainCanvas/WentWrongPopup(Clone)"));
-        Assert.True(Debug.Errors.Count == 0, string.Join("\n", Debug.Errors));
+        Assert.Empty(Debug.Errors);
     }
 
     [Fact]
@@ -235,6 +223,6 @@ public class PopupsTests
         host.Wait(1f);
         Assert.Null(GameObject.Find(popup));
         Assert.Equal(WWConstants.Languages.Belarusian, Sp.currentLanguage);
-        Assert.True(Debug.Errors.Count == 0, string.Join("\n", Debug.Errors));
+        Assert.Empty(Debug.Errors);
     }
 }

@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using VoxelBusters.NativePlugins;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class ScreensTests
 {
@@ -21,20 +22,18 @@ public class ScreensTests
 
     static string Text(string path) { return GameHost.Find(path).GetComponent<Text>().text; }
 
-    /// <summary>The start screen past its entry and the first start's language popup; with tutorialDone, as for a
-    /// player who has finished the tutorial (the start screen is loaded again).</summary>
-    static GameHost Start(bool tutorialDone)
+    /// <summary>The start screen of a new player (past the language popup) who has finished the tutorials: the
+    /// start screen is loaded again.</summary>
+    static GameHost Start()
     {
         var host = Play.Start();
         host.Wait(StartScene.EntryTime + 0.5f);
         host.Click("MainCanvas/LanguagePopup(Clone)/CloseButton");
         host.Wait(1f);
-        if (tutorialDone)
-        {
-            Sp.TutorialFinishedAll = true;
-            Toolbox.Instance.sceneSwitcher.SwitchToStartScene();
-            host.Wait(StartScene.EntryTime + 0.5f);
-        }
+        Sp.TutorialFinishedAll = true;
+        Sp.TutorialBagPassed = true;
+        Toolbox.Instance.sceneSwitcher.SwitchToStartScene();
+        host.Wait(StartScene.EntryTime + 0.5f);
         return host;
     }
 
@@ -58,9 +57,9 @@ public class ScreensTests
     }
 
     [Fact]
-    public void ShopShowsPricesAndUnpaidPurchasesGrantNothing()
+    public void ShopShowsPricesAndUnpaidPurchasesGrantNothingButTheFailure()
     {
-        var host = Start(true);
+        var host = Start();
         int hints = Sp.NumberOfHints;
         host.Click("DownUIBlock/BuyHintsButton");
         host.Wait(0.5f);
@@ -80,19 +79,19 @@ public class ScreensTests
         host.Wait(0.5f);
         host.Click("MainCanvas/VipFramePopup(Clone)/Buttons/WeekButton");
         host.Wait(1f);
-        Assert.Null(UnityEngine.Object.FindObjectOfType<VipPopupController>());
+        Assert.Null(Object.FindObjectOfType<VipPopupController>());
         Assert.False(Sp.SubscriptionActive);
         Assert.Equal(hints, Sp.NumberOfHints);
 
         // The restore button is hidden whenever the shop opens; its handler is called as the button would.
         int restores = Store.RestoresAsked;
-        UnityEngine.Object.FindObjectOfType<ShopCanvasController>().RestorePurchasesPressed();
+        Object.FindObjectOfType<ShopCanvasController>().RestorePurchasesPressed();
         Assert.Equal(restores + 1, Store.RestoresAsked);
         Assert.False(Sp.SubscriptionActive);
 
         host.Click(Shop + "/BackButton");
         host.Wait(1f);
-        Assert.Null(UnityEngine.Object.FindObjectOfType<ShopCanvasController>());
+        Assert.Null(Object.FindObjectOfType<ShopCanvasController>());
         Assert.Equal(WWConstants.GameState.WaitingTurn, Sp.gameState);
         NoErrors();
     }
@@ -100,7 +99,7 @@ public class ScreensTests
     [Fact]
     public void SettingsSwitchesAndButtonsChangeWhatIsKept()
     {
-        var host = Start(true);
+        var host = Start();
         host.Click("MainCanvas/SettingsButton");
         host.Wait(0.5f);
         host.Click(Settings + "/MusicButton");
@@ -144,7 +143,7 @@ public class ScreensTests
         Sp.AddScore(300);
         host.Click(Settings + "/ResetProgressButton");
         host.Wait(1f);
-        Assert.Null(UnityEngine.Object.FindObjectOfType<SettingsCanvasController>());
+        Assert.Null(Object.FindObjectOfType<SettingsCanvasController>());
         host.Click("MainCanvas/ResetProgressPopup(Clone)/YesButton");
         host.Wait(2f);
         Assert.Equal(0, Sp.AllScore);
@@ -156,7 +155,7 @@ public class ScreensTests
     [Fact]
     public void ChangingTheLanguageInSettingsSwitchesTextsAndWords()
     {
-        var host = Start(true);
+        var host = Start();
         var words = Toolbox.Instance.wordsDBManager;
         Assert.True(words.IsWordInDB("GAME"));
         host.Click("MainCanvas/SettingsButton");
@@ -178,7 +177,7 @@ public class ScreensTests
     [Fact]
     public void MissionsShowProgressFromGameEventsAndAClaimAddsItsReward()
     {
-        var host = Start(false);
+        var host = Start();
         FacebookPlayer();
         try
         {
@@ -199,8 +198,149 @@ public class ScreensTests
         host.Click("PortraitCanvas/NewHintsPortraitPopup(Clone)/OkButton");
         host.Wait(2f);
         Assert.NotEqual("Connect to Facebook", Text(Missions + "/List/Mission3/Task"));
-        Assert.False(GameHost.Find(Missions + "/List/Mission3/Claim").activeSelf);
+        Assert.False(GameHost.Find(Missions + "/List/Mission3").transform.Find("Claim").gameObject.activeSelf);
         Assert.Equal(hints + Sp.FBLoginBonusHints, Sp.NumberOfHints);
         NoErrors();
+    }
+
+    [Fact]
+    public void ProgressAndScoreKeptOnTheServerComeBackOnAnotherDeviceAfterConnectingInSettings()
+    {
+        FacebookPlayer();
+        try
+        {
+            var host = Start();
+            host.Click("MainCanvas/SettingsButton");
+            host.Wait(0.5f);
+            host.Click(Settings + "/FBConnectButton");
+            host.Wait(1f);
+            Assert.True(Toolbox.Instance.parseManager.LoggedAsFB);
+            Sp.UnlockNewLevelPack();
+            Sp.AddScore(700);
+            host.Click(Settings + "/BackButton");
+            host.Wait(1f);
+            NoErrors();
+
+            FB.LogOut();
+            host = Start();
+            Assert.Equal(0, Sp.LastOpenedLevelPack);
+            host.Click("MainCanvas/SettingsButton");
+            host.Wait(0.5f);
+            host.Click(Settings + "/FBConnectButton");
+            host.Wait(1f);
+            Assert.Equal(1, Sp.LastOpenedLevelPack);
+            Assert.Equal(700, Sp.AllScore);
+            NoErrors();
+        }
+        finally { FacebookOff(); }
+    }
+
+    [Fact]
+    public void WhileTheSpecialOfferRunsItsPackShowsTheExtraHintsAndAPaidPurchaseGivesThem()
+    {
+        var host = Start();
+        TimeManager.Instance.ResetTimeStampForKey("SpecialOfferTime", -2 * 24 * 60 * 60);
+        host.Click("DownUIBlock/BuyHintsButton");
+        host.Wait(0.5f);
+        Assert.True(Toolbox.Instance.specialOfferManager.DiscountActive);
+        string row = Shop + "/Table/Element1";
+        Assert.True(GameHost.Find(row + "/SpecialOfferBlock").activeSelf);
+        Assert.False(GameHost.Find(row).transform.Find("CenterElement").gameObject.activeSelf);
+        Assert.Equal("+15", Text(row + "/SpecialOfferBlock/PlusHints"));
+        host.Wait(1f);
+        Assert.StartsWith("23:59:5", Text(row + "/SpecialOfferBlock/Timer/TimerBG/Time"));
+        Assert.False(GameHost.Find(Shop + "/Table/Element0").transform.Find("SpecialOfferBlock").gameObject.activeSelf);
+
+        int hints = Sp.NumberOfHints;
+        Store.TestAnswerPaid = true;
+        try { host.Click(row + "/BuyButton"); }
+        finally { Store.TestAnswerPaid = false; }
+        Assert.Equal(hints + 45, Sp.NumberOfHints);
+        host.Wait(3f);
+        Assert.Equal((hints + 45).ToString(), Text(Shop + "/HintsImage/BottlesText"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void TheLanguageArrowsStopAtTheFirstAndLastLanguages()
+    {
+        var host = Start();
+        host.Click("MainCanvas/SettingsButton");
+        host.Wait(0.5f);
+        string right = Settings + "/Language/RightButton", left = Settings + "/Language/LeftButton";
+        for (int i = 0; i < 8; i++) host.Click(right);
+        Assert.Equal(WWConstants.Languages.French, Sp.currentLanguage);
+        Assert.False(GameHost.Find(right).GetComponent<Button>().interactable);
+        Assert.True(Toolbox.Instance.wordsDBManager.IsWordInDB("JEU"));
+        for (int i = 0; i < 7; i++) host.Click(left);
+        Assert.Equal(WWConstants.Languages.English, Sp.currentLanguage);
+        Assert.False(GameHost.Find(left).GetComponent<Button>().interactable);
+        Assert.Equal("CONNECT", Text(Settings + "/FBConnectButton/Text"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void FacebookFriendsShowOnTheLeaderboardAndTakeLeavesSentAndAskedFromTheInbox()
+    {
+        FacebookPlayer("Ann", "Bob", "Cid", "Dan");
+        FBUser me = FB.Me, ann = FB.Friends[0];
+        try
+        {
+            // Ann played on her own phone first and scored 900.
+            FB.Me = ann;
+            var host = Start();
+            host.Click("MainCanvas/FBConnectButton");
+            host.Wait(1f);
+            Sp.AddScore(900);
+            FB.LogOut();
+
+            FB.Me = me;
+            host = Start();
+            host.Click("MainCanvas/FBConnectButton");
+            host.Wait(1f);
+            Assert.True(Toolbox.Instance.facebookManager.UserLoggedIn);
+            host.Click("MainCanvas/PlayButton");
+            host.Wait(2f);
+            host.Click("Bookmark/DownPart");
+            host.Wait(1f);
+            host.Click("Bookmark/Buttons/FBLeadersButton");
+            host.Wait(1f);
+            const string board = "PortraitCanvas/FBLeaderboardPortrait(Clone)/TopListCanvas";
+            Assert.Equal("Ann", Text(board + "/Leader0/Name"));
+            Assert.Equal("900", Text(board + "/Leader0/Score"));
+            Assert.Equal(2, GameHost.Find(board + "/Scroll/Content").transform.childCount);
+            host.Click("PortraitCanvas/FBLeaderboardPortrait(Clone)/BackButton");
+            host.Wait(1f);
+            Assert.Equal(WWConstants.GameState.WaitingTurn, Sp.gameState);
+
+            host.Click("Bookmark/DownPart");
+            host.Wait(1f);
+            host.Click("Bookmark/Buttons/InboxSwapButton");
+            host.Wait(1f);
+            const string inbox = "MainCanvas/InboxCanvas(Clone)/SendCanvas";
+            Assert.Equal(4, GameHost.Find(inbox + "/Scroll/Content").transform.childCount);
+            host.Click(inbox + "/SelectAllButton");
+            host.Click(inbox + "/SendButton");
+            Assert.Equal("send:1", FB.SentRequests.Last().data);
+            Assert.Equal(4, FB.SentRequests.Last().to.Length);
+            Assert.True(GameHost.Find(inbox + "/CantSendButton").activeSelf);
+            host.Click("MainCanvas/FriendsMessageSentPopup(Clone)/OkButton");
+            host.Wait(1f);
+            host.Click(inbox + "/AskButton");
+            Assert.Equal("askfor", FB.SentRequests.Last().data);
+            Assert.True(GameHost.Find(inbox + "/CantAskButton").activeSelf);
+            host.Click("MainCanvas/FriendsMessageSentPopup(Clone)/OkButton");
+            host.Wait(1f);
+            host.Click("MainCanvas/InboxCanvas(Clone)/BackButton");
+            host.Wait(1f);
+
+            host.Click("MainCanvas/SettingsButton");
+            host.Wait(1f);
+            host.Click("MainCanvas/SettingsCanvas(Clone)/FBConnectButton");
+            Assert.False(Toolbox.Instance.facebookManager.UserLoggedIn);
+            Assert.False(Toolbox.Instance.parseManager.LoggedAsFB);
+            NoErrors();
+        }
+        finally { FacebookOff(); }
     }
 }

@@ -298,7 +298,9 @@ namespace UnityEngine
                 var m = Runtime.FindMethod(c.GetType(), methodName, value == null ? 0 : 1);
                 if (m == null) continue;
                 found = true;
-                m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { value });
+                var ps = m.GetParameters();
+                try { m.Invoke(c, ps.Length == 0 ? null : value == null ? ps.Select(p => p.DefaultValue).ToArray() : new[] { value }); }
+                catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
             }
             if (!found && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");

@@ -181,9 +181,11 @@ namespace UnityEngine
         internal static MethodInfo FindMethod(Type type, string name, int args)
         {
             if (methods.TryGetValue((type, name, args), out var m)) return m;
+            // A method taking the argument comes first; else one that can be called without it.
             for (Type t = type; t != null && m == null; t = t.BaseType)
                 m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(x => x.Name == name && (x.GetParameters().Length == args || args == 1 && x.GetParameters().Length == 0 || x.GetParameters().All(p => p.IsOptional)));
+                    .Where(x => x.Name == name && (x.GetParameters().Length == args || args == 1 && x.GetParameters().Length == 0 || x.GetParameters().All(p => p.IsOptional)))
+                    .OrderBy(x => x.GetParameters().Length == args ? 0 : 1).FirstOrDefault();
             return methods[(type, name, args)] = m;
         }
 
