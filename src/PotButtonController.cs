@@ -133,7 +133,7 @@ public class PotButtonController : MonoBehaviour
 
     public void PotButtonPressed()
     {
-        if (_sp.gameState != WWConstants.GameState.WaitingTurn) return;
+        if (_sp.gameState != (WWConstants.GameState.Level)) return;
 
         ShowPopupBonusNotReady();
     }

@@ -15,7 +15,8 @@ public static class WWConstants
 		WaitingRestart,
 		ShowingUnlockLevelScreen,
 		SettingsScreen,
-		Level
+		// In a level with the turn the player's: the level's name for WaitingTurn.
+		Level = WaitingTurn
 	}
 
 	/// <summary>

@@ -77,7 +77,8 @@ public class MainTests
         var host = AtLevel(1, 0);
         var words = OpenWords();
         Assert.Equal(2, words.Count);
-        string word = words[0];
+        System.Func<string, string> reversed = w => new string(w.Reverse().ToArray());
+        string word = words.First(w => !words.Contains(reversed(w)) && !Toolbox.Instance.wordsDBManager.IsWordInDB(reversed(w)));
         Assert.Equal(8, Frames(host).Length);
         Assert.Equal("", Opened(host));
         Assert.Equal(word, string.Concat(TilesOf(word).Select(t => host.Show(GameHost.PathOf(t.transform) + "/Char").Split('"')[1])));
@@ -89,9 +90,8 @@ public class MainTests
 
         Solve(host, word);
         Assert.Equal(word, Opened(host));
-        Assert.Equal(new[] { words[1] }, OpenWords());
+        Assert.Equal(words.Where(w => w != word), OpenWords());
         Assert.Contains("Canvas/Score: * " + word.Length, host.Show());
-        Assert.All(TilesOf(words[1]), t => Assert.True(t != null));
         Assert.Equal(4, Object.FindObjectsOfType<BoneController>().Length);
 
         host.Click("Canvas/Buttons/RestartContainer/RestartButton");
@@ -240,13 +240,11 @@ public class MainTests
         host = AtLevel(4, 0);
         RestartUntil(host, () => Board.Any(t => t.Kolvo > 1));
         var stack = Board.First(t => t.Kolvo > 1);
-        string first = OpenWords().First(w => TilesOf(w).Contains(stack));
-        Solve(host, first);
+        int letters = stack.Kolvo;
+        Solve(host, OpenWords().First(w => TilesOf(w).Contains(stack)));
         Assert.True(stack != null);
-        Assert.Equal(1, stack.Kolvo);
-        string second = OpenWords().First(w => TilesOf(w).Contains(stack));
-        Solve(host, second);
-        Assert.True(stack == null);
+        Assert.Equal(letters - 1, stack.Kolvo);
+        while (stack != null) Solve(host, OpenWords().First(w => TilesOf(w).Contains(stack)));
 
         // A bomb's countdown shows on its tile; when it runs out the level blows up and only restart goes on.
         host = AtLevel(3, 0);

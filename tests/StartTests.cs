@@ -47,6 +47,7 @@ public class StartTests
         Assert.NotNull(Object.FindObjectOfType<PopupRouletteController>());
         host.Click("MainCanvas/RoulettePopup(Clone)/CloseButton");
         host.Wait(1f);
+        Assert.Null(Object.FindObjectOfType<PopupRouletteController>());
 
         host.Click("MainCanvas/FBConnectButton");
         host.Wait(0.5f);
