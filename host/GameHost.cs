@@ -39,14 +39,19 @@ namespace Host
             return go;
         }
 
-        /// <summary>A Button's onClick if active and interactable, else OnMouseDown and OnMouseUp; then one frame.</summary>
+        /// <summary>A Button's onClick or a Toggle's flip if interactable, else OnMouseDown and OnMouseUp; then one frame.</summary>
         public void Click(string path)
         {
             var go = Find(path);
             var button = go.GetComponent<Button>();
+            var toggle = go.GetComponent<Toggle>();
             if (button != null)
             {
                 if (button.interactable && button.enabled) button.onClick.Invoke();
+            }
+            else if (toggle != null)
+            {
+                if (toggle.interactable && toggle.enabled) toggle.isOn = !toggle.isOn;
             }
             else
             {

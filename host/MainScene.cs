@@ -98,7 +98,7 @@ namespace Host
             Scenes.Set(buttons, "_shopPrefab", Screens.Shop());
             Scenes.Set(buttons, "_inboxSwapPrefab", Screens.Inbox());
             buttons.imageToShare = new Texture2D(512, 512);
-            buttons.homebookButton = Scenes.MakeButton("HomeButton", buttons.transform, buttons, "HomeBookButtonPressed").gameObject;
+            buttons.homebookButton = Scenes.MakeButton("HomeBookButton", buttons.transform, buttons, "HomeBookButtonPressed").gameObject;
 
             buttons.restartButtonContainer = Scenes.Make("RestartContainer", buttons.transform, typeof(RectTransform), typeof(Animator), typeof(ObjectAppear));
             buttons.restartButton = Scenes.MakeButton("RestartButton", buttons.restartButtonContainer.transform, buttons, "RestartButtonPressed").gameObject;
@@ -174,7 +174,7 @@ namespace Host
             cheer.rightBullet = Scenes.Make("RightBullet", cheer.transform, typeof(SpriteRenderer)).transform;
             screen.textLevelsInPack = Scenes.Make("LevelsInPack", screen.transform, typeof(TextMesh)).GetComponent<TextMesh>();
             Scenes.Set(screen, "_levelPackFlashes", Scenes.Make("Flashes", screen.transform));
-            var next = Scenes.MakeButton("NextButton", screen.transform, screen, "NextLevelButtonPressed");
+            var next = Scenes.MakeButton("NextLevelButton", screen.transform, screen, "NextLevelButtonPressed");
             screen._objectsToAppear = new[] { next.gameObject.AddComponent<ObjectAppear>() };
             var levels = Scenes.MakeButton("LevelsButton", screen.transform, game, "StopLevel");
             Scenes.Fill(levels.gameObject.AddComponent<WinSceneLevelsButtonIndicator>());

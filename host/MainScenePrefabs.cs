@@ -20,15 +20,6 @@ namespace Host
             return Scenes.Make(name, parent.transform, components);
         }
 
-        /// <summary>The colour tables of the tile's and frame's sprite changers, empty as the inspector leaves them
-        /// (Color[] fields are not filled in by the stand-in's serializer).</summary>
-        static GameObject NoCharColors(GameObject go)
-        {
-            foreach (var c in go.GetComponentsInChildren<ChangeSpriteController>(true)) c.charColors = c.filledCharColors = new Color[0];
-            foreach (var c in go.GetComponentsInChildren<ChangeSpriteControllerUI>(true)) c.charColors = c.filledCharColors = new Color[0];
-            return go;
-        }
-
         /// <summary>A lettered tile: BoneController with the children it and MainGameManager look up.</summary>
         public static GameObject Bone()
         {
@@ -73,7 +64,7 @@ namespace Host
                 corner.numberWhite = Child("NumberWhite", corner.woodCorner, typeof(TextMesh)).GetComponent<TextMesh>();
                 corner.woodCorner.SetActive(false);
                 bone.woodCornerCtrl = corner;
-                return NoCharColors(go);
+                return go;
             });
         }
 
@@ -84,7 +75,7 @@ namespace Host
             {
                 var go = Scenes.Make("FlyingBone", Runtime.PrefabRoot, typeof(Animator), typeof(ChangeSpriteController), typeof(FlyingBoneController));
                 Scenes.Set(go.GetComponent<FlyingBoneController>(), "_mainChar", Child("Char", go, typeof(TextMeshPro)).GetComponent<TextMeshPro>());
-                return NoCharColors(go);
+                return go;
             });
         }
 
@@ -131,7 +122,7 @@ namespace Host
                 frame.hintCharObject.GetComponent<TextMeshProUGUI>().enabled = false;
                 frame.regularCharObject = Child("RegularChar", go, typeof(TextMeshProUGUI));
                 frame.regularCharObject.GetComponent<TextMeshProUGUI>().text = "";
-                return NoCharColors(go);
+                return go;
             });
         }
 

@@ -302,7 +302,9 @@ namespace Host
                 var friend = go.AddComponent<ScrollFBUserSendLeavesController>();
                 go.GetComponent<Button>().onClick.AddPersistentListener(friend, "Tapped");
                 Scenes.Set(friend, "_imageLoader", Userpic(go.transform));
-                Scenes.Set(friend, "_toggle", Scenes.Make("Toggle", go.transform, RT, typeof(Toggle)).GetComponent<Toggle>());
+                var toggle = Scenes.Make("Toggle", go.transform, RT, typeof(Toggle)).GetComponent<Toggle>();
+                toggle.onValueChanged.AddPersistentListener(friend, "OnValueChanged");
+                Scenes.Set(friend, "_toggle", toggle);
                 return go;
             });
         }

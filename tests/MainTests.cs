@@ -100,7 +100,7 @@ public class MainTests
         Assert.Equal(words.OrderBy(w => w), OpenWords().OrderBy(w => w));
         Assert.Equal(8, Object.FindObjectsOfType<BoneController>().Length);
 
-        host.Click("Canvas/Buttons/HomeButton");
+        host.Click("Canvas/Buttons/HomeBookButton");
         host.Wait(2f);
         Assert.Equal("LevelsScene", host.ActiveScene);
         Assert.Empty(Debug.Errors);
@@ -124,7 +124,7 @@ public class MainTests
         Assert.True(Sp.IfLevelPassed(1, 0));
         Assert.Equal(letters, Sp.AllScore);
 
-        host.Click("WinScreen/NextButton");
+        host.Click("WinScreen/NextLevelButton");
         host.Wait(4f);
         Assert.Equal(1, Sp.CurrentLevel);
         Assert.Equal(GameState.WaitingTurn, Sp.gameState);
@@ -279,7 +279,7 @@ public class MainTests
             Assert.True(tutorial.AnyCommentVisible());
             while (OpenWords().Count > 0) Solve(host, OpenWords()[0]);
             Assert.Equal(wins[level], tutorial.currentTutorialStep);
-            host.Click("WinScreen/NextButton");
+            host.Click("WinScreen/NextLevelButton");
             host.Wait(4f);
         }
         Assert.Equal(WWConstants.TutorialStep.Level_4_LightLevelsButton, tutorial.currentTutorialStep);
@@ -290,7 +290,7 @@ public class MainTests
         host.Drag(Paths(TilesOf(words[0])));
         host.Wait(1f);
         Assert.Equal(words, OpenWords());
-        host.Click("Canvas/Buttons/HomeButton");
+        host.Click("Canvas/Buttons/HomeBookButton");
         host.Wait(2f);
         Assert.Equal("LevelsScene", host.ActiveScene);
         Assert.Empty(Debug.Errors);

@@ -3,6 +3,7 @@ using System;
 
 namespace UnityEngine
 {
+    [Serializable]
     public struct Vector2
     {
         public float x, y;
@@ -21,6 +22,7 @@ namespace UnityEngine
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
     }
 
+    [Serializable]
     public struct Vector3 : IEquatable<Vector3>
     {
         public float x, y, z;
@@ -59,6 +61,7 @@ namespace UnityEngine
         public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2);
     }
 
+    [Serializable]
     public struct Quaternion
     {
         public float x, y, z, w;
@@ -101,6 +104,7 @@ namespace UnityEngine
         static float Deg(double r) { double d = r * 180.0 / Math.PI; return (float)(d < 0 ? d + 360 : d); }
     }
 
+    [Serializable]
     public struct Color
     {
         public float r, g, b, a;
@@ -109,6 +113,7 @@ namespace UnityEngine
         public Color(float r, float g, float b) : this(r, g, b, 1f) { }
     }
 
+    [Serializable]
     public struct Rect
     {
         public float x, y, width, height;
@@ -116,6 +121,7 @@ namespace UnityEngine
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
     }
 
+    [Serializable]
     public struct Bounds
     {
         public Vector3 center, size;

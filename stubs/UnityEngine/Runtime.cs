@@ -82,7 +82,8 @@ namespace UnityEngine
         /// <summary>Clears every object and setting of the stand-in: a new start of the game in the same process.</summary>
         public static void Reset()
         {
-            foreach (var go in objects.ToList()) if (go.transform.parent == null) DestroyNow(go);
+            // Newest first, as scene objects go before the kept managers they unregister from.
+            foreach (var go in objects.AsEnumerable().Reverse().ToList()) if (go.transform.parent == null) DestroyNow(go);
             objects.Clear(); toDestroy.Clear(); sceneBuilders.Clear(); prefabBuilders.Clear();
             prefabRoot = null; pendingLoad = null; deferActivation = false; ActiveSceneName = "";
             SceneManager.ResetEvents();

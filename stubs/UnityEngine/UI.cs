@@ -62,7 +62,15 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
-        public bool isOn { get; set; }
+        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
+        bool _isOn;
+        public ToggleEvent onValueChanged = new ToggleEvent();
+        /// <summary>A change raises onValueChanged, as a tap does.</summary>
+        public bool isOn
+        {
+            get { return _isOn; }
+            set { if (_isOn == value) return; _isOn = value; onValueChanged.Invoke(value); }
+        }
     }
 
     [RequireComponent(typeof(RectTransform))]
