@@ -13,7 +13,7 @@ public class InAppManager : MonoBehaviour
 {
     public enum SubscriptionType { WEEK, MONTH, YEAR }
 
-    private const string kInAppIdPrefix = "com.ralnolor.uas.iap.";
+    private const string kInAppIdPrefix = "iap.";
     private const int kBigInAppIndex = 4;
     private const string kSubscriptionTimeKey = "CheckSubcriptionLastTime";
     private static readonly int[] kSubscriptionDays = { 7, 30, 365 };

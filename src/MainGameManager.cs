@@ -10,7 +10,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
-using WordWhisker.Boards;
 using static WWConstants;
 using Random = UnityEngine.Random;
 
