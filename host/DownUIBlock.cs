@@ -48,9 +48,15 @@ namespace Host
             return button.gameObject;
         }
 
+        /// <summary>A button's countdown: its time shows on the clock, which a ready button (the scene's start
+        /// look) hides.</summary>
         static ButtonTimerController Timer(GameObject button, string finished)
         {
-            var timer = Scenes.Fill(Scenes.Make("Timer", button.transform).AddComponent<ButtonTimerController>(), 1);
+            var timer = Scenes.Make("Timer", button.transform).AddComponent<ButtonTimerController>();
+            timer.clockIndicator = Scenes.Make("Clock", timer.transform);
+            timer.timeText = Scenes.Make("Time", timer.clockIndicator.transform, typeof(TextMesh)).GetComponent<TextMesh>();
+            Scenes.Fill(timer, 1);
+            foreach (var clock in new[] { timer.clockIndicator, timer.clockArrow, timer.orangeLine }) clock.SetActive(false);
             timer.whoToNotify = new[] { button.transform.parent.gameObject };
             timer.notifyCommmand = finished;
             return timer;

@@ -367,7 +367,6 @@ namespace Host
                 var root = Root("LanguagePopup", true, typeof(LanguagePopupController));
                 var lang = root.GetComponent<LanguagePopupController>();
                 lang.popupType = PopupManager.PopupType.Language;
-                Term("Caption", root.transform, "UI/MakeSelection");
                 Scenes.Set(lang, "_leftButton", Arrow("LeftButton", root.transform, lang, "LeftButtonPressed", UILeftRightButtonController.ButtonState.LeftEnabled));
                 Scenes.Set(lang, "_rightButton", Arrow("RightButton", root.transform, lang, "RightButtonPressed", UILeftRightButtonController.ButtonState.RightEnabled));
                 Button("YesButton", root.transform, lang, "YesPressed");

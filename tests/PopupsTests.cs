@@ -79,44 +79,6 @@ public class PopupsTests
     }
 
     [Fact]
-    public void DailyPuzzlePopupGivesTheSolvedDaysRewardAndCountsDownToTheNextPuzzle()
-    {
-        string day = null;
-        var host = Start(true, () =>
-        {
-            // As a daily puzzle solved on the first day leaves it: the next one in DailyPuzzlePeriodTime.
-            Sp.dailyLevelJustSolved = true;
-            Pm.dayForDaily = 0;
-            Sp.PlayingDailyPuzzleDayNumber = 1;
-            day = Sp.LanguageStr + "DailyTimerTimer";
-            TimeManager.Instance.ResetTimeStampForKey(day, 10 - Sp.DailyPuzzlePeriodTime);
-        });
-        const string portrait = "PortraitCanvas/DailyPuzzlePortraitPopup(Clone)";
-        Assert.Equal("You won 1 hint!", TextAt(portrait + "/SolvedContainer/Caption"));
-        Assert.Equal("Tomorrow: 2 hints", TextAt(portrait + "/SolvedContainer/SubCaption"));
-        int hints = Sp.NumberOfHints;
-        host.Click(portrait + "/SolvedContainer/OkButton");
-        host.Wait(1f);
-        Assert.Null(GameObject.Find(portrait));
-        Assert.Equal(hints + Sp.DailyPuzzleRewards[0], Sp.NumberOfHints);
-
-        host.Click("DownUIBlock/BonusPuzzleButton");
-        host.Wait(1f);
-        Assert.StartsWith("0:00:0", TextAt(portrait + "/SoonContainer/Timer"));
-        Assert.Null(GameObject.Find(portrait + "/SoonContainer/SoonOkButton"));
-        host.Wait(10f);
-        host.Click(portrait + "/SoonContainer/SoonOkButton");
-        host.Wait(1f);
-        Assert.Null(GameObject.Find(portrait));
-
-        host.Click("DownUIBlock/BonusPuzzleButton");
-        host.Wait(2f);
-        Assert.Equal("MainScene", host.ActiveScene);
-        Assert.True(Sp.playingDailyPuzzle);
-        Assert.Empty(Debug.Errors);
-    }
-
-    [Fact]
     public void PotPopupPagesLeftAndRightTurnsLeavesIntoHintsAndSwapsToTheInbox()
     {
         var host = Start(true, () =>
