@@ -8,14 +8,16 @@ namespace Host
     {
         /// <summary>
         /// The block with its four buttons (BonusPuzzleButton, BagButton, VideoADButton, BuyHintsButton), their
-        /// timers, dividers and potions. The scene's builder gives it mainCanvas and rotationManager, and points
-        /// BuyHintsButton's ButtonReaction at its buttons manager's ShopButtonPressed.
+        /// timers, dividers and potions, on the scene's main canvas and rotation manager; BuyHintsButton's
+        /// ButtonReaction sends ShopButtonPressed to shopTarget (the scene's buttons manager).
         /// </summary>
-        public static DownUIBlockController Build(Transform parent)
+        public static DownUIBlockController Build(Canvas mainCanvas, RotationManager rotation, GameObject shopTarget)
         {
-            var block = Scenes.Make("DownUIBlock", parent, typeof(ObjectAppear));
+            var block = Scenes.Make("DownUIBlock", null, typeof(ObjectAppear));
             block.transform.localPosition = new Vector3(0f, -4f, 0f);
             var down = block.AddComponent<DownUIBlockController>();
+            down.mainCanvas = mainCanvas;
+            down.rotationManager = rotation;
             down.bonusPuzzleButton = Button(down, "BonusPuzzleButton", -3.75f, "BonusPuzzleButtonPressed");
             down.bagButton = Button(down, "BagButton", -1.25f, "BagButtonPressed");
             down.videoADButton = Button(down, "VideoADButton", 1.25f, "VideoADButtonPressed");
@@ -30,6 +32,9 @@ namespace Host
             Scenes.Fill(down, 0);
             down.potionPrefab = Scenes.Prefab("HintPotion", () => Scenes.Make("HintPotion", Runtime.PrefabRoot, typeof(Animator), typeof(RemoveObject)));
             down.potionPrefabUI = Scenes.Prefab("HintPotionUI", () => Scenes.Make("HintPotionUI", Runtime.PrefabRoot, typeof(RectTransform), typeof(Animator), typeof(RemoveObject)));
+            var shop = down.buyHintsButton.GetComponent<ButtonReaction>();
+            shop.targetObject = shopTarget;
+            shop.targetMessage = "ShopButtonPressed";
             return down;
         }
 

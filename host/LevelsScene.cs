@@ -29,8 +29,7 @@ namespace Host
         /// <summary>Seconds the book's opening clip takes on load; its last frame draws the packs of the page.</summary>
         public const float OpenTime = 0.3f;
 
-        static Sprite _blank;
-        static Sprite Blank { get { return _blank != null ? _blank : _blank = Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f)); } }
+        static Sprite Blank { get { return Scenes.BlankSprite(); } }
 
         public static void Build()
         {
@@ -61,12 +60,7 @@ namespace Host
             ScreenPrefabs(buttons);
             Buttons(buttons, canvas.transform);
 
-            var down = DownUIBlock.Build(null);
-            down.mainCanvas = lsm.mainCanvas;
-            down.rotationManager = rotation;
-            var shop = down.buyHintsButton.GetComponent<ButtonReaction>();
-            shop.targetObject = canvas;
-            shop.targetMessage = "ShopButtonPressed";
+            var down = DownUIBlock.Build(lsm.mainCanvas, rotation, canvas);
             buttons.downUIBlock = down.gameObject;
             buttons.downUIBlockController = down;
             down.GetComponent<ObjectAppear>().onAppeared.AddPersistentListener(buttons, "DownUIBlockAppeared");
@@ -183,7 +177,7 @@ namespace Host
         static GameObject Path(string name, Transform parent, int packs)
         {
             var path = Scenes.Make(name, parent, typeof(SpriteRenderer));
-            path.GetComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(500, 650), new Rect(0, 0, 500, 650), new Vector2(0.5f, 0.5f));
+            path.GetComponent<SpriteRenderer>().sprite = Scenes.BlankSprite(500, 650);
             for (int i = 0; i < packs; i++)
                 Scenes.Make("PackPos" + i, path.transform).transform.localPosition = new Vector3(i % 2 == 0 ? -1.2f : 1.2f, 2.5f - i * 5f / (packs - 1), 0f);
             path.SetActive(false);

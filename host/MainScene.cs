@@ -188,7 +188,7 @@ namespace Host
             Scenes.Set(background, "_upBGRenderer", Scenes.Make("Up", background.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>());
             Scenes.Set(background, "_downBGRenderer", Scenes.Make("Down", background.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>());
             foreach (var field in new[] { "_upBGSprites", "_downBGSprites", "_upBGDailySprites", "_downBGDailySprites" })
-                Scenes.Set(background, field, new[] { P.Blank(1080, 960) });
+                Scenes.Set(background, field, new[] { Scenes.BlankSprite(1080, 960) });
         }
     }
 }

@@ -9,12 +9,6 @@ namespace Host
 {
     public static class MainScenePrefabs
     {
-        /// <summary>A blank sprite of w x h pixels at 100 pixels a unit (the tile's size sets the board's spacing).</summary>
-        public static Sprite Blank(int w, int h)
-        {
-            return Sprite.Create(new Texture2D(w, h), new Rect(0, 0, w, h), new Vector2(0.5f, 0.5f));
-        }
-
         static GameObject Child(string name, GameObject parent, params System.Type[] components)
         {
             return Scenes.Make(name, parent.transform, components);
@@ -26,7 +20,7 @@ namespace Host
             return Scenes.Prefab("Bone", () =>
             {
                 var go = Scenes.Make("Bone", Runtime.PrefabRoot, typeof(BoxCollider2D), typeof(Animator), typeof(ChangeSpriteController), typeof(BoneController));
-                go.GetComponent<SpriteRenderer>().sprite = Blank(100, 110);
+                go.GetComponent<SpriteRenderer>().sprite = Scenes.BlankSprite(100, 110);
                 go.GetComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.7f);
                 var animator = go.GetComponent<Animator>();
                 animator.AddEvent("Boom", 1f, "BangEnded");
@@ -116,7 +110,7 @@ namespace Host
                 var ice = Child("Ice", go, typeof(Image));
                 ice.SetActive(false);
                 Scenes.Set(sprites, "_iceImg", ice.GetComponent<Image>());
-                Scenes.Set(sprites, "_iceSprites", new[] { Blank(80, 80) });
+                Scenes.Set(sprites, "_iceSprites", new[] { Scenes.BlankSprite(80, 80) });
                 var frame = go.GetComponent<EmptyFrameControllerUIVer1_1>();
                 frame.hintCharObject = Child("HintChar", go, typeof(TextMeshProUGUI));
                 frame.hintCharObject.GetComponent<TextMeshProUGUI>().enabled = false;

@@ -23,8 +23,7 @@ namespace Host
     {
         const float kClipTime = 0.4f;
 
-        static Sprite _blank;
-        static Sprite Blank { get { return _blank != null ? _blank : _blank = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f)); } }
+        static Sprite Blank { get { return Scenes.BlankSprite(); } }
 
         /// <summary>Gives the kept managers their prefabs and objects, as the first scene's file does.</summary>
         public static void Wire(GameObject managers)

@@ -32,12 +32,7 @@ namespace Host
             manager.mainCanvas = canvas.GetComponent<Canvas>();
             Buttons(manager, canvas.transform);
 
-            var down = DownUIBlock.Build(null);
-            down.mainCanvas = manager.mainCanvas;
-            down.rotationManager = rotation;
-            var shop = down.buyHintsButton.GetComponent<ButtonReaction>();
-            shop.targetObject = canvas;
-            shop.targetMessage = "ShopButtonPressed";
+            var down = DownUIBlock.Build(manager.mainCanvas, rotation, canvas);
             manager.downUIBlock = down.gameObject;
             rotation.onRotateNow.AddPersistentListener(manager, "RepositionNow");
             rotation.onRotateNow.AddPersistentListener(down, "RepositionNow");

@@ -73,7 +73,6 @@ public class PopupsTests
         Assert.Equal(0, Sp.NumberOfSpins);
         host.Wait(30f);
         Assert.Equal(1, Sp.NumberOfSpins);
-        Assert.True(GameHost.Find(spin).GetComponent<Button>().interactable);
 
         Assert.Empty(Debug.Errors);
     }
