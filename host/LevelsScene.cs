@@ -37,11 +37,7 @@ namespace Host
             camera.tag = "MainCamera";
             camera.transform.position = new Vector3(0f, 0f, -10f);
             var rotation = Scenes.Make("RotationManager", null).AddComponent<RotationManager>();
-            bool portrait = Screen.width <= Screen.height;
-            var portraitCanvas = Scenes.Make("PortraitCanvas", null, typeof(RectTransform), typeof(Canvas));
-            var landscapeCanvas = Scenes.Make("LandscapeCanvas", null, typeof(RectTransform), typeof(Canvas));
-            portraitCanvas.SetActive(portrait);
-            landscapeCanvas.SetActive(!portrait);
+            Scenes.OrientationCanvases(out var portraitCanvas, out var landscapeCanvas);
 
             var lsm = Scenes.Make("LevelsSceneManager", null, typeof(Animator)).AddComponent<LevelsSceneManager>();
             lsm.lpViewPrefab = LevelPackView();

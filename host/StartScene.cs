@@ -14,11 +14,7 @@ namespace Host
         {
             Scenes.Make("MainCamera", null, typeof(Camera)).tag = "MainCamera";
             var rotation = Scenes.Make("RotationManager", null).AddComponent<RotationManager>();
-            bool portrait = Screen.width <= Screen.height;
-            var portraitCanvas = Scenes.Make("PortraitCanvas", null, typeof(RectTransform), typeof(Canvas));
-            var landscapeCanvas = Scenes.Make("LandscapeCanvas", null, typeof(RectTransform), typeof(Canvas));
-            portraitCanvas.SetActive(portrait);
-            landscapeCanvas.SetActive(!portrait);
+            Scenes.OrientationCanvases(out var portraitCanvas, out var landscapeCanvas);
 
             var canvas = Scenes.Make("MainCanvas", null, typeof(RectTransform), typeof(Canvas), typeof(Animator));
             var manager = canvas.AddComponent<StartSceneButtonsManager>();
