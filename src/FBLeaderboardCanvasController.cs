@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using ELBELIA;
 
 /// <summary>
 /// Controller for the Facebook friends leaderboard canvas user interface

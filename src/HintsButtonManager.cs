@@ -1,3 +1,4 @@
+using ELBELIA;
 using UnityEngine;
 
 public class HintsButtonManager : MonoBehaviour

@@ -1,3 +1,4 @@
+using ELBELIA;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,5 @@
 using DG.Tweening;
+using ELBELIA;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,4 +1,5 @@
 using DG.Tweening;
+using ELBELIA;
 using I2.Loc;
 using System.Collections;
 using UnityEngine;

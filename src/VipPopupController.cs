@@ -1,3 +1,4 @@
+using ELBELIA;
 using System;
 using I2.Loc;
 using UnityEngine;

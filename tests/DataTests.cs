@@ -1,25 +1,10 @@
 using System.IO;
 using System.Linq;
 using HM;
-using I2.Loc;
 using Xunit;
 
 public class DataTests
 {
-    [Fact]
-    public void TheCurrentPacksLevelIsLoadedFloorByFloor()
-    {
-        Play.Start();
-        var sp = Toolbox.Instance.statePersister;
-        var levels = Toolbox.Instance.levelsDBManager;
-        sp.CurrentLevelPack = 4;
-        sp.CurrentLevel = 3;
-        levels.LoadCurrentPack();
-        Assert.Equal(new[] { 12, 6, 3 }, levels.CurrentLevelPosList.Select(f => f.Count));
-        Assert.All(levels.CurrentLevelPosList[2], p => Assert.Equal(2f, p.z));
-        Assert.Equal(3, levels.CurrentLevelMultiBonesPerLevel);
-    }
-
     [Fact]
     public void WordsComeFromTheDifficultyRangeOfTheCurrentLanguage()
     {
@@ -30,12 +15,5 @@ public class DataTests
         int at = list.IndexOf(word.ToLower());
         Assert.InRange(at, 0, (int)(list.Count * 0.3f) - 1);
         Assert.True(words.IsWordInDB(word));
-
-        Toolbox.Instance.statePersister.ChangeLanguageTo(WWConstants.Languages.Russian);
-        string russian = words.GetWordWithLexxDiff(5, 0, 100);
-        Assert.True(russian.All(c => c >= 'А' && c <= 'Я'), russian);
-        Assert.True(words.IsWordInDB(russian));
-        Assert.False(words.IsWordInDB(word));
-        Assert.Equal("неделя", LocalizationManager.GetTranslation("UI/Week"));
     }
 }

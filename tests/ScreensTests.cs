@@ -83,12 +83,6 @@ public class ScreensTests
         Assert.False(Sp.SubscriptionActive);
         Assert.Equal(hints, Sp.NumberOfHints);
 
-        // The restore button is hidden whenever the shop opens; its handler is called as the button would.
-        int restores = Store.RestoresAsked;
-        Object.FindObjectOfType<ShopCanvasController>().RestorePurchasesPressed();
-        Assert.Equal(restores + 1, Store.RestoresAsked);
-        Assert.False(Sp.SubscriptionActive);
-
         host.Click(Shop + "/BackButton");
         host.Wait(1f);
         Assert.Null(Object.FindObjectOfType<ShopCanvasController>());

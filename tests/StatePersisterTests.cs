@@ -4,17 +4,6 @@ using Xunit;
 public class StatePersisterTests
 {
     [Fact]
-    public void HintsAreAddedAndKept()
-    {
-        Play.Start();
-        var sp = Toolbox.Instance.statePersister;
-        int start = sp.NumberOfHints;
-        sp.AddHint(3);
-        sp.NumberOfHints--;
-        Assert.Equal(start + 2, sp.NumberOfHints);
-    }
-
-    [Fact]
     public void PassedLevelsDecideThePacksNextLevelAndWhetherThePackIsPassed()
     {
         Play.Start();

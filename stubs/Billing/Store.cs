@@ -21,7 +21,6 @@ namespace Billing
         public static bool TestAnswerPaid;
         public static string Currency = "USD";
         public static readonly List<Purchase> Purchases = new List<Purchase>();
-        public static int RestoresAsked;
 
         private static readonly Dictionary<string, float> _prices = new Dictionary<string, float>();
 
@@ -64,7 +63,6 @@ namespace Billing
 
         public static void Restore(Action done)
         {
-            RestoresAsked++;
             done();
         }
     }

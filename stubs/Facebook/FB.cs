@@ -1,9 +1,8 @@
-// Stand-in for the Facebook SDK (not on this machine): sign-in, the friends who play the game, app requests and
-// app events. The login outcome, the player and the friends list are settings of the stand-in (default: the login
-// is cancelled, so nobody is logged in; no friends); app requests sent, invites and app events are recorded.
+// Stand-in for the Facebook SDK (not on this machine): sign-in, the friends who play the game and app requests.
+// The login outcome, the player and the friends list are settings of the stand-in (default: the login is
+// cancelled, so nobody is logged in; no friends); app requests sent are recorded; invites and app events do nothing.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Facebook
 {
@@ -36,8 +35,6 @@ namespace Facebook
         public static readonly List<AppRequest> Inbox = new List<AppRequest>();
 
         public static readonly List<AppRequest> SentRequests = new List<AppRequest>();
-        public static readonly List<string> AppEvents = new List<string>();
-        public static int InvitesShown;
 
         public static string AccessToken { get { return IsLoggedIn ? "token-" + Me.id : null; } }
 
@@ -78,12 +75,10 @@ namespace Facebook
 
         public static void ShowInviteDialog()
         {
-            InvitesShown++;
         }
 
         public static void LogAppEvent(string eventName, params object[] values)
         {
-            AppEvents.Add(eventName + "(" + string.Join(",", values.Where(v => v != null)) + ")");
         }
     }
 }

@@ -250,9 +250,7 @@ namespace UnityEngine
     public sealed class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
-        public bool mute { get; set; }
         public bool loop { get; set; }
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
@@ -346,7 +344,6 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; } = true;
         public float aspect { get { return (float)Screen.width / Screen.height; } }
 
         /// <summary>The first active, enabled camera tagged MainCamera, else the first active, enabled camera.</summary>
@@ -403,18 +400,12 @@ namespace UnityEngine
         public static void Label(Rect position, string text, GUIStyle style) { }
     }
 
-    /// <summary>Not on Android: records each call ("Class.method") and answers default values.</summary>
+    /// <summary>Not on Android: answers default values.</summary>
     public class AndroidJavaObject
     {
-        /// <summary>Every call asked for, in order (the host and tests read it).</summary>
-        public static readonly List<string> Calls = new List<string>();
         protected readonly string className;
         public AndroidJavaObject(string className) { this.className = className; }
-        public T Call<T>(string methodName, params object[] args)
-        {
-            Calls.Add(className + "." + methodName);
-            return default(T);
-        }
+        public T Call<T>(string methodName, params object[] args) { return default(T); }
     }
 
     public class AndroidJavaClass : AndroidJavaObject
@@ -422,7 +413,6 @@ namespace UnityEngine
         public AndroidJavaClass(string className) : base(className) { }
         public T GetStatic<T>(string fieldName)
         {
-            Calls.Add(className + "." + fieldName);
             return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(className + "." + fieldName) : default(T);
         }
     }

@@ -16,7 +16,6 @@ namespace UnityEngine
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<KeyValuePair<Object, float>> toDestroy = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
-        static readonly Dictionary<string, Func<GameObject>> prefabBuilders = new Dictionary<string, Func<GameObject>>();
         static GameObject prefabRoot;
 
         internal static string ActiveSceneName = "";
@@ -32,8 +31,6 @@ namespace UnityEngine
 
         /// <summary>Registers what builds a scene's objects when it is loaded.</summary>
         public static void RegisterScene(string name, Action builder) { sceneBuilders[name] = builder; }
-        /// <summary>Registers a prefab that Resources.Load returns, built once on first use.</summary>
-        public static void RegisterResource(string path, Func<GameObject> builder) { prefabBuilders[path] = builder; }
 
         /// <summary>An inactive, kept parent for prefabs: their components do not wake until instantiated.</summary>
         public static Transform PrefabRoot
@@ -48,15 +45,6 @@ namespace UnityEngine
                 }
                 return prefabRoot.transform;
             }
-        }
-
-        internal static GameObject LoadResourcePrefab(string path)
-        {
-            if (!prefabBuilders.TryGetValue(path, out var build)) return null;
-            var go = build();
-            go.transform.SetParent(PrefabRoot, false);
-            prefabBuilders[path] = () => go;
-            return go;
         }
 
         /// <summary>Loads a scene now: the host's start and tests use it; the game loads scenes via SceneManager.</summary>
@@ -84,7 +72,7 @@ namespace UnityEngine
         {
             // Newest first, as scene objects go before the kept managers they unregister from.
             foreach (var go in objects.AsEnumerable().Reverse().ToList()) if (go.transform.parent == null) DestroyNow(go);
-            objects.Clear(); toDestroy.Clear(); sceneBuilders.Clear(); prefabBuilders.Clear();
+            objects.Clear(); toDestroy.Clear(); sceneBuilders.Clear();
             prefabRoot = null; pendingLoad = null; deferActivation = false; ActiveSceneName = "";
             SceneManager.ResetEvents();
             Resetting?.Invoke();

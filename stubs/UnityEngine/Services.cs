@@ -15,15 +15,10 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
-        public static float unscaledTime { get { return time; } }
         public static float realtimeSinceStartup { get { return time; } }
-        public static float timeSinceLevelLoad { get { return time; } }
-        public static float timeScale { get; set; } = 1f;
-        public static int frameCount { get; private set; }
-        internal static void Advance(float dt) { deltaTime = dt; time += dt; frameCount++; }
+        internal static void Advance(float dt) { deltaTime = dt; time += dt; }
         internal static void EndFrame() { }
-        internal static void Reset() { time = 0; deltaTime = 0; frameCount = 0; timeScale = 1f; }
+        internal static void Reset() { time = 0; deltaTime = 0; }
     }
 
     public static class Input
@@ -33,7 +28,6 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; set; }
         public static bool multiTouchEnabled { get; set; }
         public static DeviceOrientation deviceOrientation { get; set; } = DeviceOrientation.Portrait;
-        public static int touchCount { get { return 0; } }
 
         /// <summary>Host: presses a key for the next frame.</summary>
         public static void PressKey(KeyCode key) { downKeys.Add(key); }
@@ -45,15 +39,12 @@ namespace UnityEngine
             button = pressed;
         }
         public static bool GetKeyDown(KeyCode key) { return downKeys.Contains(key); }
-        public static bool GetKey(KeyCode key) { return downKeys.Contains(key); }
         public static bool GetMouseButton(int b) { return b == 0 && button; }
         public static bool GetMouseButtonDown(int b) { return b == 0 && buttonDown; }
         public static bool GetMouseButtonUp(int b) { return b == 0 && buttonUp; }
         internal static void EndFrame() { downKeys.Clear(); buttonDown = buttonUp = false; }
         internal static void Reset() { EndFrame(); button = false; mousePosition = Vector3.zero; deviceOrientation = DeviceOrientation.Portrait; }
     }
-
-    public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
     public static class Application
     {
@@ -67,10 +58,7 @@ namespace UnityEngine
         public static string version { get; set; } = "1.0";
         public static string productName { get; set; } = "Game";
         public static string identifier { get; set; } = "com.game";
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-        public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return false; } }
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         /// <summary>Every URL the game asked to open, in order.</summary>
         public static readonly List<string> OpenedURLs = new List<string>();
@@ -84,12 +72,8 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1080;
         public static int height { get; set; } = 1920;
-        public static float dpi { get { return 320f; } }
         public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
-        public static int sleepTimeout { get; set; }
     }
-
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
     public static class SystemInfo
     {
@@ -105,10 +89,8 @@ namespace UnityEngine
         public static bool Verbose = true;
         public static bool isDebugBuild { get { return true; } }
         public static void Log(object message) { if (Verbose) Console.Error.WriteLine(message); }
-        public static void LogWarning(object message) { if (Verbose) Console.Error.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Errors.Add(message + ""); Console.Error.WriteLine("Error: " + message); }
         public static void LogException(Exception e) { Errors.Add(e.ToString()); Console.Error.WriteLine("Exception: " + e); }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
     }
 
     /// <summary>Stand-in for PlayerPrefs: a JSON file in Application.persistentDataPath, written at the end of a
@@ -140,15 +122,10 @@ namespace UnityEngine
         }
         static void Set(string key, object v) { values[key] = JsonSerializer.SerializeToElement(v); dirty = true; }
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value); }
         public static int GetInt(string key, int defaultValue = 0)
         {
             return values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number ? (int)v.GetDouble() : defaultValue;
-        }
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number ? (float)v.GetDouble() : defaultValue;
         }
         public static string GetString(string key, string defaultValue = "")
         {
@@ -156,7 +133,6 @@ namespace UnityEngine
         }
         public static bool HasKey(string key) { return values.ContainsKey(key); }
         public static void DeleteKey(string key) { if (values.Remove(key)) dirty = true; }
-        public static void DeleteAll() { values.Clear(); dirty = true; }
     }
 
     public class TextAsset : Object
@@ -167,14 +143,12 @@ namespace UnityEngine
     }
 
     /// <summary>Stand-in for Resources: text files under the Resources folder copied beside the game (from
-    /// src/Resources), and prefabs the host registered with Runtime.RegisterResource.</summary>
+    /// src/Resources).</summary>
     public static class Resources
     {
         public static string Root = Path.Combine(AppContext.BaseDirectory, "Resources");
         public static Object Load(string path)
         {
-            var prefab = Runtime.LoadResourcePrefab(path);
-            if (prefab != null) return prefab;
             string dir = Path.Combine(Root, Path.GetDirectoryName(path) ?? "");
             string file = Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(path) + ".*").OrderBy(f => f).FirstOrDefault() : null;
             return file == null ? null : new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) };
@@ -198,16 +172,11 @@ namespace UnityEngine.SceneManagement
         readonly string _name;
         internal Scene(string name) { _name = name; }
         public string name { get { return _name; } }
-        public bool IsValid() { return !string.IsNullOrEmpty(_name); }
-        public bool isLoaded { get { return _name == Runtime.ActiveSceneName; } }
     }
-
-    public enum LoadSceneMode { Single, Additive }
 
     public static class SceneManager
     {
         public static event UnityEngine.Events.UnityAction<Scene, Scene> activeSceneChanged;
-        public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static Scene GetActiveScene() { return new Scene(Runtime.ActiveSceneName); }
         /// <summary>The scene loads at the end of the current frame, as in Unity.</summary>
         public static void LoadScene(string sceneName) { Runtime.pendingLoad = new AsyncOperation(sceneName); }
@@ -217,10 +186,9 @@ namespace UnityEngine.SceneManagement
         }
         internal static void RaiseLoaded(Scene previous, Scene scene)
         {
-            sceneLoaded?.Invoke(scene, LoadSceneMode.Single);
             activeSceneChanged?.Invoke(previous, scene);
         }
-        internal static void ResetEvents() { activeSceneChanged = null; sceneLoaded = null; }
+        internal static void ResetEvents() { activeSceneChanged = null; }
     }
 }
 
@@ -261,8 +229,6 @@ namespace UnityEngine.Events
         {
             persistentCalls.Add(new PersistentCall { target = target, method = method, argument = argument });
         }
-        public void RemoveAllListeners() { listeners.Clear(); }
-        public int GetPersistentEventCount() { return persistentCalls.Count; }
 
         protected void InvokeAll(object[] args)
         {

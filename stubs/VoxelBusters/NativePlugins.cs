@@ -1,5 +1,5 @@
 // Stand-in for the native sharing, mail and game-services plugin (not on this machine): nothing is shown; every
-// share sheet, mail and leaderboard view asked for is recorded and reported closed.
+// share sheet and mail asked for is recorded; each view is reported closed.
 using System;
 using System.Collections.Generic;
 
@@ -15,11 +15,9 @@ namespace VoxelBusters.NativePlugins
     {
         public string Text;
         public string URL;
-        public string ImagePath;
 
         public void AttachImageAtPath(string path)
         {
-            ImagePath = path;
         }
     }
 
@@ -43,12 +41,9 @@ namespace VoxelBusters.NativePlugins
 
     public class GameServices
     {
-        public readonly List<string> LeaderboardsShown = new List<string>();
-
         /// <summary>The callback gets the view's error, null when it closed normally.</summary>
         public void ShowLeaderboardUIWithGlobalID(string leaderboardId, eLeaderboardTimeScope timeScope, Action<string> onCompletion)
         {
-            LeaderboardsShown.Add(leaderboardId + " " + timeScope);
             onCompletion(null);
         }
     }
