@@ -39,19 +39,23 @@ namespace Host
             return go;
         }
 
-        /// <summary>A Button's onClick or a Toggle's flip if interactable, else OnMouseDown and OnMouseUp; then one frame.</summary>
+        /// <summary>A tap on a Button or a Toggle: the mouse goes down at it for a frame and up again, and on the release
+        /// the button's onClick or the toggle's flip, if it is still active and interactable; else OnMouseDown and
+        /// OnMouseUp. Then one frame.</summary>
         public void Click(string path)
         {
             var go = Find(path);
             var button = go.GetComponent<Button>();
             var toggle = go.GetComponent<Toggle>();
-            if (button != null)
+            if (button != null || toggle != null)
             {
-                if (button.interactable && button.enabled) button.onClick.Invoke();
-            }
-            else if (toggle != null)
-            {
-                if (toggle.interactable && toggle.enabled) toggle.isOn = !toggle.isOn;
+                Input.mousePosition = ScreenPoint(path);
+                Input.SetMouseButton(true);
+                Runtime.Frame(FrameTime);
+                Input.SetMouseButton(false);
+                bool active = go.activeInHierarchy;
+                if (active && button != null && button.interactable && button.enabled) button.onClick.Invoke();
+                if (active && toggle != null && toggle.interactable && toggle.enabled) toggle.isOn = !toggle.isOn;
             }
             else
             {
@@ -76,10 +80,11 @@ namespace Host
             Runtime.Frame(FrameTime);
         }
 
+        /// <summary>Where the object is on the screen: a canvas's objects are placed in screen pixels.</summary>
         static Vector3 ScreenPoint(string path)
         {
             var t = Find(path).transform;
-            return Camera.main.WorldToScreenPoint(t.position);
+            return t.GetComponentInParent<Canvas>() != null ? t.position : Camera.main.WorldToScreenPoint(t.position);
         }
 
         public void Key(string name)

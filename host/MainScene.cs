@@ -91,6 +91,7 @@ namespace Host
         static void Buttons(MainGameManager game, RectTransform canvas)
         {
             var buttons = Scenes.Make("Buttons", canvas, typeof(RectTransform), typeof(MainSceneButtonsManager), typeof(RewardPotButtonAppearVer1_1)).GetComponent<MainSceneButtonsManager>();
+            buttons.transform.localPosition = new Vector3(0f, -860f, 0f);
             buttons.mainGameManager = game;
             buttons.mainSceneMainCanvas = canvas.GetComponent<Canvas>();
             Scenes.Set(buttons, "_portraitMainCanvas", canvas.Find("PortraitCanvas").gameObject);
@@ -99,6 +100,7 @@ namespace Host
             Scenes.Set(buttons, "_inboxSwapPrefab", Screens.Inbox());
             buttons.imageToShare = new Texture2D(512, 512);
             buttons.homebookButton = Scenes.MakeButton("HomeBookButton", buttons.transform, buttons, "HomeBookButtonPressed").gameObject;
+            buttons.unlockSceneBackButton = Scenes.MakeButton("BackButton", buttons.transform, buttons, "UnlockSceneBackButtonPressed").gameObject;
 
             buttons.restartButtonContainer = Scenes.Make("RestartContainer", buttons.transform, typeof(RectTransform), typeof(Animator), typeof(ObjectAppear));
             buttons.restartButton = Scenes.MakeButton("RestartButton", buttons.restartButtonContainer.transform, buttons, "RestartButtonPressed").gameObject;
@@ -139,7 +141,6 @@ namespace Host
         {
             var screen = Scenes.Make("UnlockScreen", canvas, typeof(RectTransform), typeof(UnlockLevelScreenController));
             var buttons = game.buttonsManager;
-            Scenes.MakeButton("BackButton", screen.transform, buttons, "UnlockSceneBackButtonPressed");
             Scenes.MakeButton("LevelsButton", screen.transform, buttons, "LevelsButtonPressedFromUnlock");
             Scenes.MakeButton("ShareButton", screen.transform, buttons, "ShareButtonPressedFromUnlock");
             Scenes.MakeButton("ContinueButton", screen.transform, buttons, "ContinueButtonPressedFromUnlock");

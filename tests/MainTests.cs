@@ -20,18 +20,18 @@ public class MainTests
     static MainGameManager Game { get { return Object.FindObjectOfType<MainGameManager>(); } }
     static StatePersister Sp { get { return Toolbox.Instance.statePersister; } }
 
-    static List<BoneController> TilesOf(string word)
+    internal static List<BoneController> TilesOf(string word)
     {
         return Field<Dictionary<string, List<BoneController>>>(Game, "_boneControllersToWords")[word];
     }
 
-    static string[] Paths(IEnumerable<BoneController> tiles)
+    internal static string[] Paths(IEnumerable<BoneController> tiles)
     {
         return tiles.Select(b => GameHost.PathOf(b.transform)).ToArray();
     }
 
     /// <summary>The unsolved words of the open floor.</summary>
-    static List<string> OpenWords()
+    internal static List<string> OpenWords()
     {
         var solved = Field<List<string>>(Game, "_solvedWordsOnTheFloor");
         return Field<List<string>>(Game, "_wordsOnFloor").Where(w => !solved.Contains(w)).ToList();
@@ -50,7 +50,7 @@ public class MainTests
         return string.Concat(host.Show().Split('\n').Where(l => l.Contains("/RegularChar: ")).Select(l => l.Substring(l.IndexOf(": ") + 2)));
     }
 
-    static void Solve(GameHost host, string word)
+    internal static void Solve(GameHost host, string word)
     {
         host.Drag(Paths(TilesOf(word)));
         host.Wait(2.5f);
@@ -143,12 +143,13 @@ public class MainTests
         Solve(host, "KEY");
         Assert.Equal(GameState.ShowingUnlockLevelScreen, Sp.gameState);
         Assert.Equal(1, Sp.LastOpenedLevelPack);
-        host.Click("Canvas/UnlockScreen/BackButton");
+        Assert.Null(GameObject.Find("Canvas/Buttons/BackButton"));
         host.Click("Canvas/UnlockScreen/ShareButton");
         Assert.IsType<ShareSheet>(NPBinding.Sharing.Shown.Last());
         Assert.NotNull(GameObject.Find("Canvas/UnlockScreen"));
         host.Click("Canvas/UnlockScreen/ContinueButton");
         Assert.Null(GameObject.Find("Canvas/UnlockScreen"));
+        Assert.NotNull(GameObject.Find("Canvas/Buttons/BackButton"));
         Assert.Equal(GameState.WaitingTurn, Sp.gameState);
         Solve(host, OpenWords().Single());
         Assert.NotNull(GameObject.Find("WinScreen"));
@@ -260,39 +261,6 @@ public class MainTests
         Assert.Equal(words, OpenWords());
         Restart(host);
         Assert.Equal(GameState.WaitingTurn, Sp.gameState);
-        Assert.Empty(Debug.Errors);
-    }
-
-    [Fact]
-    public void TheFirstFourLevelsRunTheTutorialSteps()
-    {
-        var host = Play.Start();
-        var tutorial = Toolbox.Instance.tutorialManager;
-        Toolbox.Instance.sceneSwitcher.SwitchToMainScene();
-        host.Wait(4f);
-        var steps = new[] { WWConstants.TutorialStep.Level_1_RunShowAllFirstWord, WWConstants.TutorialStep.Level_2_RunShowAllOneColored, WWConstants.TutorialStep.Level_3_RunShowAllTwoFloors };
-        var wins = new[] { WWConstants.TutorialStep.Level_1_WinScene, WWConstants.TutorialStep.Level_2_WinScene, WWConstants.TutorialStep.Level_3_WinScene };
-        for (int level = 0; level < 3; level++)
-        {
-            Assert.Equal(level, Sp.CurrentLevel);
-            Assert.Equal(steps[level], tutorial.currentTutorialStep);
-            Assert.True(tutorial.AnyCommentVisible());
-            while (OpenWords().Count > 0) Solve(host, OpenWords()[0]);
-            Assert.Equal(wins[level], tutorial.currentTutorialStep);
-            host.Click("WinScreen/NextLevelButton");
-            host.Wait(4f);
-        }
-        Assert.Equal(WWConstants.TutorialStep.Level_4_LightLevelsButton, tutorial.currentTutorialStep);
-        Assert.True(tutorial.TutorialLightAnimatorActive());
-        Assert.True(Sp.TutorialFinishedUntillMission);
-        Assert.True(Sp.IfLevelPassed(0, 2));
-        var words = OpenWords();
-        host.Drag(Paths(TilesOf(words[0])));
-        host.Wait(1f);
-        Assert.Equal(words, OpenWords());
-        host.Click("Canvas/Buttons/HomeBookButton");
-        host.Wait(2f);
-        Assert.Equal("LevelsScene", host.ActiveScene);
         Assert.Empty(Debug.Errors);
     }
 }

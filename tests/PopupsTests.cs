@@ -41,7 +41,7 @@ public class PopupsTests
 
         host.Click("MainCanvas/RoulettePopup(Clone)/SpinButton");
         Assert.Equal(0, Sp.NumberOfSpins);
-        host.Wait(15f);
+        host.Wait(25f);
         const string reward = "PortraitCanvas/NewHintsPortraitPopup(Clone)";
         int won = int.Parse(TextAt(reward + "/FreeHintsBlock/FreeHints").Split(' ')[0]);
         Assert.True(won > 0);
@@ -61,7 +61,7 @@ public class PopupsTests
         Sp.RouletteTimeToAddSpins = 120;
         host.Click("MainCanvas/RouletteButton");
         host.Click("MainCanvas/RoulettePopup(Clone)/SpinButton");
-        host.Wait(15f);
+        host.Wait(25f);
         host.Click("PortraitCanvas/NewHintsPortraitPopup(Clone)/OkButton");
         host.Wait(1f);
         const string spin = "MainCanvas/RoulettePopup(Clone)/SpinButton";

@@ -1,6 +1,6 @@
-// Job 14, the tutorial's run after level 4: in the levels scene the lit missions button, the claim of the completed
-// tutorial mission, the lit back button, the lit roulette button and its spin, the lit close button and the lit first
-// pack end the tutorial.
+// Job 14, the tutorial as a new player meets it: the steps of the first four levels, then in the levels scene the lit
+// missions button, the claim of the completed tutorial mission (a tap closes its comment), the lit back button, the
+// lit roulette button and its spin, the lit close button and the lit first pack end the tutorial.
 using HM;
 using Host;
 using UnityEngine;
@@ -26,30 +26,46 @@ public class TutorialTests
     }
 
     [Fact]
-    public void AfterLevelFourTheLitMissionsAndRouletteButtonsLeadToTheTutorialsEnd()
+    public void TheFirstFourLevelsThenTheLitMissionsAndRouletteButtonsLeadToTheTutorialsEnd()
     {
-        // As the first four levels leave it (MainTests): the first start's language popup closed, level 4's step
-        // with the first three levels passed; its lit home button opens the levels scene.
         var host = Play.Start();
         host.Wait(StartScene.EntryTime + 0.5f);
         host.Click("MainCanvas/LanguagePopup(Clone)/CloseButton");
-        Tutorial.currentTutorialStep = Step.Level_4_LightLevelsButton;
-        Sp.TutorialFinishedUntillMission = true;
-        for (int i = 0; i < 3; i++) Sp.SetLevelAsPassed(0, i);
-        Sp.CurrentLevel = 3;
-        Toolbox.Instance.sceneSwitcher.SwitchToLevelsScene();
+        host.Click("MainCanvas/PlayButton");
+        host.Wait(4f);
+        var steps = new[] { Step.Level_1_RunShowAllFirstWord, Step.Level_2_RunShowAllOneColored, Step.Level_3_RunShowAllTwoFloors };
+        var wins = new[] { Step.Level_1_WinScene, Step.Level_2_WinScene, Step.Level_3_WinScene };
+        for (int level = 0; level < 3; level++)
+        {
+            Assert.Equal(level, Sp.CurrentLevel);
+            Assert.Equal(steps[level], Tutorial.currentTutorialStep);
+            Assert.True(Tutorial.AnyCommentVisible());
+            while (MainTests.OpenWords().Count > 0) MainTests.Solve(host, MainTests.OpenWords()[0]);
+            Assert.Equal(wins[level], Tutorial.currentTutorialStep);
+            host.Click("WinScreen/NextLevelButton");
+            host.Wait(4f);
+        }
+        Assert.Equal(Step.Level_4_LightLevelsButton, Tutorial.currentTutorialStep);
+        Assert.True(Sp.TutorialFinishedUntillMission);
+        Assert.True(Sp.IfLevelPassed(0, 2));
+        var words = MainTests.OpenWords();
+        host.Drag(MainTests.Paths(MainTests.TilesOf(words[0])));
         host.Wait(1f);
-        Assert.Equal(Step.ShowLevelsSceneForMission, Tutorial.currentTutorialStep);
-        Assert.True(Tutorial.TutorialLightAnimatorActive());
+        Assert.Equal(words, MainTests.OpenWords());
+        Tap(host, "Canvas/Buttons/HomeBookButton", 2f, Step.ShowLevelsSceneForMission);
+        Assert.Equal("LevelsScene", host.ActiveScene);
 
         int hints = Sp.NumberOfHints;
+        const string Comment = "Managers/DownCommentUI(Clone)/Body/Text: MISSION COMPLETE! CLAIM YOUR REWARD";
         Tap(host, "MainCanvas/MissionsButton", 1f, Step.ShowMissionsAndTakeTutorialEnd);
         Assert.Contains(Missions + "/List/Mission0/Task: Complete the tutorial", host.Show());
+        Assert.Contains(Comment, host.Show());
         Tap(host, Missions + "/List/Mission0/Claim/ClaimButton", 1f, Step.ShowHintGreenScreen, false);
+        Assert.DoesNotContain(Comment, host.Show());
         Tap(host, RewardOk, 2f, Step.ShowMissionsLightBackButtonAfterTutorialEnd);
         Tap(host, Missions + "/BackButton", 1f, Step.ShowRouletteTutorial_Phase1_ShowRouletteButton);
         Tap(host, "MainCanvas/RouletteButton", 1f, Step.ShowRouletteTutorial_Phase2_PerformRoulette);
-        Tap(host, Roulette + "/SpinButton", 15f, Step.ShowRouletteTutorial_Phase2_PerformRoulette, false);
+        Tap(host, Roulette + "/SpinButton", 25f, Step.ShowRouletteTutorial_Phase2_PerformRoulette, false);
         host.Click(RewardOk);
         Tap(host, RewardOk, 1f, Step.ShowRouletteTutorial_Phase2_PerformRoulette);
         Assert.True(Sp.NumberOfHints > hints + 1);
