@@ -6,6 +6,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using Facebook;
+using Parse;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -18,7 +20,16 @@ namespace Host
 
         public GameHost(string dataDir)
         {
+            Start(dataDir);
+        }
+
+        /// <summary>Starts the game on the data dir, as a device of its own: no Facebook or server session is kept
+        /// from another; the server's and the sign-in's stand-ins keep what they hold.</summary>
+        public void Start(string dataDir)
+        {
             Runtime.Reset();
+            FB.LogOut();
+            ParseUser.LogOutAsync();
             Application.persistentDataPath = dataDir;
             Scenes.Register();
             Runtime.LoadScene(Scenes.Loading);
@@ -85,6 +96,22 @@ namespace Host
         {
             var t = Find(path).transform;
             return t.GetComponentInParent<Canvas>() != null ? t.position : Camera.main.WorldToScreenPoint(t.position);
+        }
+
+        /// <summary>From now on a login answers as the player named first, whose friends who play the game are the
+        /// others (ids made from the names); no names: logins are cancelled.</summary>
+        public void Facebook(params string[] names)
+        {
+            FB.LoginAnswer = names.Length > 0 ? LoginResult.Success : LoginResult.Cancelled;
+            if (names.Length == 0) return;
+            FB.Me = FacebookUser(names[0]);
+            FB.Friends.Clear();
+            FB.Friends.AddRange(names.Skip(1).Select(FacebookUser));
+        }
+
+        static FBUser FacebookUser(string name)
+        {
+            return new FBUser { id = "fb-" + name, name = name, picurl = "" };
         }
 
         public void Key(string name)
@@ -185,6 +212,8 @@ namespace Host
                     case "click": Click(rest); break;
                     case "drag": Drag(words.Skip(1).ToArray()); break;
                     case "key": Key(words[1]); break;
+                    case "facebook": Facebook(words.Skip(1).ToArray()); break;
+                    case "restart": Quit(); Start(rest); break;
                     case "show": output.Write(words.Length > 1 ? Show(rest) : Show()); break;
                     case "prefs": output.Write(Prefs()); break;
                     case "quit": return false;

@@ -152,6 +152,7 @@ public class ParseManager : MonoBehaviour
         _gotProgress = false;
         _loggedAsFB = false;
         _tryingToLoginWithFB = false;
+        progressObject = null;
         if (fbFriends != null)
             fbFriends.Clear();
     }

@@ -37,25 +37,6 @@ public class ScreensTests
         return host;
     }
 
-    /// <summary>Facebook's stand-in answers a login with this player (an id of its own, so the server's users of
-    /// other tests are not met) and these friends.</summary>
-    static void FacebookPlayer(params string[] friends)
-    {
-        string id = Guid.NewGuid().ToString("N");
-        FB.LogOut();
-        FB.LoginAnswer = LoginResult.Success;
-        FB.Me = new FBUser { id = id, name = "Me", picurl = "" };
-        FB.Friends.Clear();
-        foreach (string name in friends) FB.Friends.Add(new FBUser { id = id + name, name = name, picurl = "" });
-    }
-
-    static void FacebookOff()
-    {
-        FB.LogOut();
-        FB.LoginAnswer = LoginResult.Cancelled;
-        FB.Friends.Clear();
-    }
-
     [Fact]
     public void ShopShowsPricesAndUnpaidPurchasesGrantNothingButTheFailure()
     {
@@ -120,7 +101,7 @@ public class ScreensTests
         host.Click(Settings + "/EmailButton");
         Assert.Equal(Sp.SupportEmail, ((MailShareComposer)NPBinding.Sharing.Shown.Last()).ToRecipients.Single());
 
-        FacebookPlayer();
+        host.Facebook("Sam");
         try
         {
             host.Click(Settings + "/FBConnectButton");
@@ -132,7 +113,7 @@ public class ScreensTests
             Assert.False(Toolbox.Instance.facebookManager.UserLoggedIn);
             Assert.Equal("CONNECT", Text(Settings + "/FBConnectButton/Text"));
         }
-        finally { FacebookOff(); }
+        finally { host.Facebook(); }
 
         Sp.AddScore(300);
         host.Click(Settings + "/ResetProgressButton");
@@ -172,13 +153,13 @@ public class ScreensTests
     public void MissionsShowProgressFromGameEventsAndAClaimAddsItsReward()
     {
         var host = Start();
-        FacebookPlayer();
+        host.Facebook("Mia");
         try
         {
             host.Click("MainCanvas/FBConnectButton");
             host.Wait(1f);
         }
-        finally { FacebookOff(); }
+        finally { host.Facebook(); }
         host.Click("MainCanvas/MissionsButton");
         host.Wait(1f);
         Assert.Equal("Connect to Facebook", Text(Missions + "/List/Mission3/Task"));
@@ -200,10 +181,10 @@ public class ScreensTests
     [Fact]
     public void ProgressAndScoreKeptOnTheServerComeBackOnAnotherDeviceAfterConnectingInSettings()
     {
-        FacebookPlayer();
+        var host = Start();
+        host.Facebook("Pat");
         try
         {
-            var host = Start();
             host.Click("MainCanvas/SettingsButton");
             host.Wait(0.5f);
             host.Click(Settings + "/FBConnectButton");
@@ -215,8 +196,11 @@ public class ScreensTests
             host.Wait(1f);
             NoErrors();
 
-            FB.LogOut();
-            host = Start();
+            host.Execute("restart " + Play.NewDataDir(), Console.Out);
+            host.Wait(3f + StartScene.EntryTime + 0.5f);
+            host.Click("MainCanvas/LanguagePopup(Clone)/CloseButton");
+            host.Wait(1f);
+            Assert.Equal("StartScene", host.ActiveScene);
             Assert.Equal(0, Sp.LastOpenedLevelPack);
             host.Click("MainCanvas/SettingsButton");
             host.Wait(0.5f);
@@ -226,7 +210,7 @@ public class ScreensTests
             Assert.Equal(700, Sp.AllScore);
             NoErrors();
         }
-        finally { FacebookOff(); }
+        finally { host.Facebook(); }
     }
 
     [Fact]
@@ -274,67 +258,74 @@ public class ScreensTests
     }
 
     [Fact]
-    public void FacebookFriendsShowOnTheLeaderboardAndTakeLeavesSentAndAskedFromTheInbox()
+    public void FacebookFriendsMeetOnTheLeaderboardAndTheBookAndTakeTheLeavesSentAndAskedFromTheInbox()
     {
-        FacebookPlayer("Ann", "Bob", "Cid", "Dan");
-        FBUser me = FB.Me, ann = FB.Friends[0];
+        // Ann plays, sends leaves to Me and asks Me from the inbox, and logs out in settings; Me logs in on the same
+        // device.
+        var host = Start();
+        host.Facebook("Ann", "Me");
         try
         {
-            // Ann played on her own phone first and scored 900.
-            FB.Me = ann;
-            var host = Start();
-            host.Click("MainCanvas/FBConnectButton");
-            host.Wait(1f);
-            Sp.AddScore(900);
-            FB.LogOut();
-
-            FB.Me = me;
-            host = Start();
             host.Click("MainCanvas/FBConnectButton");
             host.Wait(1f);
             Assert.True(Toolbox.Instance.facebookManager.UserLoggedIn);
+            Sp.AddScore(900);
             host.Click("MainCanvas/PlayButton");
             host.Wait(2f);
-            host.Click("Bookmark/DownPart");
-            host.Wait(1f);
-            host.Click("Bookmark/Buttons/FBLeadersButton");
-            host.Wait(1f);
-            const string board = "PortraitCanvas/FBLeaderboardPortrait(Clone)/TopListCanvas";
-            Assert.Equal("Ann", Text(board + "/Leader0/Name"));
-            Assert.Equal("900", Text(board + "/Leader0/Score"));
-            Assert.Equal(2, GameHost.Find(board + "/Scroll/Content").transform.childCount);
-            host.Click("PortraitCanvas/FBLeaderboardPortrait(Clone)/BackButton");
-            host.Wait(1f);
-            Assert.Equal(WWConstants.GameState.WaitingTurn, Sp.gameState);
-
             host.Click("Bookmark/DownPart");
             host.Wait(1f);
             host.Click("Bookmark/Buttons/InboxSwapButton");
             host.Wait(1f);
             const string inbox = "MainCanvas/InboxCanvas(Clone)/SendCanvas";
-            Assert.Equal(4, GameHost.Find(inbox + "/Scroll/Content").transform.childCount);
+            Assert.Equal(1, GameHost.Find(inbox + "/Scroll/Content").transform.childCount);
             host.Click(inbox + "/SelectAllButton");
             host.Click(inbox + "/SendButton");
-            Assert.Equal("send:1", FB.SentRequests.Last().data);
-            Assert.Equal(4, FB.SentRequests.Last().to.Length);
             Assert.True(GameHost.Find(inbox + "/CantSendButton").activeSelf);
             host.Click("MainCanvas/FriendsMessageSentPopup(Clone)/OkButton");
             host.Wait(1f);
             host.Click(inbox + "/AskButton");
-            Assert.Equal("askfor", FB.SentRequests.Last().data);
             Assert.True(GameHost.Find(inbox + "/CantAskButton").activeSelf);
             host.Click("MainCanvas/FriendsMessageSentPopup(Clone)/OkButton");
             host.Wait(1f);
             host.Click("MainCanvas/InboxCanvas(Clone)/BackButton");
             host.Wait(1f);
-
             host.Click("MainCanvas/SettingsButton");
             host.Wait(1f);
-            host.Click("MainCanvas/SettingsCanvas(Clone)/FBConnectButton");
+            host.Click(Settings + "/FBConnectButton");
             Assert.False(Toolbox.Instance.facebookManager.UserLoggedIn);
             Assert.False(Toolbox.Instance.parseManager.LoggedAsFB);
+
+            host.Facebook("Me", "Ann");
+            Sp.AddScore(100);
+            host.Click(Settings + "/FBConnectButton");
+            host.Wait(1f);
+            host.Click(Settings + "/BackButton");
+            host.Wait(1f);
+            host.Click("Bookmark/DownPart");
+            host.Wait(1f);
+            host.Click("Bookmark/Buttons/FBLeadersButton");
+            host.Wait(1f);
+            const string board = "PortraitCanvas/FBLeaderboardPortrait(Clone)/TopListCanvas";
+            Assert.Equal("Ann", Text(board + "/Leader1/Name"));
+            Assert.Equal("900", Text(board + "/Leader1/Score"));
+            host.Click("PortraitCanvas/FBLeaderboardPortrait(Clone)/BackButton");
+            host.Wait(1f);
+            Assert.Equal(2, GameHost.Find("LevelPackViews Container/LevelPackView 0/Avas").transform.childCount);
+
+            int leaves = Sp.AllLeaves;
+            host.Click("Bookmark/DownPart");
+            host.Wait(1f);
+            host.Click("Bookmark/Buttons/InboxSwapButton");
+            host.Wait(1f);
+            const string got = "MainCanvas/GotFriendsLeavesAndAskForPopup(Clone)";
+            Assert.Equal("1", GameHost.Find(got + "/SendBlock/Number").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.Equal("1", GameHost.Find(got + "/AskBlock/Number").GetComponent<TMPro.TextMeshProUGUI>().text);
+            host.Click(got + "/YesButton");
+            host.Wait(2f);
+            Assert.Equal(leaves + 1, Sp.AllLeaves);
+            Assert.Empty(FB.GetAppRequests());
             NoErrors();
         }
-        finally { FacebookOff(); }
+        finally { host.Facebook(); }
     }
 }

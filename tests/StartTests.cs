@@ -49,9 +49,16 @@ public class StartTests
         host.Wait(1f);
         Assert.Null(Object.FindObjectOfType<PopupRouletteController>());
 
-        host.Click("MainCanvas/FBConnectButton");
-        host.Wait(0.5f);
-        Assert.False(Toolbox.Instance.facebookManager.UserLoggedIn);
+        host.Facebook("Sue");
+        try
+        {
+            host.Click("MainCanvas/FBConnectButton");
+            host.Wait(0.5f);
+        }
+        finally { host.Facebook(); }
+        Assert.True(Toolbox.Instance.facebookManager.UserLoggedIn);
+        Assert.True(Toolbox.Instance.parseManager.LoggedAsFB);
+        Assert.True(Sp.FBLoginAchieved);
 
         host.Click("MainCanvas/PlayButton");
         host.Wait(1.5f);

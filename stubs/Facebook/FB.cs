@@ -1,8 +1,10 @@
 // Stand-in for the Facebook SDK (not on this machine): sign-in, the friends who play the game and app requests.
 // The login outcome, the player and the friends list are settings of the stand-in (default: the login is
-// cancelled, so nobody is logged in; no friends); app requests sent are recorded; invites and app events do nothing.
+// cancelled, so nobody is logged in; no friends). A request is handed to each player it is addressed to, who reads
+// it once logged in; it is kept for the run. Invites and app events do nothing.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Facebook
 {
@@ -31,10 +33,9 @@ namespace Facebook
         public static bool IsLoggedIn;
         public static FBUser Me = new FBUser { id = "100001", name = "Player", picurl = "" };
         public static readonly List<FBUser> Friends = new List<FBUser>();
-        /// <summary>Requests friends sent to the player, waiting to be read.</summary>
-        public static readonly List<AppRequest> Inbox = new List<AppRequest>();
-
-        public static readonly List<AppRequest> SentRequests = new List<AppRequest>();
+        /// <summary>Requests sent and not yet read, one for each player it is addressed to.</summary>
+        public static readonly List<AppRequest> Requests = new List<AppRequest>();
+        private static int _lastRequestId;
 
         public static string AccessToken { get { return IsLoggedIn ? "token-" + Me.id : null; } }
 
@@ -59,18 +60,19 @@ namespace Facebook
         {
             if (!IsLoggedIn || to == null || to.Length == 0)
                 return false;
-            SentRequests.Add(new AppRequest { requestId = "r" + (SentRequests.Count + 1), fromId = Me.id, to = to, data = data });
+            foreach (string id in to)
+                Requests.Add(new AppRequest { requestId = "r" + ++_lastRequestId, fromId = Me.id, to = new[] { id }, data = data });
             return true;
         }
 
         public static List<AppRequest> GetAppRequests()
         {
-            return IsLoggedIn ? new List<AppRequest>(Inbox) : new List<AppRequest>();
+            return IsLoggedIn ? Requests.FindAll(r => r.to.Contains(Me.id)) : new List<AppRequest>();
         }
 
         public static void DeleteAppRequest(string requestId)
         {
-            Inbox.RemoveAll(r => r.requestId == requestId);
+            Requests.RemoveAll(r => r.requestId == requestId);
         }
 
         public static void ShowInviteDialog()
