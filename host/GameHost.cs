@@ -25,7 +25,7 @@ namespace Host
 
         /// <summary>Starts the game on the data dir, as a device of its own: no Facebook or server session is kept
         /// from another; the server's and the sign-in's stand-ins keep what they hold.</summary>
-        public void Start(string dataDir)
+        void Start(string dataDir)
         {
             Runtime.Reset();
             FB.LogOut();
@@ -60,7 +60,7 @@ namespace Host
             var toggle = go.GetComponent<Toggle>();
             if (button != null || toggle != null)
             {
-                Input.mousePosition = ScreenPoint(path);
+                Input.mousePosition = ScreenPoint(go.transform);
                 Input.SetMouseButton(true);
                 Runtime.Frame(FrameTime);
                 Input.SetMouseButton(false);
@@ -79,12 +79,12 @@ namespace Host
         /// <summary>Mouse down on the first object, over each next one a frame at a time, up on the last.</summary>
         public void Drag(params string[] paths)
         {
-            Input.mousePosition = ScreenPoint(paths[0]);
+            Input.mousePosition = ScreenPoint(Find(paths[0]).transform);
             Input.SetMouseButton(true);
             Runtime.Frame(FrameTime);
             foreach (var p in paths.Skip(1))
             {
-                Input.mousePosition = ScreenPoint(p);
+                Input.mousePosition = ScreenPoint(Find(p).transform);
                 Runtime.Frame(FrameTime);
             }
             Input.SetMouseButton(false);
@@ -92,9 +92,8 @@ namespace Host
         }
 
         /// <summary>Where the object is on the screen: a canvas's objects are placed in screen pixels.</summary>
-        static Vector3 ScreenPoint(string path)
+        static Vector3 ScreenPoint(Transform t)
         {
-            var t = Find(path).transform;
             return t.GetComponentInParent<Canvas>() != null ? t.position : Camera.main.WorldToScreenPoint(t.position);
         }
 

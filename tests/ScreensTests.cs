@@ -22,6 +22,15 @@ public class ScreensTests
 
     static string Text(string path) { return GameHost.Find(path).GetComponent<Text>().text; }
 
+    /// <summary>Pulls the levels book's bookmark down and taps one of its buttons.</summary>
+    static void OpenFromBookmark(GameHost host, string button)
+    {
+        host.Click("Bookmark/DownPart");
+        host.Wait(1f);
+        host.Click("Bookmark/Buttons/" + button);
+        host.Wait(1f);
+    }
+
     /// <summary>The start screen of a new player (past the language popup) who has finished the tutorials: the
     /// start screen is loaded again.</summary>
     static GameHost Start()
@@ -272,10 +281,7 @@ public class ScreensTests
             Sp.AddScore(900);
             host.Click("MainCanvas/PlayButton");
             host.Wait(2f);
-            host.Click("Bookmark/DownPart");
-            host.Wait(1f);
-            host.Click("Bookmark/Buttons/InboxSwapButton");
-            host.Wait(1f);
+            OpenFromBookmark(host, "InboxSwapButton");
             const string inbox = "MainCanvas/InboxCanvas(Clone)/SendCanvas";
             Assert.Equal(1, GameHost.Find(inbox + "/Scroll/Content").transform.childCount);
             host.Click(inbox + "/SelectAllButton");
@@ -301,10 +307,7 @@ public class ScreensTests
             host.Wait(1f);
             host.Click(Settings + "/BackButton");
             host.Wait(1f);
-            host.Click("Bookmark/DownPart");
-            host.Wait(1f);
-            host.Click("Bookmark/Buttons/FBLeadersButton");
-            host.Wait(1f);
+            OpenFromBookmark(host, "FBLeadersButton");
             const string board = "PortraitCanvas/FBLeaderboardPortrait(Clone)/TopListCanvas";
             Assert.Equal("Ann", Text(board + "/Leader1/Name"));
             Assert.Equal("900", Text(board + "/Leader1/Score"));
@@ -313,10 +316,7 @@ public class ScreensTests
             Assert.Equal(2, GameHost.Find("LevelPackViews Container/LevelPackView 0/Avas").transform.childCount);
 
             int leaves = Sp.AllLeaves;
-            host.Click("Bookmark/DownPart");
-            host.Wait(1f);
-            host.Click("Bookmark/Buttons/InboxSwapButton");
-            host.Wait(1f);
+            OpenFromBookmark(host, "InboxSwapButton");
             const string got = "MainCanvas/GotFriendsLeavesAndAskForPopup(Clone)";
             Assert.Equal("1", GameHost.Find(got + "/SendBlock/Number").GetComponent<TMPro.TextMeshProUGUI>().text);
             Assert.Equal("1", GameHost.Find(got + "/AskBlock/Number").GetComponent<TMPro.TextMeshProUGUI>().text);
