@@ -778,9 +778,9 @@ public class PopupManager : MonoBehaviour {
     [EasyButtons.Button]
     public void ShowRateUsPopupNow () {
 
-        // Guards on an existing popup object rather than _popupActive, so hint popups do not block
-        // it.
-        if (mainCanvas != null && _currentPopup == null) {
+        // Guards on _popupActive like the other popups: a popup just closed is not destroyed until
+        // the end of the frame, while the queue is pumped at once. Hint popups do not block it.
+        if (mainCanvas != null && !_popupActive) {
 
             Toolbox.Instance.facebookManager.RegisterEventPopupRateUsShow ();
 
@@ -1020,6 +1020,11 @@ public class PopupManager : MonoBehaviour {
         } else {
             _showingNewHintsPopupFromRoulette = false;
         }
+
+        if (popupType == PopupType.VIP && _vipPopupOpened) {
+            if (OnVIPPopupClosed != null) { OnVIPPopupClosed(); }
+            _vipPopupOpened = false;
+        }
         
         Toolbox.Instance.soundManager.PlayPopupSound ();
     }
@@ -1031,6 +1036,7 @@ public class PopupManager : MonoBehaviour {
         if (_newHintsCurrentPopupPortrait != null || _newHintsCurrentPopupLandscape != null) {
 
             CloseCurrentPopupNewHints ();
+            _showingNewHintsPopupFromRoulette = false;
 
         } else if (needToOpenInbox) {
             CloseCurrentPopup (false);

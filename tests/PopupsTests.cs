@@ -160,6 +160,14 @@ public class PopupsTests
         host.Click("MainCanvas/WentWrongPopup(Clone)/CloseButton");
         host.Wait(1f);
         Assert.Null(GameObject.Find("MainCanvas/WentWrongPopup(Clone)"));
+
+        // A rate popup queued behind another shows once that one is closed.
+        Pm.ShowAskNotificationPermissionPopupWhenPossible();
+        Pm.ShowRateUsPopupWhenPossible();
+        Pm.ShowNextPopupFromQueue();
+        host.Click("MainCanvas/NotifyPopup(Clone)/CloseButton");
+        host.Wait(1f);
+        GameHost.Find("MainCanvas/RatePopup(Clone)");
         Assert.Empty(Debug.Errors);
     }
 
