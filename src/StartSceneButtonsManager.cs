@@ -154,9 +154,10 @@ public class StartSceneButtonsManager : MonoBehaviour {
 	private void Update() {
 		if(Input.GetKeyDown(KeyCode.Escape)) {
 			//If android back button then move in app to home screen
-			AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-			AndroidJavaObject currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");
-			currentActivity.Call<bool>("moveTaskToBack", true);
+			using(AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+			using(AndroidJavaObject currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity")) {
+				currentActivity.Call<bool>("moveTaskToBack", true);
+			}
 		}
 	}
 
@@ -517,8 +518,6 @@ public class StartSceneButtonsManager : MonoBehaviour {
 	}
 	
 	public void MissionButtonPressed() {
-		// Unlike the other buttons, this does not set SettingsScreen. A second press during the
-		// hide delay can therefore create a second pair of mission screens.
 		if(_sp.gameState == WWConstants.GameState.SettingsScreen || !_playFinishedAnimating) {
 			return;
 		}
@@ -526,6 +525,8 @@ public class StartSceneButtonsManager : MonoBehaviour {
 		HM.Toolbox.Instance.soundManager.PlayButtonSound();
 
 		HM.Toolbox.Instance.facebookManager.RegisterEventMissionsOpened();
+
+		_sp.gameState = WWConstants.GameState.SettingsScreen;
 
 		HideUI();
 		Invoke("ShowMissionsScreen", downUIBlock.GetComponent<ObjectAppear>().timeToMove);

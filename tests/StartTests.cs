@@ -36,8 +36,11 @@ public class StartTests
         Assert.Equal(WWConstants.GameState.WaitingTurn, Sp.gameState);
 
         host.Click("MainCanvas/MissionsButton");
+        // A second press while the screen is still on its way opens no second one.
+        host.Click("MainCanvas/MissionsButton");
         host.Wait(0.5f);
         GameHost.Find("PortraitCanvas/MissionsCanvasPortrait(Clone)");
+        Assert.Single(Object.FindObjectsOfType<MissionsCanvasController>());
         host.Click("PortraitCanvas/MissionsCanvasPortrait(Clone)/BackButton");
         host.Wait(1f);
         Assert.Empty(Object.FindObjectsOfType<MissionsCanvasController>());

@@ -401,11 +401,12 @@ namespace UnityEngine
     }
 
     /// <summary>Not on Android: answers default values.</summary>
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         protected readonly string className;
         public AndroidJavaObject(string className) { this.className = className; }
         public T Call<T>(string methodName, params object[] args) { return default(T); }
+        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject
