@@ -32,7 +32,7 @@ public class CompletedCircleController : MonoBehaviour
 
     private void AnimateProcentText()
     {
-        StopCoroutine(ShowProcentNumber());
+        StopAllCoroutines();
         procentText.text = "0%";
         StartCoroutine(ShowProcentNumber());
     }

@@ -62,6 +62,10 @@ public class DailyPuzzleViewController : MonoBehaviour
 
 	public void OkButtonPressed()
 	{
+		if (IsInvoking("DisappearAnimationComplete"))
+		{
+			return;
+		}
 		Toolbox.Instance.soundManager.PlayButtonSound();
 		_result = Result.OkPressed;
 		ShowDisappearAnimation();
@@ -72,6 +76,10 @@ public class DailyPuzzleViewController : MonoBehaviour
 
 	public void BackButtonPressed()
 	{
+		if (IsInvoking("DisappearAnimationComplete"))
+		{
+			return;
+		}
 		Toolbox.Instance.soundManager.PlayButtonSound();
 		_result = Result.ClosePressed;
 		ShowDisappearAnimation();

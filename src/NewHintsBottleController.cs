@@ -21,10 +21,12 @@ public class NewHintsBottleController : MonoBehaviour
 		}
 		else if (hints > fluidImagesArray.Length && fluidImagesArray.Length > 0)
 		{
+			fluidImage.enabled = true;
 			fluidImage.overrideSprite = fluidImagesArray[fluidImagesArray.Length - 1];
 		}
 		else
 		{
+			fluidImage.enabled = true;
 			fluidImage.overrideSprite = fluidImagesArray[hints - 1];
 		}
 	}

@@ -73,12 +73,14 @@ public class NewHintsCanvasController : MonoBehaviour
 
 	public void SwitchToTokens()
 	{
+		_okAsBack = false;
 		bottlesContainer.SetActive(false);
 		chipsContainer.SetActive(true);
 	}
 
 	public void SwitchToHints()
 	{
+		_okAsBack = false;
 		bottlesContainer.SetActive(true);
 		chipsContainer.SetActive(false);
 	}
@@ -146,9 +148,8 @@ public class NewHintsCanvasController : MonoBehaviour
 			UpdateBottles(0);
 
 			string str = ScriptLocalization.Popups.VideoNotAvailTime;
-			// The count is taken from the first reward, but the word is built for zero hints.
 			str = str.Replace("{[FREEHINTS]}", hintsForVideo[0].ToString());
-			str = str.Replace("{[HINT]}", WWConstants.HintsStringForNumber(0).ToUpper());
+			str = str.Replace("{[HINT]}", WWConstants.HintsStringForNumber(hintsForVideo[0]).ToUpper());
 			subCaption.text = str.ToUpper();
 		}
 	}
