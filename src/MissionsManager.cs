@@ -262,9 +262,9 @@ public class MissionsManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Three tiers: the first unrewarded mission of the same task type, then any unrewarded mission
-	/// not already showing, then a placeholder with target 10e6 (10,000,000) that stands in once
-	/// everything is used up.
+	/// Three tiers: the first unrewarded mission of the same task type not already showing, then any
+	/// unrewarded mission not already showing, then a placeholder with target 10e6 (10,000,000) that
+	/// stands in once everything is used up.
 	/// </summary>
 	private MissionsDB.MissionStruct GetNextMissionLikeThis (MissionsDB.MissionTaskType taskType)
 	{
@@ -274,8 +274,6 @@ public class MissionsManager : MonoBehaviour
 
 		for (int i = 0; i < _allMissionsList.Count; i++) {
 			MissionsDB.MissionStruct missionFromAll = _allMissionsList [i];
-			// Only the task type and rewarded IDs are checked here, not the current list, so this
-			// can return a mission already showing elsewhere.
 			if (missionFromAll.taskType == taskType) {
 				bool isRewarded = false;
 
@@ -287,7 +285,7 @@ public class MissionsManager : MonoBehaviour
 				
 				}
 
-				if (!isRewarded) {
+				if (!isRewarded && !currentShowingMissionsList.Any (c => c.id == missionFromAll.id)) {
 
 					newMission = missionFromAll;
 					found = true;
@@ -562,6 +560,8 @@ public class MissionsManager : MonoBehaviour
 		// against them.
 		yield return StartCoroutine (LoadRewardedMissions ());
 		yield return StartCoroutine (LoadCurrentMissions ());
+		// The clear is done once both lists are rebuilt; later loads keep what is saved.
+		clearRewardedMissionsAfterLoad = false;
 
 		// The after-sync marking is deferred to here because both passes need the loaded rewarded
 		// list; marking earlier would be replaced by the load.

@@ -184,6 +184,38 @@ public class ScreensTests
         Assert.NotEqual("Connect to Facebook", Text(Missions + "/List/Mission3/Task"));
         Assert.False(GameHost.Find(Missions + "/List/Mission3").transform.Find("Claim").gameObject.activeSelf);
         Assert.Equal(hints + Sp.FBLoginBonusHints, Sp.NumberOfHints);
+
+        // Recreating with clear brings the claimed mission back once; a later recreation keeps the claim made since.
+        var mm = Toolbox.Instance.missionsManager;
+        mm.RecreateAllMissions(true);
+        host.Wait(0.5f);
+        int fb = mm.currentShowingMissionsList.FindIndex(m => m.id == "MissionLoginToFB");
+        mm.MarkMissionAsRewarded("MissionLoginToFB");
+        mm.ChangeMissionAsSolvedToNext(fb);
+        mm.RecreateAllMissions();
+        host.Wait(0.5f);
+        Assert.DoesNotContain(mm.currentShowingMissionsList, m => m.id == "MissionLoginToFB");
+        NoErrors();
+    }
+
+    [Fact]
+    public void AClaimedMissionIsReplacedByOneNotAlreadyShowing()
+    {
+        // Score missions up to 2500 come back rewarded from a sync; then each shown mission is claimed, and the
+        // first replacement (the 3-spins mission) after it.
+        var host = Play.Start();
+        var mm = Toolbox.Instance.missionsManager;
+        Sp.AddScore(2500);
+        mm.MarkMissionsScoreAfterFBSyncAfterLoad();
+        mm.RecreateAllMissions();
+        host.Wait(0.5f);
+        for (int i = 0; i < 7; i++)
+        {
+            mm.MarkMissionAsRewarded(mm.currentShowingMissionsList[i % 6].id);
+            mm.ChangeMissionAsSolvedToNext(i % 6);
+        }
+        var ids = mm.currentShowingMissionsList.Select(m => m.id).ToList();
+        Assert.Equal(ids.Distinct(), ids);
         NoErrors();
     }
 
