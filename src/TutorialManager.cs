@@ -1209,8 +1209,8 @@ public class TutorialManager : MonoBehaviour
 		
 	}
 	/// <summary>
-	/// The listener is added on every call, and there is no check for duplicates. Repeated calls
-	/// therefore register MoveAllByRotation again, so one rotation can start several coroutines.
+	/// MoveAllByRotation is removed before it is added, so repeated calls keep it registered once and
+	/// one rotation starts one coroutine.
 	/// </summary>
 	void BindRotationManager()
 	{
@@ -1223,6 +1223,7 @@ public class TutorialManager : MonoBehaviour
 
 		if (_rm != null) 
 		{
+			_rm.GetComponent<RotationManager>().onRotateNow.RemoveListener(MoveAllByRotation);
 			_rm.GetComponent<RotationManager>().onRotateNow.AddListener(MoveAllByRotation);
 		}
 	}

@@ -60,6 +60,16 @@ public class TutorialTests
         Tap(host, "MainCanvas/MissionsButton", 1f, Step.ShowMissionsAndTakeTutorialEnd);
         Assert.Contains(Missions + "/List/Mission0/Task: Complete the tutorial", host.Show());
         Assert.Contains(Comment, host.Show());
+        // Turning the device back and forth re-places the light, whose rotation handler stays bound once.
+        foreach (var turn in new[] { DeviceOrientation.LandscapeLeft, DeviceOrientation.Portrait, DeviceOrientation.LandscapeLeft, DeviceOrientation.Portrait })
+        {
+            Input.deviceOrientation = turn;
+            host.Wait(0.1f);
+        }
+        var onRotate = GameHost.Find("RotationManager").GetComponent<RotationManager>().onRotateNow;
+        Assert.Single((System.Collections.IList)typeof(UnityEngine.Events.UnityEventBase)
+            .GetField("listeners", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(onRotate));
+        Assert.Contains(Comment, host.Show());
         Tap(host, Missions + "/List/Mission0/Claim/ClaimButton", 1f, Step.ShowHintGreenScreen, false);
         Assert.DoesNotContain(Comment, host.Show());
         Tap(host, RewardOk, 2f, Step.ShowMissionsLightBackButtonAfterTutorialEnd);
