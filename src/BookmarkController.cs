@@ -119,6 +119,7 @@ public class BookmarkController : MonoBehaviour
     [Button]
     public void RepositionNow()
     {
+        if (_mainCamera == null) _mainCamera = Camera.main;
         if (_mainCamera.aspect <= 1f)
         {
             Vector3 newPos = _mainCamera.ViewportToWorldPoint(normPosInPortrait);

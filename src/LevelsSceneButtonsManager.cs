@@ -76,8 +76,6 @@ public class LevelsSceneButtonsManager : MonoBehaviour {
 			}
 		}
 
-		InitPageButtons();
-
 		// Missions are checked on every load of this scene so completed ones are up to date before
 		// any missions screen opens.
 		Toolbox.Instance.missionsManager.CheckMissionsForCompletition();
@@ -90,6 +88,8 @@ public class LevelsSceneButtonsManager : MonoBehaviour {
 		// Other code can request the inbox through PopupManager. This runs the same path as the
 		// inbox button, including hiding the UI.
 		PopupManager.OnNeedToOpenInbox += InboxSwapButtonPressed;
+		// Bound on every enable, as OnDisable unbinds them.
+		InitPageButtons();
 
 		// Runs on every enable, before Start, so the buttons are already hidden on the first frame
 		// the block is visible.

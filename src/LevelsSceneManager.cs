@@ -169,7 +169,7 @@ public class LevelsSceneManager : MonoBehaviour
     /// <param name="pageNumber"></param>
     public void SwitchToPage(int pageNumber)
     {
-        if(pageNumber < _numberOfPages-1 && pageNumber > 0)
+        if(pageNumber < _numberOfPages && pageNumber >= 0)
         {
             currentPage = pageNumber;
             UpdateLevelPackViewsOnPages();
@@ -591,10 +591,8 @@ public class LevelsSceneManager : MonoBehaviour
 
     private void UpdateScoreText()
     {
-        if(scoreText != null)
-        {
-            scoreText.Text = "*  " + _sp.AllScore.ToString();
-        }
+        if(scoreText == null) return;
+        scoreText.Text = "*  " + _sp.AllScore.ToString();
 
         // Lengths include the three-character "*  " prefix. A length of 4 or less means a
         // one-digit score, 5 means two digits, 6 means three, and 7 or more means four or more

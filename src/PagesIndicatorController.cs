@@ -30,7 +30,9 @@ public class PagesIndicatorController : MonoBehaviour
         if (pagesNumber != _pagesNumber)
         {
             _pagesNumber = pagesNumber;
-            // A new page count resets the display to the first page.
+            // A new page count resets the display to the first page, and the text takes the new
+            // count even when the first page is already shown.
+            _currentPage = -1;
             SetCurrentPage(0);
         }
     }

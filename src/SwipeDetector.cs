@@ -89,7 +89,7 @@ public class SwipeDetector : MonoBehaviour {
     }
 
     private void UpdateSizeAndPosition() {
-        // The left-page corners are not checked here, yet the landscape branch uses them.
+        // The left-page corners are checked in the landscape branch, the only one that uses them.
         if(cpUpLeft == null || cpUpRight == null || cpDownLeft == null || cpDownRight == null) {
             return;
         }
@@ -111,6 +111,9 @@ public class SwipeDetector : MonoBehaviour {
         }
         else {
             //Landscape
+            if(cpUpLeftLeftPage == null || cpDownLeftLeftPage == null) {
+                return;
+            }
             newPos = new Vector3((cpUpRight.position.x - cpDownLeftLeftPage.position.x) / 2f + cpDownLeftLeftPage.position.x,
                                     (cpUpRight.position.y - cpDownLeft.position.y) / 2f + cpDownLeft.position.y,
                                     transform.position.z);

@@ -76,6 +76,11 @@ public class LevelsTests
         host.Wait(1f);
         Assert.Equal("1/2", PageText);
 
+        // The canvas with the scene's buttons manager goes off and on again: the page buttons still turn pages.
+        var canvas = GameHost.Find("MainCanvas");
+        canvas.SetActive(false);
+        host.Wait(0.1f);
+        canvas.SetActive(true);
         host.Click("Book/RightPageButton");
         host.Wait(1f);
         Assert.Equal("2/2", PageText);
