@@ -53,6 +53,9 @@ public class UIRectPositionChanger : MonoBehaviour
 
     private void Start()
     {
+        // Without a main camera at Awake there is no shape to read, as in RepositionNow.
+        if(_mainCamera == false) return;
+
         // Seeds the cached shape so RepositionNow only switches when the shape actually changes,
         // not on every tick.
         _isiPAD = IsIpad();
@@ -77,6 +80,7 @@ public class UIRectPositionChanger : MonoBehaviour
     public void SavePositions()
     {
         if (_rt == null) _rt = GetComponent<RectTransform>();
+        if (_mainCamera == null) _mainCamera = Camera.main;
         if (IsIpad())
         {
             _positionIpad.anchoredPosition = _rt.anchoredPosition;

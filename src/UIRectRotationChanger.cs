@@ -37,10 +37,10 @@ public class UIRectRotationChanger : MonoBehaviour
     [SerializeField] private bool startAutoCheckAtStart;
 
     /// <summary>
-    /// Defaults to 0 when left unset in the inspector, and InvokeRepeating needs a positive repeat
-    /// rate for the polling.
+    /// Defaults to 0.1 s when left unset in the inspector, as InvokeRepeating needs a positive
+    /// repeat rate for the polling.
     /// </summary>
-    [SerializeField] private float checkPeriod;
+    [SerializeField] private float checkPeriod = 0.1f;
 
     private RectTransform _rt;
 
@@ -113,25 +113,25 @@ public class UIRectRotationChanger : MonoBehaviour
     {
         if (_rt == null) _rt = GetComponent<RectTransform>();
 
-        _rt.anchoredPosition = landscapePosition.anchoredPosition;
         _rt.anchorMin = landscapePosition.anchorMin;
         _rt.anchorMax = landscapePosition.anchorMax;
         _rt.offsetMin = landscapePosition.offsetMin;
         _rt.offsetMax = landscapePosition.offsetMax;
         _rt.pivot = landscapePosition.pivot;
         _rt.sizeDelta = landscapePosition.sizeDelta;
+        _rt.anchoredPosition = landscapePosition.anchoredPosition;
     }
 
     private void SwitchToPortrait()
     {
         if (_rt == null) _rt = GetComponent<RectTransform>();
 
-        _rt.anchoredPosition = portraitPosition.anchoredPosition;
         _rt.anchorMin = portraitPosition.anchorMin;
         _rt.anchorMax = portraitPosition.anchorMax;
         _rt.offsetMin = portraitPosition.offsetMin;
         _rt.offsetMax = portraitPosition.offsetMax;
         _rt.pivot = portraitPosition.pivot;
         _rt.sizeDelta = portraitPosition.sizeDelta;
+        _rt.anchoredPosition = portraitPosition.anchoredPosition;
     }
 }

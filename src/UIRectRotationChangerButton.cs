@@ -65,9 +65,7 @@ public class UIRectRotationChangerButton : MonoBehaviour
     {
         if (mainCanvas == null) mainCanvas = transform.root.GetComponent<RectTransform>();
 
-        // Read before the null check below, so a missing canvas throws here instead of being
-        // skipped.
-        _isPortrait = mainCanvas.sizeDelta.x <= mainCanvas.sizeDelta.y;
+        if (mainCanvas != null) _isPortrait = mainCanvas.sizeDelta.x <= mainCanvas.sizeDelta.y;
 
         if (repositionAtStart && mainCanvas != null)
         {
