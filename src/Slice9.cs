@@ -25,6 +25,8 @@ public class Slice9 : MonoBehaviour
         _spr.enabled = false;
 
         _canv = gameObject.AddComponent<Canvas>();
+        // In the world, where the sprite was; sorting layers apply to a world-space canvas only.
+        _canv.renderMode = RenderMode.WorldSpace;
 
         _imgScript = gameObject.AddComponent<Image>();
         _imgScript.type = Image.Type.Sliced;
