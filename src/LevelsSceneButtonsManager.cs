@@ -463,6 +463,7 @@ public class LevelsSceneButtonsManager : MonoBehaviour {
 			StartCoroutine(CheckMissionsTutorial());
 		}
 		else {
+			Toolbox.Instance.statePersister.gameState = WWConstants.GameState.SettingsScreen;
 			HideUI();
 			Invoke("ShowMissionsScreen", downUIBlock.GetComponent<ObjectAppear>().timeToMove);
 		}

@@ -51,6 +51,14 @@ public class LevelsTests
         host.Wait(1f);
         Assert.Equal("2/2", PageText);
 
+        // A second press of missions while its screen is on its way opens no second one.
+        host.Click("MainCanvas/MissionsButton");
+        host.Click("MainCanvas/MissionsButton");
+        host.Wait(1f);
+        Assert.Single(Object.FindObjectsOfType<MissionsCanvasController>());
+        host.Click("PortraitCanvas/MissionsCanvasPortrait(Clone)/BackButton");
+        host.Wait(1f);
+
         host.Click("MainCanvas/BackButton");
         host.Wait(1f);
         Assert.Equal("StartScene", host.ActiveScene);
