@@ -108,6 +108,14 @@ public class InboxCanvasController : MonoBehaviour
         _fm.onSentLeaves += OnSendSent;
         _fm.onNotSentAskFor += OnNotSent;
         _fm.onNotSentLeaves += OnNotSent;
+        
+        if (_userIconControllers != null)
+        {
+            for (int i = 0; i < _userIconControllers.Count; i++)
+            {
+                _userIconControllers[i].OnFBIconToggle += UserIconPressed;
+            }
+        }
     }
 
     private void OnDisable()
@@ -140,8 +148,8 @@ public class InboxCanvasController : MonoBehaviour
     private void OnDestroy()
     {
         // Tells the state persister the special screen closed only while the parent is still
-        // active, not during a parent teardown.
-        if (transform.parent.gameObject.activeSelf) {
+        // active, not during a parent teardown, and not once the Toolbox is gone at shutdown.
+        if (transform.parent.gameObject.activeSelf && Toolbox.Instance != null) {
             var sp = Toolbox.Instance.statePersister;
             sp.SpecialScreenClosed();
         }

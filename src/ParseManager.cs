@@ -33,6 +33,7 @@ public class ParseManager : MonoBehaviour
     public const string kParseFBFriendsInfoUpdated = "ParseFBFriendsInfoUpdated";
     private const string kParseUsersOnPagesCacheKey = "ParseUsersOnPagesCache";
     private const string kParseFriendsDataCacheKey = "ParseFriendsDataCache";
+    private const string kAnonUserPasswordKey = "AnonUserPassword";
     
     public string userId = string.Empty;
     public string progressClassName = "FBProgress";
@@ -426,9 +427,9 @@ public class ParseManager : MonoBehaviour
                 score = userScore
             };
             
-            // Get throws if the user has no progress pointer. The fetch routine collected only
-            // users for whom TryGetValue succeeded, but this loop walks every queried user.
-            var progressObjectId = userToSave.Get<ParseObject>(progressClassName).ObjectId;
+            // A user without a progress pointer matches no fetched object, so it is left out like
+            // the fetch routine left it out.
+            var progressObjectId = userToSave.ContainsKey(progressClassName) ? userToSave.Get<ParseObject>(progressClassName).ObjectId : null;
                 
             foreach (var progObject in _progressObjectsCache)
             {
@@ -534,11 +535,13 @@ public class ParseManager : MonoBehaviour
                         // and a page of localNumOfPages lands in the last slot.
                         int page = Mathf.Clamp(item.Get<int>("page"), 0, localNumOfPages);
                         // Server pages are one-based. With localNumOfPages = 3, pages 1, 2 and 3
-                        // map to indexes 0, 1 and 2, while a clamped page of 0 becomes -1.
+                        // map to indexes 0, 1 and 2, while a clamped page of 0 becomes -1 and is
+                        // skipped.
                         page -= 1;
                         int usersOnPage = item.Get<int>("numberofusers");
 
-                        _playersByPage[page] = usersOnPage;
+                        if (page >= 0)
+                            _playersByPage[page] = usersOnPage;
                     }
                 }
 
@@ -698,7 +701,7 @@ public class ParseManager : MonoBehaviour
                 string userFaceBookId = user.Get<string>(kFBIDParseKey);
                 int userScore = user.Get<int>(kScoreParseKey);
                 
-                var progressObjectId = user.Get<ParseObject>(progressClassName).ObjectId;
+                var progressObjectId = user.ContainsKey(progressClassName) ? user.Get<ParseObject>(progressClassName).ObjectId : null;
                     
                 foreach (var progObject in _progressObjectsCache)
                 {
@@ -785,9 +788,10 @@ public class ParseManager : MonoBehaviour
         {
             MyDebug.LogGreen("PM: Starting login async task");
             
-            // The account is keyed to the device identifier with a fixed password. On the first
-            // run the login fails, and the else branch signs the user up and then logs in again.
-            var loginTask = ParseUser.LogInAsync(GetAnonUserName(), "ANON_USER_PASSWORD_PLACEHOLDER");
+            // The account is keyed to the device identifier with a password made for this install.
+            // On the first run the login fails, and the else branch signs the user up and then logs
+            // in again.
+            var loginTask = ParseUser.LogInAsync(GetAnonUserName(), GetAnonUserPassword());
             
             while(!loginTask.IsCompleted)
             {
@@ -810,7 +814,7 @@ public class ParseManager : MonoBehaviour
                 var user = new ParseUser
                 {
                     Username = GetAnonUserName(),
-                    Password = "ANON_USER_PASSWORD_PLACEHOLDER"
+                    Password = GetAnonUserPassword()
                 };
 
                 var signUpTask = user.SignUpAsync();
@@ -823,7 +827,7 @@ public class ParseManager : MonoBehaviour
                 {
                     MyDebug.LogGreen("PM: Signed up as Anonymous user");
 
-                    var secondLoginTask = ParseUser.LogInAsync(GetAnonUserName(), "ANON_USER_PASSWORD_PLACEHOLDER");
+                    var secondLoginTask = ParseUser.LogInAsync(GetAnonUserName(), GetAnonUserPassword());
 
                     while(!secondLoginTask.IsCompleted)
                     {
@@ -892,12 +896,16 @@ public class ParseManager : MonoBehaviour
                 {
                     MyDebug.LogGreen("PM: Existing FB user detected");
 
-                    // A returning user may still lack a progress pointer. In that case
-                    // _gotProgress is set to true without loading any object.
+                    // A returning user may still lack a progress pointer. In that case a new
+                    // progress object is created and linked, as for a new user.
                     if (ParseUser.CurrentUser.ContainsKey(progressClassName))
                     {
                         progressObject = user.Get<ParseObject>(progressClassName);
                         yield return StartCoroutine(FetchProgressObjectRoutine());
+                    }
+                    else
+                    {
+                        yield return StartCoroutine(CreateNewParseObjectCorutine(user));
                     }
 
                     _gotProgress = true;
@@ -912,10 +920,9 @@ public class ParseManager : MonoBehaviour
             }
             else
             {
-                // The cast assumes every login failure is wrapped in a ParseException. Any other
-                // exception type throws here.
-                Parse.ParseException e =  (Parse.ParseException)loginTask.Exception.InnerExceptions[0];
-                MyDebug.LogGreen("PM: FB login error: " + e.Message+" code:"+e.Code);
+                // A failure other than a ParseException, such as a network error, has no code.
+                Exception e =  loginTask.Exception.InnerExceptions[0];
+                MyDebug.LogGreen("PM: FB login error: " + e.Message+" code:"+(e as Parse.ParseException)?.Code);
             }
 
             if (!_loggedAsFB && _tryingToLoginWithFB)
@@ -967,7 +974,7 @@ public class ParseManager : MonoBehaviour
                 MyDebug.LogGreen("PM: Game progress object loaded");
                 _fetchingProgress = false;
             }
-            else if (((Parse.ParseException)progressObjectFetchTask.Exception.InnerExceptions[0]).Code == Parse.ParseException.ErrorCode.ObjectNotFound)
+            else if ((progressObjectFetchTask.Exception.InnerExceptions[0] as Parse.ParseException)?.Code == Parse.ParseException.ErrorCode.ObjectNotFound)
             {
                 MyDebug.LogRed("PM: Progress Object not found, creating new");
                 yield return StartCoroutine(CreateNewParseObjectCorutine(ParseUser.CurrentUser));
@@ -1136,12 +1143,10 @@ public class ParseManager : MonoBehaviour
                         MyDebug.LogGreen("PM: Server score & opened pack updated");
                     }
                 }
+                _updatingStatData = false;
             }
         }
 
-        // This also runs when another update is already in progress, which clears that run's flag
-        // early.
-        _updatingStatData = false;
         yield return null;
     }
 
@@ -1251,6 +1256,20 @@ public class ParseManager : MonoBehaviour
     private string GetAnonUserName()
     {
         return SystemInfo.deviceUniqueIdentifier;
+    }
+
+    // A random password is made on the first anonymous login and kept on the device.
+    private string GetAnonUserPassword()
+    {
+        if (!SecurePlayerPrefs.HasKey(kAnonUserPasswordKey))
+        {
+            var bytes = new byte[32];
+            using (var rng = System.Security.Cryptography.RandomNumberGenerator.Create())
+                rng.GetBytes(bytes);
+            SecurePlayerPrefs.SetString(kAnonUserPasswordKey, Convert.ToBase64String(bytes));
+            SecurePlayerPrefs.Save();
+        }
+        return SecurePlayerPrefs.GetString(kAnonUserPasswordKey);
     }
     
     /// <summary>

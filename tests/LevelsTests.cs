@@ -65,6 +65,34 @@ public class LevelsTests
     }
 
     [Fact]
+    public void ThePeopleIndicatorShowsThePagesPlayersFromTheServerWhoseRowForPageZeroIsLeftOut()
+    {
+        var zero = new Parse.ParseObject("UsersOnPages");
+        zero["page"] = 0;
+        zero["numberofusers"] = 7;
+        zero.SaveAsync();
+        var first = new Parse.ParseObject("UsersOnPages");
+        first["page"] = 1;
+        first["numberofusers"] = 1500;
+        first.SaveAsync();
+        var host = OpenLevels(0);
+        host.Facebook("Ivy");
+        try
+        {
+            Toolbox.Instance.facebookManager.Login();
+            host.Wait(1f);
+            Assert.StartsWith("1K ", GameHost.Find("Book/PeopleIndicator/numberText").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Empty(Debug.Errors);
+        }
+        finally
+        {
+            host.Facebook();
+            zero.DeleteAsync();
+            first.DeleteAsync();
+        }
+    }
+
+    [Fact]
     public void SideButtonsStopAtTheBooksEndsAndALockedPackDoesNotStart()
     {
         var host = OpenLevels(0);

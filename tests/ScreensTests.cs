@@ -223,6 +223,62 @@ public class ScreensTests
     }
 
     [Fact]
+    public void AServerUserWithoutAProgressObjectShowsAsAFriendAndGetsOneWhenItLogsIn()
+    {
+        // Kim's user on the server holds her Facebook id and score but no progress object.
+        var kim = Parse.ParseFacebookUtils.LogInAsync("fb-Kim", "", DateTime.Now).Result;
+        kim["FBID"] = "fb-Kim";
+        kim["Score"] = 50;
+        kim.SaveAsync();
+        var host = Start();
+        host.Facebook("Lee", "Kim");
+        try
+        {
+            host.Click("MainCanvas/FBConnectButton");
+            host.Wait(1f);
+            Assert.True(Toolbox.Instance.parseManager.LoggedAsFB);
+            NoErrors();
+
+            host.Facebook("Kim");
+            for (int device = 0; device < 2; device++)
+            {
+                host.Execute("restart " + Play.NewDataDir(), Console.Out);
+                host.Wait(3f + StartScene.EntryTime + 0.5f);
+                host.Click("MainCanvas/LanguagePopup(Clone)/CloseButton");
+                host.Click("MainCanvas/FBConnectButton");
+                host.Wait(1f);
+                Assert.Equal(device, Sp.LastOpenedLevelPack);
+                Sp.UnlockNewLevelPack();
+                NoErrors();
+            }
+        }
+        finally { host.Facebook(); }
+    }
+
+    [Fact]
+    public void AFacebookLoginThatFailsOnTheNetworkIsTriedAgainUntilItGetsThrough()
+    {
+        var host = Start();
+        host.Facebook("Ned");
+        Parse.ParseFacebookUtils.TestFailure = new System.Net.WebException("The network is unreachable");
+        try
+        {
+            host.Click("MainCanvas/FBConnectButton");
+            host.Wait(1f);
+            Assert.False(Toolbox.Instance.parseManager.LoggedAsFB);
+            Parse.ParseFacebookUtils.TestFailure = null;
+            host.Wait(Sp.ConnectTimeout);
+            Assert.True(Toolbox.Instance.parseManager.LoggedAsFB);
+            NoErrors();
+        }
+        finally
+        {
+            Parse.ParseFacebookUtils.TestFailure = null;
+            host.Facebook();
+        }
+    }
+
+    [Fact]
     public void WhileTheSpecialOfferRunsItsPackShowsTheExtraHintsAndAPaidPurchaseGivesThem()
     {
         var host = Start();
@@ -284,6 +340,11 @@ public class ScreensTests
             OpenFromBookmark(host, "InboxSwapButton");
             const string inbox = "MainCanvas/InboxCanvas(Clone)/SendCanvas";
             Assert.Equal(1, GameHost.Find(inbox + "/Scroll/Content").transform.childCount);
+            var inboxScreen = GameHost.Find("MainCanvas/InboxCanvas(Clone)");
+            inboxScreen.SetActive(false);
+            inboxScreen.SetActive(true);
+            host.Click(inbox + "/Scroll/Content/FBUserSendLeaves(Clone)");
+            Assert.True(GameHost.Find(inbox).transform.Find("SendButton").gameObject.activeSelf);
             host.Click(inbox + "/SelectAllButton");
             host.Click(inbox + "/SendButton");
             Assert.True(GameHost.Find(inbox + "/CantSendButton").activeSelf);

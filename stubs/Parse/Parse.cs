@@ -1,6 +1,7 @@
 // Stand-in for the Parse SDK (the game's server; not on this machine): a server kept in memory for the process,
 // one table of saved objects per class name. Calls answer with completed Tasks; a failure is a ParseException with
-// the server's error code (ObjectNotFound for a missing object or a wrong login, UsernameTaken on sign-up).
+// the server's error code (ObjectNotFound for a missing object or a wrong login, UsernameTaken on sign-up); only a
+// test may make the Facebook login fail as a network failure would.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -265,9 +266,14 @@ namespace Parse
 
     public static class ParseFacebookUtils
     {
+        /// <summary>Set by a test: while set, logins fail with this exception.</summary>
+        public static Exception TestFailure;
+
         /// <summary>A Facebook id seen before logs its user in again; a new one signs up a new user linked to it.</summary>
         public static Task<ParseUser> LogInAsync(string facebookId, string accessToken, DateTime expiration)
         {
+            if (TestFailure != null)
+                return Task.FromException<ParseUser>(TestFailure);
             string id;
             if (ParseServer.UserIdsByFacebookId.TryGetValue(facebookId, out id) && ParseServer.Table(ParseUser.kClassName).ContainsKey(id))
                 return Task.FromResult(ParseUser.LogInAs(id));
