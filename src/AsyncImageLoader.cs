@@ -140,7 +140,8 @@ public class AsyncImageLoader : MonoBehaviour
         if (_image)
         {
             _image.enabled = true;
-            _image.material = newMat;
+            if (changeMaterial)
+                _image.material = newMat;
             _image.overrideSprite = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height),
                 new Vector2(0.5f, 0.5f));
         }

@@ -88,8 +88,9 @@ public class FBLeaderboardCanvasController : MonoBehaviour
     #region Privates
     void OnDestroy()
     {
-        // The special-screen close is reported only while the parent is still active.
-        if (transform.parent.gameObject.activeSelf)
+        // The special-screen close is reported only while the parent is still active, and not once
+        // the Toolbox is gone at shutdown.
+        if (transform.parent.gameObject.activeSelf && HMSingleton<Toolbox>.Instance != null)
         {
             StatePersister statePersister = HMSingleton<Toolbox>.Instance.statePersister;
 
@@ -162,6 +163,12 @@ public class FBLeaderboardCanvasController : MonoBehaviour
                 // Destroy is deferred to the end of the frame, so the old rows still exist until
                 // then; the size update below waits a frame anyway.
                 Destroy(childTransform.gameObject);
+            }
+
+            // Leader slots without a friend are hidden, so they keep no earlier list's names.
+            for (int i = 0; i < leaders.Length; i++)
+            {
+                leaders[i].SetActive(i < friends.Count);
             }
 
             if (friends.Count > 0)

@@ -77,12 +77,12 @@ public class PeopleIndicatorController : MonoBehaviour
     {
         string strNumber;
         // Truncates rather than rounds: 12345 gives "12K" and 2500000 gives "2M".
-        if (number > 999 && number < 999999)
+        if (number > 999 && number <= 999999)
         {
             number = number / 1000;
             strNumber = number + "K";
         }
-        else if (number > 999999 && number < 999999999)
+        else if (number > 999999)
         {
             number = number / 1000000;
             strNumber = number + "M";
