@@ -74,6 +74,7 @@ public class BitmapText : MonoBehaviour {
     /// </summary>
     public void SetDisabledView(){
         for (int i = 0; i < charObjects.Length; i++) {
+            if (charObjects[i] == null) continue;
             SpriteRenderer spr = charObjects[i].GetComponent<SpriteRenderer> ();
 
             spr.color = new Color (spr.color.r, spr.color.g, spr.color.b, 0.3f);
@@ -82,6 +83,7 @@ public class BitmapText : MonoBehaviour {
 
     public void SetEnabledView(){
         for (int i = 0; i < charObjects.Length; i++) {
+            if (charObjects[i] == null) continue;
             SpriteRenderer spr = charObjects[i].GetComponent<SpriteRenderer> ();
 
             spr.color = new Color (spr.color.r, spr.color.g, spr.color.b, 1f);

@@ -133,6 +133,7 @@ using UnityEngine.UI;
         _img.DOKill();
         _iceImg.DOKill();
         _iced = false;
+        UpdateBoneColor();
         if (quick)
         {
             _iceImg.DOFade(0, 0);

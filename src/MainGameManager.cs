@@ -576,9 +576,13 @@ public class MainGameManager : MonoBehaviour {
             bool levelMadeSuccesfully;
             List<string> wordsToSet;
             List<List<SerializableVector3>> wordsPositions = new List<List<SerializableVector3>>();
+            bool keyWasPlaced = keyIsPlaced;
+            int multipleBonesLeftBeforeFloor = multipleBonesLeftOnGameField;
             do
             {
                 wordsToSet = new List<string>();
+                keyIsPlaced = keyWasPlaced;
+                multipleBonesLeftOnGameField = multipleBonesLeftBeforeFloor;
                 levelMadeSuccesfully = true;
                 wordsPositions.Clear();
                 List<SerializableVector3> positionsToSet = new List<SerializableVector3>(_posList[i]);
@@ -1886,7 +1890,7 @@ public class MainGameManager : MonoBehaviour {
 
 
             // Only board tiles move here. Flying copies stay in place, and all of them are
-            // destroyed when the last board tile finishes moving.
+            // destroyed when the last one finishes moving, or after the same time if it is a copy.
             if (boneController != null)
             {
                 if (i != wordBonesToAdd.Count - 1)
@@ -1900,6 +1904,10 @@ public class MainGameManager : MonoBehaviour {
                         OnAddLastBoneComplete(wordBonesToAdd);
                     });
                 }
+            }
+            else if (i == wordBonesToAdd.Count - 1)
+            {
+                DOVirtual.DelayedCall(0.15f, () => OnAddLastBoneComplete(wordBonesToAdd));
             }
         }
     }
@@ -2945,8 +2953,8 @@ public class MainGameManager : MonoBehaviour {
         _sp.timeToBang = int.MaxValue;
         float dailyMusicPassedTime = Toolbox.Instance.soundManager.TimePlayedDailyMusic;
         // Lines the first tick up with the next whole second of the music position. Example: 12.3
-        // s played gives a 0.3 s delay.
-        float delay = dailyMusicPassedTime - Mathf.Floor(dailyMusicPassedTime);
+        // s played gives a 0.7 s delay.
+        float delay = Mathf.Floor(dailyMusicPassedTime) + 1f - dailyMusicPassedTime;
         InvokeRepeating("PlayBombTickSound", delay, 1f);
     }
 
@@ -3315,7 +3323,7 @@ public class MainGameManager : MonoBehaviour {
     {
         for (int i = _positionsOnThisLevel.Count - 1; i >= 0; i--)
         {
-            if (!_solvedWordsOnTheFloorIndexes.Contains(i))
+            if (!_solvedWordsOnTheFloorIndexes.Contains(wordsView.GetFloorIndexOfWord(_wordsOnThisLevel[i])))
             {
                 if ((int)_positionsOnThisLevel[i][0].z == _currentFloor)
                 {
@@ -3340,7 +3348,7 @@ public class MainGameManager : MonoBehaviour {
         }
         for (int i = 0; i < _positionsOnThisLevel.Count; i++)
         {
-            if (!_solvedWordsOnTheFloorIndexes.Contains(i))
+            if (!_solvedWordsOnTheFloorIndexes.Contains(wordsView.GetFloorIndexOfWord(_wordsOnThisLevel[i])))
             {
                 if ((int)_positionsOnThisLevel[i][0].z == _currentFloor)
                 {

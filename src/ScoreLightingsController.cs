@@ -43,9 +43,11 @@ public class ScoreLightingsController : MonoBehaviour
 
     public void HideAllLightings()
     {
-        // Calling this also sends a notification for every sparkle it hides.
+        // Calling this also sends a notification for every sparkle it hides, and stops its flight
+        // so it sends no other.
         for (int i = 0; i < _flyingItems.Count; i++)
         {
+            _flyingItems[i].transform.DOKill();
             DestroyOneLighting(_flyingItems[i]);
         }
         _flyingItems.Clear();

@@ -19,8 +19,8 @@ public class TimerController : MonoBehaviour
         CancelInvoke("UpdateTimer");
         if (_timeLeft >= 1)
         {
-            // Starts immediately, so the first value is drawn at once and the text shows 1 on the
-            // last tick before the event.
+            // Starts immediately, so the first value is drawn at once and the text shows 0 on the
+            // tick of the event, timeLeft seconds later.
             InvokeRepeating("UpdateTimer", 0, 1);
         }
     }
@@ -34,7 +34,7 @@ public class TimerController : MonoBehaviour
 
     private void CheckTimer()
     {
-        if (_timeLeft < 1)
+        if (_timeLeft < 0)
         {
             CancelInvoke("UpdateTimer");
             onTimerZero.Invoke();

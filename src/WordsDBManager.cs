@@ -66,9 +66,8 @@ public class WordsDBManager : MonoBehaviour {
 		int maxPoz = (int) (wordsCount * (maxDiff / 100f));
 
 		// Random.Range with ints excludes the upper bound, and the extra 5 keeps the last few
-		// entries of the range out of reach. A range narrower than that reaches below minPoz, and
-		// one near zero gives an index below zero.
-		string randomWord = words[UnityEngine.Random.Range(minPoz, maxPoz - 5)];
+		// entries of the range out of reach. A range narrower than that gives minPoz.
+		string randomWord = words[UnityEngine.Random.Range(minPoz, Math.Max(minPoz + 1, maxPoz - 5))];
 
 		// Moving the picked word to the end puts it past every maxPoz below 100, so it is not
 		// picked again soon. This shifts the later words one place down.
@@ -108,8 +107,7 @@ public class WordsDBManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Lists are split on line breaks, so a file with Windows line endings leaves empty entries
-	/// between words.
+	/// Lists are split on line breaks, Windows ones taken whole.
 	/// </summary>
 	void LoadDBsDifficaltOrder(){
 		string wordsResourcesPath = "WordsDB/words_3_" + _currentLang.ToString();
@@ -119,7 +117,7 @@ public class WordsDBManager : MonoBehaviour {
 
 		// **** 3 letter Words ****
 		
-		libDic[words3Key] = Regex.Split(text, "\n|\r|\r\n").ToList();
+		libDic[words3Key] = Regex.Split(text, "\r\n|\n|\r").ToList();
 
 		// **** 4 letter Words ****
 		
@@ -128,7 +126,7 @@ public class WordsDBManager : MonoBehaviour {
 		wordsFile = Resources.Load(wordsResourcesPath) as TextAsset;
 		text = wordsFile.text;
 
-		libDic[words4Key] = Regex.Split(text, "\n|\r|\r\n").ToList();
+		libDic[words4Key] = Regex.Split(text, "\r\n|\n|\r").ToList();
 
 		// **** 5 letter Words ****
 
@@ -137,7 +135,7 @@ public class WordsDBManager : MonoBehaviour {
 		wordsFile = Resources.Load(wordsResourcesPath) as TextAsset;
 		text = wordsFile.text;
 
-		libDic[words5Key] = Regex.Split(text, "\n|\r|\r\n").ToList();
+		libDic[words5Key] = Regex.Split(text, "\r\n|\n|\r").ToList();
 
 		// **** 6 letter Words ****
 		
@@ -146,7 +144,7 @@ public class WordsDBManager : MonoBehaviour {
 		wordsFile = Resources.Load(wordsResourcesPath) as TextAsset;
 		text = wordsFile.text;
 
-		libDic[words6Key] = Regex.Split(text, "\n|\r|\r\n").ToList();
+		libDic[words6Key] = Regex.Split(text, "\r\n|\n|\r").ToList();
 
 		// **** 7 letter Words ****
 		
@@ -155,7 +153,7 @@ public class WordsDBManager : MonoBehaviour {
 		wordsFile = Resources.Load(wordsResourcesPath) as TextAsset;
 		text = wordsFile.text;
 
-		libDic[words7Key] = Regex.Split(text, "\n|\r|\r\n").ToList();
+		libDic[words7Key] = Regex.Split(text, "\r\n|\n|\r").ToList();
 
 		// **** Additional Words ****
 
@@ -164,6 +162,6 @@ public class WordsDBManager : MonoBehaviour {
 		wordsFile = Resources.Load(wordsResourcesPath) as TextAsset;
 		text = wordsFile.text;
 
-		_addWordsDB = Regex.Split(text, "\n|\r|\r\n").ToList();
+		_addWordsDB = Regex.Split(text, "\r\n|\n|\r").ToList();
 	}
 }

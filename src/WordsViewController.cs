@@ -525,6 +525,7 @@ public class WordsViewController : MonoBehaviour {
 
     private void OnHideEnded() {
         if (_updateInAnimation) {
+            _updateInAnimation = false;
             ClearAll();
             UpdateWords();
             AnimateShow();

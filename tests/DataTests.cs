@@ -15,5 +15,10 @@ public class DataTests
         int at = list.IndexOf(word.ToLower());
         Assert.InRange(at, 0, (int)(list.Count * 0.3f) - 1);
         Assert.True(words.IsWordInDB(word));
+
+        // The narrowest range, the easiest end, gives the first words of the list in turn.
+        var easiest = File.ReadAllLines(Path.Combine(UnityEngine.Resources.Root, "WordsDB", "words_3_English.txt"));
+        for (int i = 0; i < 3; i++)
+            Assert.Equal(easiest[i].ToUpper(), words.GetWordWithLexxDiff(3, 0, 0));
     }
 }

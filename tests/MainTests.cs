@@ -140,8 +140,11 @@ public class MainTests
         var host = AtLevel(0, 7);
         Solve(host, OpenWords().Single());
         Assert.Contains("KEY", OpenWords());
+        int shown = Field<int>(Game, "_currentDisplayedScore");
         Solve(host, "KEY");
         Assert.Equal(GameState.ShowingUnlockLevelScreen, Sp.gameState);
+        // The unlock screen hides the score sparkles in flight; each still counts once.
+        Assert.Equal(shown + 3, Field<int>(Game, "_currentDisplayedScore"));
         Assert.Equal(1, Sp.LastOpenedLevelPack);
         Assert.Null(GameObject.Find("Canvas/Buttons/BackButton"));
         host.Click("Canvas/UnlockScreen/ShareButton");
@@ -161,6 +164,16 @@ public class MainTests
         host.Wait(2f);
         Assert.Equal("LevelsScene", host.ActiveScene);
         Assert.Equal(1, Sp.LastOpenedLevelPack);
+
+        // A made level of the newest pack holds its keyword, also when a floor had to be made again.
+        host = AtLevel(4, 8);
+        while (Sp.LastOpenedLevelPack < 4) Sp.UnlockNewLevelPack();
+        for (int i = 0; i < 8; i++)
+        {
+            Sp.RemoveLevelData(4, 8, Sp.currentLanguage);
+            Restart(host);
+            Assert.Contains(Field<string>(Game, "_keyword").ToUpper(), Field<List<string>>(Game, "_wordsOnThisLevel"));
+        }
         Assert.Empty(Debug.Errors);
     }
 
@@ -220,6 +233,10 @@ public class MainTests
         Assert.Equal(8, Frames(host).Length);
         Solve(host, below[0]);
         Assert.Equal(new[] { below[1] }, OpenWords());
+        // Once the floor's rows are shown, hiding the words view slides them out for good.
+        Game.wordsView.HideNow();
+        host.Wait(2f);
+        Assert.True(GameObject.Find("Canvas/WordsView/MovingContainer").GetComponent<RectTransform>().anchoredPosition.x < 0);
 
         // Iced tiles cannot be picked; the last word of a floor thaws all its ice.
         host = AtLevel(2, 0);
@@ -239,12 +256,17 @@ public class MainTests
 
         // A stacked tile gives one letter to a word and stays on the board for the next.
         host = AtLevel(4, 0);
-        RestartUntil(host, () => Board.Any(t => t.Kolvo > 1));
-        var stack = Board.First(t => t.Kolvo > 1);
+        // When it is the word's last tile, the word's other tiles and the copies still go.
+        RestartUntil(host, () => OpenWords().Any(w => TilesOf(w).Last().Kolvo > 1));
+        string stacked = OpenWords().First(w => TilesOf(w).Last().Kolvo > 1);
+        var stack = TilesOf(stacked).Last();
+        var single = TilesOf(stacked).Where(t => t.Kolvo == 1).ToList();
         int letters = stack.Kolvo;
-        Solve(host, OpenWords().First(w => TilesOf(w).Contains(stack)));
+        Solve(host, stacked);
         Assert.True(stack != null);
         Assert.Equal(letters - 1, stack.Kolvo);
+        Assert.All(single, t => Assert.True(t == null));
+        Assert.Empty(Object.FindObjectsOfType<FlyingBoneController>());
         while (stack != null) Solve(host, OpenWords().First(w => TilesOf(w).Contains(stack)));
 
         // A bomb's countdown shows on its tile; when it runs out the level blows up and only restart goes on.

@@ -160,6 +160,15 @@ public class PopupsTests
         host.Click("MainCanvas/WentWrongPopup(Clone)/CloseButton");
         host.Wait(1f);
         Assert.Null(GameObject.Find("MainCanvas/WentWrongPopup(Clone)"));
+
+        // An offer with two seconds left shows its last second and closes when it is up.
+        TimeManager.Instance.ResetTimeStampForKey("SpecialOfferTime", 2 - 24 * 60 * 60);
+        Pm.ShowOfferPopup();
+        host.Wait(1.5f);
+        Assert.Equal("0:00:01", TextAt(offer + "/Timer/Text"));
+        Assert.True(GameHost.Find(offer + "/BuyButton").GetComponent<Button>().interactable);
+        host.Wait(2f);
+        Assert.Null(GameObject.Find(offer));
         Assert.Empty(Debug.Errors);
     }
 
