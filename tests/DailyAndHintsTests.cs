@@ -1,4 +1,4 @@
-// Jobs 6 and 7: the daily puzzle from the bottom block's button through its solve to the day's reward and the wait
+// The daily puzzle from the bottom block's button through its solve to the day's reward and the wait
 // for the next; the free hints of the bottom block (the bag on its timer, the video with no ad) and their popups.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Jobs 4 and 5 (play a level; win and unlock) and the in-level hint: through the host's commands on MainScene, the
+// Playing a level, the win and unlock screens and the in-level hint: through the host's commands on MainScene, the
 // level's words read from MainGameManager's own lists.
 using System.Collections.Generic;
 using System.Linq;

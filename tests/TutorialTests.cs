@@ -1,4 +1,4 @@
-// Job 14, the tutorial as a new player meets it: the steps of the first four levels, then in the levels scene the lit
+// The tutorial as a new player meets it: the steps of the first four levels, then in the levels scene the lit
 // missions button, the claim of the completed tutorial mission (a tap closes its comment), the lit back button, the
 // lit roulette button and its spin, the lit close button and the lit first pack end the tutorial.
 using HM;
