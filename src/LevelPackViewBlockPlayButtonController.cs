@@ -32,8 +32,8 @@ public class LevelPackViewBlockPlayButtonController : MonoBehaviour
     {
         // Needs a scene object named exactly "Bookmark" with a BookmarkController on every press.
         // While the bookmark is open, presses are ignored.
-        BookmarkController bMC = GameObject.Find("Bookmark").GetComponent<BookmarkController>();
-        if (userInteractionEnabled && !bMC.Opened)
+        BookmarkController bookmarkController = GameObject.Find("Bookmark").GetComponent<BookmarkController>();
+        if (userInteractionEnabled && !bookmarkController.Opened)
         {
             MoveSprDown();
             _pressed = true;
