@@ -14,7 +14,7 @@ public class LeftRightBookButtonController : MonoBehaviour
     public SpriteRenderer activeColor;
 
     private SpriteRenderer _sprR;
-    private SimpleButtonController _sBC;
+    private SimpleButtonController _simpleButton;
     /// <summary>
     /// Setting State redraws at once. Writing the serialized field directly does not redraw until
     /// Start or the next set.
@@ -35,7 +35,7 @@ public class LeftRightBookButtonController : MonoBehaviour
     private void Awake()
     {
         _sprR = GetComponent<SpriteRenderer>();
-        _sBC = GetComponent<SimpleButtonController>();
+        _simpleButton = GetComponent<SimpleButtonController>();
     }
 
     void Start()
@@ -53,28 +53,28 @@ public class LeftRightBookButtonController : MonoBehaviour
             shadow.flipX = false;
             activeColor.flipX = false;
             // SimpleButtonController is optional, and without it only the look changes.
-            if (_sBC != null) _sBC.userInteractionEnabled = true;
+            if (_simpleButton != null) _simpleButton.userInteractionEnabled = true;
         } else if (state == ButtonState.RightDisabled)
         {
             activeColor.enabled = false;
             _sprR.flipX = false;
             shadow.flipX = false;
             activeColor.flipX = false;
-            if (_sBC != null) _sBC.userInteractionEnabled = false;
+            if (_simpleButton != null) _simpleButton.userInteractionEnabled = false;
         } else if (state == ButtonState.LeftDisabled)
         {
             activeColor.enabled = false;
             _sprR.flipX = true;
             shadow.flipX = true;
             activeColor.flipX = true;
-            if (_sBC != null) _sBC.userInteractionEnabled = false;
+            if (_simpleButton != null) _simpleButton.userInteractionEnabled = false;
         } else if (state == ButtonState.LeftEnabled)
         {
             activeColor.enabled = true;
             _sprR.flipX = true;
             shadow.flipX = true;
             activeColor.flipX = true;
-            if (_sBC != null) _sBC.userInteractionEnabled = true;
+            if (_simpleButton != null) _simpleButton.userInteractionEnabled = true;
         }
         
     }
