@@ -58,10 +58,10 @@ public class FBAvasContainerController : MonoBehaviour
             // child in the layout.
             for (var i = friendsOnLevelPack.Count - 1; i >= 0; i--)
             {
-                var pack = friendsOnLevelPack[i];
+                var friend = friendsOnLevelPack[i];
                 GameObject fbAvaInstance = Instantiate(fbAvaPrefab);
                 fbAvaInstance.transform.SetParent(transform, false);
-                fbAvaInstance.GetComponent<BookFBAvaController>().LoadImage(pack["picurl"] as string, pack["id"] as string);
+                fbAvaInstance.GetComponent<BookFBAvaController>().LoadImage(friend["picurl"] as string, friend["id"] as string);
             }
             // Spacing is chosen by count: three avatars use spacings[2].
             _layGroup.spacing = spacings[friendsOnLevelPack.Count - 1];
