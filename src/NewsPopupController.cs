@@ -32,8 +32,8 @@ public class NewsPopupController : MonoBehaviour
 
 	void Start()
 	{
-		string inAppKey = kTermPopupsPrefix + "UpdateMessage" + messasgeIndex.ToString();
-		string translatedString = I2.Loc.LocalizationManager.GetTranslation(inAppKey);
+		string termName = kTermPopupsPrefix + "UpdateMessage" + messasgeIndex.ToString();
+		string translatedString = I2.Loc.LocalizationManager.GetTranslation(termName);
 
 		mainText.text = translatedString;
 	}
