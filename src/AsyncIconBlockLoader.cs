@@ -118,9 +118,9 @@ public class AsyncIconBlockLoader : MonoBehaviour
     private void UpdatePriceBlockSize()
     {
         Vector2 priceBlockDef = priceBlock.sizeDelta;
-        Vector2 priceText = gamePrice.GetComponent<RectTransform>().sizeDelta;
+        Vector2 priceTextSize = gamePrice.GetComponent<RectTransform>().sizeDelta;
 
-        priceBlockDef.x = Mathf.Max(165, priceText.x + 85);
+        priceBlockDef.x = Mathf.Max(165, priceTextSize.x + 85);
 
         priceBlock.sizeDelta = priceBlockDef;
     }
