@@ -56,11 +56,11 @@ public class AsyncIconBlockLoader : MonoBehaviour
         {
             if (parsedData["resultCount"].AsInt > 0)
             {
-                _gameName = (string)parsedData["results"][0]["trackName"];
+                _gameName = parsedData["results"][0]["trackName"];
                 _gameName = _gameName.ToUpper();
                 _gamePrice = parsedData["results"][0]["price"].AsFloat;
-                _gameIconUrl = (string)parsedData["results"][0]["artworkUrl512"];
-                _gameURL = (string)parsedData["results"][0]["trackViewUrl"];
+                _gameIconUrl = parsedData["results"][0]["artworkUrl512"];
+                _gameURL = parsedData["results"][0]["trackViewUrl"];
             }
 
             if (imageLoader != null)
