@@ -72,7 +72,6 @@ public class ShopTableElementController : MonoBehaviour
         var secondsString = seconds_.ToString();
         if (secondsString.Length < 2)
             secondsString = "0" + secondsString;
-        var time = hours + ":" + minutesString + ":" + secondsString;
-        return time;
+        return hours + ":" + minutesString + ":" + secondsString;
     }
 }
