@@ -93,17 +93,15 @@ public class ScoreLightingsController : MonoBehaviour
 
     private Vector3[] GeneratePath(Vector3 firstPoint) 
     {
-        Vector3[] result;
         float randomDistance = UnityEngine.Random.Range(flyDistance - flyDistanceGap, flyDistance + flyDistanceGap);
         // The first waypoint is shifted vertically by flyDistance ± flyDistanceGap; with the
         // defaults, -7 to -3.
         firstPoint += new Vector3(0, randomDistance, 0);
-        result = new Vector3[]
+        return new Vector3[]
         {
             firstPoint,
             endPointObject
         };
-        return result;
     }
 
     private void NotifyAll(bool last = false)
