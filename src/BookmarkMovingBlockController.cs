@@ -28,9 +28,7 @@ public class BookmarkMovingBlockController : MonoBehaviour
 
     public void UpdateStatus()
     {
-        bool canShare = CanShare();
-
-        if (canShare)
+        if (CanShare())
         {
             bonusHintSign.SetActive(true);
             transform.localPosition = _defLocalPos;
