@@ -213,12 +213,12 @@ public class BitmapText : MonoBehaviour {
         //берется текущая ориентация камеры
         if (_mainCamera == null) _mainCamera = Camera.main;
 
-        XAlignment yAlign;
+        XAlignment xAlign;
         
         // Orientation is read only when the text is rebuilt, so a rotation alone does not re-align
         // existing digits.
-        if (_mainCamera.aspect > 1) yAlign = xAlignLandscape;
-        else yAlign = xAlignPortrait;
+        if (_mainCamera.aspect > 1) xAlign = xAlignLandscape;
+        else xAlign = xAlignPortrait;
 
         //циклом все объекты выравниваем по выбранному критерию
         for (int i = 0; i < charObjects.Length; i++) {
@@ -226,12 +226,12 @@ public class BitmapText : MonoBehaviour {
             if (charObjects[i] == null) continue;
 
             //если выравнивание влево, задаем позицию лево для объекта
-            if (yAlign == XAlignment.Left) charObjects[i].transform.localPosition = _charPositions[i];
-            else if (yAlign == XAlignment.Right) {
+            if (xAlign == XAlignment.Left) charObjects[i].transform.localPosition = _charPositions[i];
+            else if (xAlign == XAlignment.Right) {
                 //если выравнивания вправо, отсчет сдвигаем на всю длину
                 charObjects[i].transform.localPosition = new Vector3(_charPositions[i].x - _allWidth, _charPositions[i].y, _charPositions[i].z);
             }
-            else if (yAlign == XAlignment.Center) {
+            else if (xAlign == XAlignment.Center) {
                 //для центра - отнимаем половину длины
                 charObjects[i].transform.localPosition = new Vector3(_charPositions[i].x - _allWidth / 2, _charPositions[i].y, _charPositions[i].z);
             }
