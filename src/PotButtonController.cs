@@ -161,7 +161,7 @@ public class PotButtonController : MonoBehaviour
         {
             // Each potion starts 0.2 s after the one before it: the first at 0, the third at 0.4
             // s.
-            float waitTime = ((float)i / 10f)*2f;
+            float waitTime = (i / 10f)*2f;
             GameObject potion = Instantiate(_potionPrefab, Camera.main.ScreenToWorldPoint(startPoint), Quaternion.identity);
             potion.transform.SetParent(transform, false);
             // Sideways offset is picked evenly from -100 to 100.
