@@ -64,8 +64,7 @@ public class AsyncImageLoader : MonoBehaviour
             {
                 if (_userPicCashe.ContainsKey(_fileTag))
                 {
-                    var bytes = _userPicCashe[_fileTag];
-                    SetImageFromBytes(bytes);
+                    SetImageFromBytes(_userPicCashe[_fileTag]);
                 }
                 else
                 {

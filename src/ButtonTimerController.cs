@@ -137,8 +137,7 @@ public class ButtonTimerController : MonoBehaviour
 		int s = Mathf.FloorToInt (_timeLeft - h * 60f * 60f - m * 60f);
 		string ss = s.ToString();
 		if (ss.Length < 2) ss = "0" + ss;
-		string timeStr = h.ToString() + ":" + ms + ":" + ss;
-		timeText.text = timeStr;
+		timeText.text = h.ToString() + ":" + ms + ":" + ss;
 	}
 
 	private void NotifyAll ()

@@ -251,9 +251,7 @@ public class DailyPuzzleViewController : MonoBehaviour
 			soonLocalize.SetTerm("UI/YouWinHints7thDay");
 		}
 
-		var playingDailyPuzzleDayNumber = _sp.PlayingDailyPuzzleDayNumber;
-
-		var tomorrowsReward = _sp.DailyPuzzleRewards[playingDailyPuzzleDayNumber];
+		var tomorrowsReward = _sp.DailyPuzzleRewards[_sp.PlayingDailyPuzzleDayNumber];
 
 		soonSubCaptionParams.SetParameterValue("WINHINTSTOMORROW", tomorrowsReward.ToString());
 		soonSubCaptionParams.SetParameterValue("HINT", WWConstants.HintsStringForNumber(tomorrowsReward));

@@ -220,7 +220,7 @@ public class PotButtonController : MonoBehaviour
                 DOTween.Kill("BulbButton");
             }
 
-            var bulb_anim = DOTween.Sequence()
+            DOTween.Sequence()
                                     .SetId("BulbButton") // Sets an id which can be used with DOTween.Complete/Pause/Play/etc
                                     .Append(_hintsButtonSpr.DOScale(new Vector3(1.1f, 1.1f, 1.1f), 0.05f))
                                     .Append(_hintsButtonSpr.DOScale(Vector3.one, 0.05f));

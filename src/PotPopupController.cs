@@ -194,9 +194,7 @@ public class PotPopupController : MonoBehaviour
         }
 
 
-        string multipleProgressText = currentNumber + "/" + state.LeavesToHint;
-
-        _numberText.text = multipleProgressText;
+        _numberText.text = currentNumber + "/" + state.LeavesToHint;
     }
 
     private void ShowDisappearAnimation()
