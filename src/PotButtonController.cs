@@ -161,7 +161,7 @@ public class PotButtonController : MonoBehaviour
         {
             // Each potion starts 0.2 s after the one before it: the first at 0, the third at 0.4
             // s.
-            float waitTime = ((float)i / 10f)*2f;
+            float waitTime = (i / 10f)*2f;
             GameObject potion = Instantiate(_potionPrefab, Camera.main.ScreenToWorldPoint(startPoint), Quaternion.identity);
             potion.transform.SetParent(transform, false);
             // Sideways offset is picked evenly from -100 to 100.
@@ -220,7 +220,7 @@ public class PotButtonController : MonoBehaviour
                 DOTween.Kill("BulbButton");
             }
 
-            var bulb_anim = DOTween.Sequence()
+            DOTween.Sequence()
                                     .SetId("BulbButton") // Sets an id which can be used with DOTween.Complete/Pause/Play/etc
                                     .Append(_hintsButtonSpr.DOScale(new Vector3(1.1f, 1.1f, 1.1f), 0.05f))
                                     .Append(_hintsButtonSpr.DOScale(Vector3.one, 0.05f));
