@@ -1671,18 +1671,18 @@ public class MainGameManager : MonoBehaviour {
     {
         StopBombTickSound();
         _currentFloorBoneControllersCache.Clear();
-        int minZ = 0;
+        int maxZ = 0;
         for (int i = 0; i < _bonesOnGameField.Count; i++)
         {
             BoneController boneController = _bonesOnGameField[i].GetComponent<BoneController>();
-            // minZ actually holds the largest z, the topmost floor that still has tiles.
-            if (boneController.gameFieldCoords.z>minZ)
+            // maxZ holds the largest z, the topmost floor that still has tiles.
+            if (boneController.gameFieldCoords.z>maxZ)
             {
-                minZ = (int)boneController.gameFieldCoords.z;
+                maxZ = (int)boneController.gameFieldCoords.z;
             }
         }
-        bool hasFloorBeenChanged = !(_currentFloor == minZ);
-        _currentFloor = minZ;
+        bool hasFloorBeenChanged = !(_currentFloor == maxZ);
+        _currentFloor = maxZ;
         for (int i = 0; i < _bonesOnGameField.Count; i++)
         {
             var boneController = _bonesOnGameField[i].GetComponent<BoneController>();
@@ -3386,12 +3386,12 @@ public class MainGameManager : MonoBehaviour {
 
     /// <summary>
     /// Picks a container scale from the board's extent in two-cell units, and from screen
-    /// orientation and aspect. Despite their names, minX holds the largest x and maxX the smallest.
+    /// orientation and aspect.
     /// </summary>
     float GetScaleForBoneContainer()
     {
-        float minX = 0;
-        float maxX = 14;
+        float maxX = 0;
+        float minX = 14;
         float maxY = 0;
         float minY = 14;
         for (int i = 0; i < _posList.Count; i++)
@@ -3399,13 +3399,13 @@ public class MainGameManager : MonoBehaviour {
             for (int j = 0; j < _posList[i].Count; j++)
             {
                 SerializableVector3 pos = _posList[i][j];
-                if (pos.x > minX)
-                {
-                    minX = pos.x;
-                }
-                if (pos.x < maxX)
+                if (pos.x > maxX)
                 {
                     maxX = pos.x;
+                }
+                if (pos.x < minX)
+                {
+                    minX = pos.x;
                 }
                 if (pos.y < minY)
                 {
@@ -3418,7 +3418,7 @@ public class MainGameManager : MonoBehaviour {
             }
         }
         // Logical cells are half a tile wide, so a span of 12 cells gives 12/2 + 1 = 7 tiles.
-        float lengthX = (minX - maxX) / 2 + 1;
+        float lengthX = (maxX - minX) / 2 + 1;
         float lengthY = (maxY - minY) / 2 + 1;
         float resultScale = 1;
         if (_mainCamera.aspect < 1f)
