@@ -1112,21 +1112,21 @@ public class MainGameManager : MonoBehaviour {
 
             // The ice factor is a share of the floor's letters. Example: 20 letters with a factor
             // of 0.3 freeze up to 6 tiles.
-            int charsTemplate = (int) (numberOfCharsOnCurrFloor*chance);
+            int charsToFreeze = (int) (numberOfCharsOnCurrFloor*chance);
             // One word is always left unfrozen, so the floor can still be started.
-            int randIndexOfFroozenWord = Random.Range(0, wordsPositionsOnThisFloor.Count);
+            int unfrozenWordIndex = Random.Range(0, wordsPositionsOnThisFloor.Count);
             if((wordsPositionsOnThisFloor.Count>1) && (!_sp.playingDailyPuzzle) && (_sp.CurrentLevelPack == 0) && (_sp.CurrentLevel == 6) )
             {
-                randIndexOfFroozenWord = 1;
+                unfrozenWordIndex = 1;
             }
             if((wordsPositionsOnThisFloor.Count>1) && (!_sp.playingDailyPuzzle) && (_sp.CurrentLevelPack == 0) && (_sp.CurrentLevel == 5) )
             {
-                randIndexOfFroozenWord = 0;
+                unfrozenWordIndex = 0;
             }
             List<int> wordsToIceIndexesSequence = new List<int>();
             for (int i = 0; i < wordsPositionsOnThisFloor.Count; i++)
             {                
-                if(i == randIndexOfFroozenWord)
+                if(i == unfrozenWordIndex)
                 {
                     continue;
                 }
@@ -1135,14 +1135,14 @@ public class MainGameManager : MonoBehaviour {
             Shuffle(wordsToIceIndexesSequence);
             for (int j = 0; j < wordsToIceIndexesSequence.Count; j++)
             {
-                if (charsTemplate <= 0)
+                if (charsToFreeze <= 0)
                 {
                     break;
                 }
                 List<SerializableVector3> positionsToFroze = wordsPositionsOnThisFloor[wordsToIceIndexesSequence[j]];
                 for (int k = 0; k < positionsToFroze.Count; k++)
                 {
-                    if (charsTemplate <= 0)
+                    if (charsToFreeze <= 0)
                     {
                         break;
                     }
@@ -1163,7 +1163,7 @@ public class MainGameManager : MonoBehaviour {
                         Vector3 bcCoords = boneController.gameFieldCoords;
                         if ((bcCoords.z == posToFroze.z) && (bcCoords.x == posToFroze.x) && (bcCoords.y == posToFroze.y))
                         {
-                            charsTemplate--;
+                            charsToFreeze--;
                             IsThereIce = true;
                             boneController.underIce = true;
                             boneController.boneIce.SetActive(true);
