@@ -1409,17 +1409,17 @@ public class MainGameManager : MonoBehaviour {
                         boneShadow.GetComponent<ChangeSpriteController>().BoneColor = colorOfBone;
                         Transform lightBox = bone.transform.Find("LightBox");
                         lightBox.GetComponent<ChangeSpriteController>().BoneColor = colorOfBone;
-                        Color c1 = boneShadow.GetComponent<SpriteRenderer>().color;
+                        Color shadowColor = boneShadow.GetComponent<SpriteRenderer>().color;
                         if (bone.transform.localPosition.z == 0)
                         {
-                            c1.a = 1f;
+                            shadowColor.a = 1f;
                         }
                         else
                         {
-                            c1.a = 1f;
+                            shadowColor.a = 1f;
                         }
 
-                        boneShadow.GetComponent<SpriteRenderer>().color = c1;
+                        boneShadow.GetComponent<SpriteRenderer>().color = shadowColor;
                         bone.name = "Bone_" + boneIndex;
                         boneContr.gameFieldCoords = new Vector3(currentFloorPositions[positionIndexInList].x,
                             currentFloorPositions[positionIndexInList].y, c);
@@ -1755,9 +1755,9 @@ public class MainGameManager : MonoBehaviour {
     {
         if (_bonesOnGameField != null)
         {
-            foreach (GameObject bonesOnGameField in _bonesOnGameField)
+            foreach (GameObject bone in _bonesOnGameField)
             {
-                Destroy(bonesOnGameField);
+                Destroy(bone);
             }
             _bonesOnGameField.Clear();
             _bonesOnGameFieldControllers.Clear();
@@ -1914,9 +1914,9 @@ public class MainGameManager : MonoBehaviour {
 
     void OnAddLastBoneComplete(List<GameObject> addedWordBones)
     {
-        foreach (GameObject boneController in addedWordBones)
+        foreach (GameObject bone in addedWordBones)
         {
-            Destroy(boneController);
+            Destroy(bone);
         }
     }
 
@@ -2154,8 +2154,8 @@ public class MainGameManager : MonoBehaviour {
             if (originalBone.Kolvo > 1)
             {
                 originalBone.Kolvo--;
-                Vector3 opp = originalBone.gameFieldCoords;
-                _gameField[(int)opp.x, (int)opp.y, (int)opp.z].numberOf--;
+                Vector3 originalCoords = originalBone.gameFieldCoords;
+                _gameField[(int)originalCoords.x, (int)originalCoords.y, (int)originalCoords.z].numberOf--;
                 originalBone.CrackCorner();
                 newBone = MakeMultiboneCopy(originalBone);
             }
@@ -2204,10 +2204,10 @@ public class MainGameManager : MonoBehaviour {
     GameObject PlaceLightArrowBetweenBones(GameObject fromBone, GameObject toBone)
     {
         GameObject lightArrow = Instantiate(lightArrowPrefab, bonesContainer, true);
-        Vector3 directionV = fromBone.GetComponent<BoneController>().StartLocalPos;
+        Vector3 fromV = fromBone.GetComponent<BoneController>().StartLocalPos;
         Vector3 toV = toBone.GetComponent<BoneController>().StartLocalPos;
         LightArrowController.Direction arrowDirection = LightArrowController.Direction.Up;
-        Vector3 dir = toV - directionV;
+        Vector3 dir = toV - fromV;
         if (dir.x == 0 && dir.y > 0)
         {
             arrowDirection = LightArrowController.Direction.Up;
@@ -2240,7 +2240,7 @@ public class MainGameManager : MonoBehaviour {
             arrowDirection = LightArrowController.Direction.LeftUp;
         }
         lightArrow.GetComponent<LightArrowController>().ArrowDirection = arrowDirection;
-        Vector3 arrowPos = (toV - directionV) * 0.5f + directionV;
+        Vector3 arrowPos = (toV - fromV) * 0.5f + fromV;
         arrowPos.y += 0.5f + heightToGetUpBoneOnTouch;
         lightArrow.transform.localPosition = arrowPos;
         return lightArrow;
@@ -2256,18 +2256,18 @@ public class MainGameManager : MonoBehaviour {
 
     int HowManyColorOnFloor(BoneColor color, int floor)
     {
-        int num = 0;
+        int count = 0;
         for (int i = 0; i < 14; i++)
         {
             for (int j = 0; j < 14; j++)
             {
                 if ((_gameField[i, j, floor].color == color) && (_gameField[i, j, floor].occupied))
                 {
-                    num++;
+                    count++;
                 }
             }
         }
-        return num;
+        return count;
     }
 
     /// <summary>
@@ -2359,8 +2359,8 @@ public class MainGameManager : MonoBehaviour {
                 return false;
             }
         }
-        int numOfChars = _wordsOnFloor.Count;
-        for (int i = 0; i < numOfChars; i++)
+        int numOfWords = _wordsOnFloor.Count;
+        for (int i = 0; i < numOfWords; i++)
         {
             if (_solvedWordsOnTheFloorIndexes.Contains(i))
             {
@@ -3522,9 +3522,9 @@ public class MainGameManager : MonoBehaviour {
         boneCtrl.GetComponent<ChangeSpriteController>().BoneColor = boneToCopy.GetComponent<ChangeSpriteController>().BoneColor;
         boneCtrl.shadow.GetComponent<ChangeSpriteController>().BoneColor = originalColor;
         boneCtrl.lightBox.GetComponent<ChangeSpriteController>().BoneColor = originalColor;
-        Color c1 = boneCtrl.shadow.GetComponent<SpriteRenderer>().color;
-        c1.a = newBone.transform.localPosition.z == 0 ? 1f : 1f;
-        boneCtrl.shadow.GetComponent<SpriteRenderer>().color = c1;
+        Color shadowColor = boneCtrl.shadow.GetComponent<SpriteRenderer>().color;
+        shadowColor.a = newBone.transform.localPosition.z == 0 ? 1f : 1f;
+        boneCtrl.shadow.GetComponent<SpriteRenderer>().color = shadowColor;
         boneCtrl.name = "BoneCopied";
         boneCtrl.gameFieldCoords = boneToCopy.gameFieldCoords;
         _bonesOnGameField.Add(newBone);
