@@ -317,9 +317,8 @@ public class MainGameManager : MonoBehaviour {
 
     public bool IfNeedToOpenColorChar(BoneColor color)
     {
-        int howManyColorOnFloor = HowManyColorOnFloor(color, _currentFloor);
         // True only when exactly one occupied cell of that colour is left on the current floor.
-        return (howManyColorOnFloor==1);
+        return (HowManyColorOnFloor(color, _currentFloor)==1);
     }
 
     public void BangNow()
@@ -394,8 +393,7 @@ public class MainGameManager : MonoBehaviour {
         {
             if (word.ToUpper() == _wordsOnThisLevel[i].ToUpper())
             {
-                List<int> restoredHintsIndexes = _sp.RestoreHints(i, _sp.CurrentLevel, _sp.CurrentLevelPack, _sp.playingDailyPuzzle);
-                return restoredHintsIndexes;
+                return _sp.RestoreHints(i, _sp.CurrentLevel, _sp.CurrentLevelPack, _sp.playingDailyPuzzle);
             }
         }
         return new List<int>();
@@ -1394,8 +1392,7 @@ public class MainGameManager : MonoBehaviour {
                             (int) currentFloorPositions[positionIndexInList].y, c].color;
 
                         GameObject bone = Instantiate(bonePrefab, bonesContainer, false);
-                        Vector3 boneLocalPos = bone.transform.localPosition;
-                        boneLocalPos = worldPos;
+                        Vector3 boneLocalPos = worldPos;
                         boneLocalPos = new Vector3(boneLocalPos.x, boneLocalPos.y, -boneLocalPos.z);
                         bone.transform.localPosition = boneLocalPos;
 
@@ -2185,8 +2182,7 @@ public class MainGameManager : MonoBehaviour {
             MoveBoneToTheNewGameFieldPlace(newBone, newPosition);
             newBone.MoveRotate();
             Vector3 pos = GetWorldLocalPositionForBoneLogicCoords(newPosition);
-            Vector3 posLocal = pos;
-            posLocal = new Vector3(posLocal.x, posLocal.y, -posLocal.z);
+            Vector3 posLocal = new Vector3(pos.x, pos.y, -pos.z);
             newBone.transform.DOLocalMove(posLocal, moveTime).SetEase(Ease.OutCubic).OnComplete(() =>
             {
                 newBone.SetStartPos();
@@ -2731,7 +2727,7 @@ public class MainGameManager : MonoBehaviour {
         }
         Animator rButton = restartButtonContainer.GetComponent<Animator>();
         rButton.SetBool("Pulse", true);
-        CommentController commentController = _tutorialManager.ShowComment(new Vector3(0, 140, 0) , new string[] {ScriptLocalization.Tutorial.TutorialRestart0.ToUpper()}, TutorialManager.CommentDirection.RightDown, TutorialManager.CommentParent.Screen, restartButton.GetComponent<RectTransform>(), true, false, false);
+        _tutorialManager.ShowComment(new Vector3(0, 140, 0) , new string[] {ScriptLocalization.Tutorial.TutorialRestart0.ToUpper()}, TutorialManager.CommentDirection.RightDown, TutorialManager.CommentParent.Screen, restartButton.GetComponent<RectTransform>(), true, false, false);
     }
 
     void LevelBoomedHintShow()
@@ -3379,8 +3375,7 @@ public class MainGameManager : MonoBehaviour {
         else
         {
             float normalized = (bonesNumber - (float)minBonesLimit)/(maxBonesLimit - minBonesLimit);
-            float delayResult = (maxDelay - minDelay)*normalized + minDelay;
-            _boneAppearDelay = delayResult;
+            _boneAppearDelay = (maxDelay - minDelay)*normalized + minDelay;
         }
     }
 
@@ -3717,8 +3712,7 @@ public class MainGameManager : MonoBehaviour {
             {
                 if (i == charIndex)
                 {
-                    BoneColor boneChar = (BoneColor)Random.Range(1, 4);
-                    res[i] = boneChar;
+                    res[i] = (BoneColor)Random.Range(1, 4);
                 }
                 else
                 {
@@ -3829,11 +3823,10 @@ public class MainGameManager : MonoBehaviour {
     {
         float boneWidthMultiplyer = 0.84f;
         float boneHeightMultiplyer = 0.69f;
-        Vector3 resultLocalPos = new Vector3
+        return new Vector3
         (-7 * _boneSpriteSize.x * boneWidthMultiplyer * 0.5f + _boneSpriteSize.x * boneWidthMultiplyer * 0.5f + _boneSpriteSize.x * boneWidthMultiplyer / 2 * coords.x,
         -7 * _boneSpriteSize.y* boneHeightMultiplyer * 0.5f + _boneSpriteSize.y * boneHeightMultiplyer * 0.5f + _boneSpriteSize.y * boneHeightMultiplyer / 2 * coords.y + upperLayersOffset * coords.z,
             coords.z);
-        return resultLocalPos;
     }
 
     bool IfWordIsInWords(string word)
