@@ -3569,7 +3569,7 @@ public class MainGameManager : MonoBehaviour {
         for (int i = 0; i < _currentFloorBoneControllersCache.Count; i++)
         {
             BoneController bc = _currentFloorBoneControllersCache[i];
-            if (bc.Symbol == ch && IfVectorsNear((SerializableVector3) bc.gameFieldCoords, pos) && (bc.gameFieldCoords != (Vector3) pos))
+            if (bc.Symbol == ch && IfVectorsNear(bc.gameFieldCoords, pos) && (bc.gameFieldCoords != pos))
             {
                 return true;
             }
@@ -3579,7 +3579,7 @@ public class MainGameManager : MonoBehaviour {
 
     bool IfVectorsNear(SerializableVector3 v1, SerializableVector3 v2)
     {
-        SerializableVector3 vd = (SerializableVector3) ((Vector3) v2 - (Vector3) v1);
+        SerializableVector3 vd = (Vector3) v2 - (Vector3) v1;
         if ((Mathf.Abs(vd.x) <= 2f) && (Mathf.Abs(vd.y) <= 2f) && (vd.z == 0))
         {
             return true;
