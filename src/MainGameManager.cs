@@ -317,9 +317,8 @@ public class MainGameManager : MonoBehaviour {
 
     public bool IfNeedToOpenColorChar(BoneColor color)
     {
-        int howManyColorOnFloor = HowManyColorOnFloor(color, _currentFloor);
         // True only when exactly one occupied cell of that colour is left on the current floor.
-        return (howManyColorOnFloor==1);
+        return (HowManyColorOnFloor(color, _currentFloor)==1);
     }
 
     public void BangNow()
@@ -394,8 +393,7 @@ public class MainGameManager : MonoBehaviour {
         {
             if (word.ToUpper() == _wordsOnThisLevel[i].ToUpper())
             {
-                List<int> restoredHintsIndexes = _sp.RestoreHints(i, _sp.CurrentLevel, _sp.CurrentLevelPack, _sp.playingDailyPuzzle);
-                return restoredHintsIndexes;
+                return _sp.RestoreHints(i, _sp.CurrentLevel, _sp.CurrentLevelPack, _sp.playingDailyPuzzle);
             }
         }
         return new List<int>();
@@ -1112,21 +1110,21 @@ public class MainGameManager : MonoBehaviour {
 
             // The ice factor is a share of the floor's letters. Example: 20 letters with a factor
             // of 0.3 freeze up to 6 tiles.
-            int charsTemplate = (int) (numberOfCharsOnCurrFloor*chance);
+            int charsToFreeze = (int) (numberOfCharsOnCurrFloor*chance);
             // One word is always left unfrozen, so the floor can still be started.
-            int randIndexOfFroozenWord = Random.Range(0, wordsPositionsOnThisFloor.Count);
+            int unfrozenWordIndex = Random.Range(0, wordsPositionsOnThisFloor.Count);
             if((wordsPositionsOnThisFloor.Count>1) && (!_sp.playingDailyPuzzle) && (_sp.CurrentLevelPack == 0) && (_sp.CurrentLevel == 6) )
             {
-                randIndexOfFroozenWord = 1;
+                unfrozenWordIndex = 1;
             }
             if((wordsPositionsOnThisFloor.Count>1) && (!_sp.playingDailyPuzzle) && (_sp.CurrentLevelPack == 0) && (_sp.CurrentLevel == 5) )
             {
-                randIndexOfFroozenWord = 0;
+                unfrozenWordIndex = 0;
             }
             List<int> wordsToIceIndexesSequence = new List<int>();
             for (int i = 0; i < wordsPositionsOnThisFloor.Count; i++)
             {                
-                if(i == randIndexOfFroozenWord)
+                if(i == unfrozenWordIndex)
                 {
                     continue;
                 }
@@ -1135,14 +1133,14 @@ public class MainGameManager : MonoBehaviour {
             Shuffle(wordsToIceIndexesSequence);
             for (int j = 0; j < wordsToIceIndexesSequence.Count; j++)
             {
-                if (charsTemplate <= 0)
+                if (charsToFreeze <= 0)
                 {
                     break;
                 }
                 List<SerializableVector3> positionsToFroze = wordsPositionsOnThisFloor[wordsToIceIndexesSequence[j]];
                 for (int k = 0; k < positionsToFroze.Count; k++)
                 {
-                    if (charsTemplate <= 0)
+                    if (charsToFreeze <= 0)
                     {
                         break;
                     }
@@ -1163,7 +1161,7 @@ public class MainGameManager : MonoBehaviour {
                         Vector3 bcCoords = boneController.gameFieldCoords;
                         if ((bcCoords.z == posToFroze.z) && (bcCoords.x == posToFroze.x) && (bcCoords.y == posToFroze.y))
                         {
-                            charsTemplate--;
+                            charsToFreeze--;
                             IsThereIce = true;
                             boneController.underIce = true;
                             boneController.boneIce.SetActive(true);
@@ -1394,8 +1392,7 @@ public class MainGameManager : MonoBehaviour {
                             (int) currentFloorPositions[positionIndexInList].y, c].color;
 
                         GameObject bone = Instantiate(bonePrefab, bonesContainer, false);
-                        Vector3 boneLocalPos = bone.transform.localPosition;
-                        boneLocalPos = worldPos;
+                        Vector3 boneLocalPos = worldPos;
                         boneLocalPos = new Vector3(boneLocalPos.x, boneLocalPos.y, -boneLocalPos.z);
                         bone.transform.localPosition = boneLocalPos;
 
@@ -1409,17 +1406,17 @@ public class MainGameManager : MonoBehaviour {
                         boneShadow.GetComponent<ChangeSpriteController>().BoneColor = colorOfBone;
                         Transform lightBox = bone.transform.Find("LightBox");
                         lightBox.GetComponent<ChangeSpriteController>().BoneColor = colorOfBone;
-                        Color c1 = boneShadow.GetComponent<SpriteRenderer>().color;
+                        Color shadowColor = boneShadow.GetComponent<SpriteRenderer>().color;
                         if (bone.transform.localPosition.z == 0)
                         {
-                            c1.a = 1f;
+                            shadowColor.a = 1f;
                         }
                         else
                         {
-                            c1.a = 1f;
+                            shadowColor.a = 1f;
                         }
 
-                        boneShadow.GetComponent<SpriteRenderer>().color = c1;
+                        boneShadow.GetComponent<SpriteRenderer>().color = shadowColor;
                         bone.name = "Bone_" + boneIndex;
                         boneContr.gameFieldCoords = new Vector3(currentFloorPositions[positionIndexInList].x,
                             currentFloorPositions[positionIndexInList].y, c);
@@ -1671,18 +1668,18 @@ public class MainGameManager : MonoBehaviour {
     {
         StopBombTickSound();
         _currentFloorBoneControllersCache.Clear();
-        int minZ = 0;
+        int maxZ = 0;
         for (int i = 0; i < _bonesOnGameField.Count; i++)
         {
             BoneController boneController = _bonesOnGameField[i].GetComponent<BoneController>();
-            // minZ actually holds the largest z, the topmost floor that still has tiles.
-            if (boneController.gameFieldCoords.z>minZ)
+            // maxZ holds the largest z, the topmost floor that still has tiles.
+            if (boneController.gameFieldCoords.z>maxZ)
             {
-                minZ = (int)boneController.gameFieldCoords.z;
+                maxZ = (int)boneController.gameFieldCoords.z;
             }
         }
-        bool hasFloorBeenChanged = !(_currentFloor == minZ);
-        _currentFloor = minZ;
+        bool hasFloorBeenChanged = !(_currentFloor == maxZ);
+        _currentFloor = maxZ;
         for (int i = 0; i < _bonesOnGameField.Count; i++)
         {
             var boneController = _bonesOnGameField[i].GetComponent<BoneController>();
@@ -1755,9 +1752,9 @@ public class MainGameManager : MonoBehaviour {
     {
         if (_bonesOnGameField != null)
         {
-            foreach (GameObject bonesOnGameField in _bonesOnGameField)
+            foreach (GameObject bone in _bonesOnGameField)
             {
-                Destroy(bonesOnGameField);
+                Destroy(bone);
             }
             _bonesOnGameField.Clear();
             _bonesOnGameFieldControllers.Clear();
@@ -1914,9 +1911,9 @@ public class MainGameManager : MonoBehaviour {
 
     void OnAddLastBoneComplete(List<GameObject> addedWordBones)
     {
-        foreach (GameObject boneController in addedWordBones)
+        foreach (GameObject bone in addedWordBones)
         {
-            Destroy(boneController);
+            Destroy(bone);
         }
     }
 
@@ -2154,8 +2151,8 @@ public class MainGameManager : MonoBehaviour {
             if (originalBone.Kolvo > 1)
             {
                 originalBone.Kolvo--;
-                Vector3 opp = originalBone.gameFieldCoords;
-                _gameField[(int)opp.x, (int)opp.y, (int)opp.z].numberOf--;
+                Vector3 originalCoords = originalBone.gameFieldCoords;
+                _gameField[(int)originalCoords.x, (int)originalCoords.y, (int)originalCoords.z].numberOf--;
                 originalBone.CrackCorner();
                 newBone = MakeMultiboneCopy(originalBone);
             }
@@ -2185,8 +2182,7 @@ public class MainGameManager : MonoBehaviour {
             MoveBoneToTheNewGameFieldPlace(newBone, newPosition);
             newBone.MoveRotate();
             Vector3 pos = GetWorldLocalPositionForBoneLogicCoords(newPosition);
-            Vector3 posLocal = pos;
-            posLocal = new Vector3(posLocal.x, posLocal.y, -posLocal.z);
+            Vector3 posLocal = new Vector3(pos.x, pos.y, -pos.z);
             newBone.transform.DOLocalMove(posLocal, moveTime).SetEase(Ease.OutCubic).OnComplete(() =>
             {
                 newBone.SetStartPos();
@@ -2204,10 +2200,10 @@ public class MainGameManager : MonoBehaviour {
     GameObject PlaceLightArrowBetweenBones(GameObject fromBone, GameObject toBone)
     {
         GameObject lightArrow = Instantiate(lightArrowPrefab, bonesContainer, true);
-        Vector3 directionV = fromBone.GetComponent<BoneController>().StartLocalPos;
+        Vector3 fromV = fromBone.GetComponent<BoneController>().StartLocalPos;
         Vector3 toV = toBone.GetComponent<BoneController>().StartLocalPos;
         LightArrowController.Direction arrowDirection = LightArrowController.Direction.Up;
-        Vector3 dir = toV - directionV;
+        Vector3 dir = toV - fromV;
         if (dir.x == 0 && dir.y > 0)
         {
             arrowDirection = LightArrowController.Direction.Up;
@@ -2240,7 +2236,7 @@ public class MainGameManager : MonoBehaviour {
             arrowDirection = LightArrowController.Direction.LeftUp;
         }
         lightArrow.GetComponent<LightArrowController>().ArrowDirection = arrowDirection;
-        Vector3 arrowPos = (toV - directionV) * 0.5f + directionV;
+        Vector3 arrowPos = (toV - fromV) * 0.5f + fromV;
         arrowPos.y += 0.5f + heightToGetUpBoneOnTouch;
         lightArrow.transform.localPosition = arrowPos;
         return lightArrow;
@@ -2256,18 +2252,18 @@ public class MainGameManager : MonoBehaviour {
 
     int HowManyColorOnFloor(BoneColor color, int floor)
     {
-        int num = 0;
+        int count = 0;
         for (int i = 0; i < 14; i++)
         {
             for (int j = 0; j < 14; j++)
             {
                 if ((_gameField[i, j, floor].color == color) && (_gameField[i, j, floor].occupied))
                 {
-                    num++;
+                    count++;
                 }
             }
         }
-        return num;
+        return count;
     }
 
     /// <summary>
@@ -2359,8 +2355,8 @@ public class MainGameManager : MonoBehaviour {
                 return false;
             }
         }
-        int numOfChars = _wordsOnFloor.Count;
-        for (int i = 0; i < numOfChars; i++)
+        int numOfWords = _wordsOnFloor.Count;
+        for (int i = 0; i < numOfWords; i++)
         {
             if (_solvedWordsOnTheFloorIndexes.Contains(i))
             {
@@ -2731,7 +2727,7 @@ public class MainGameManager : MonoBehaviour {
         }
         Animator rButton = restartButtonContainer.GetComponent<Animator>();
         rButton.SetBool("Pulse", true);
-        CommentController commentController = _tutorialManager.ShowComment(new Vector3(0, 140, 0) , new string[] {ScriptLocalization.Tutorial.TutorialRestart0.ToUpper()}, TutorialManager.CommentDirection.RightDown, TutorialManager.CommentParent.Screen, restartButton.GetComponent<RectTransform>(), true, false, false);
+        _tutorialManager.ShowComment(new Vector3(0, 140, 0) , new string[] {ScriptLocalization.Tutorial.TutorialRestart0.ToUpper()}, TutorialManager.CommentDirection.RightDown, TutorialManager.CommentParent.Screen, restartButton.GetComponent<RectTransform>(), true, false, false);
     }
 
     void LevelBoomedHintShow()
@@ -3379,19 +3375,18 @@ public class MainGameManager : MonoBehaviour {
         else
         {
             float normalized = (bonesNumber - (float)minBonesLimit)/(maxBonesLimit - minBonesLimit);
-            float delayResult = (maxDelay - minDelay)*normalized + minDelay;
-            _boneAppearDelay = delayResult;
+            _boneAppearDelay = (maxDelay - minDelay)*normalized + minDelay;
         }
     }
 
     /// <summary>
     /// Picks a container scale from the board's extent in two-cell units, and from screen
-    /// orientation and aspect. Despite their names, minX holds the largest x and maxX the smallest.
+    /// orientation and aspect.
     /// </summary>
     float GetScaleForBoneContainer()
     {
-        float minX = 0;
-        float maxX = 14;
+        float maxX = 0;
+        float minX = 14;
         float maxY = 0;
         float minY = 14;
         for (int i = 0; i < _posList.Count; i++)
@@ -3399,13 +3394,13 @@ public class MainGameManager : MonoBehaviour {
             for (int j = 0; j < _posList[i].Count; j++)
             {
                 SerializableVector3 pos = _posList[i][j];
-                if (pos.x > minX)
-                {
-                    minX = pos.x;
-                }
-                if (pos.x < maxX)
+                if (pos.x > maxX)
                 {
                     maxX = pos.x;
+                }
+                if (pos.x < minX)
+                {
+                    minX = pos.x;
                 }
                 if (pos.y < minY)
                 {
@@ -3418,7 +3413,7 @@ public class MainGameManager : MonoBehaviour {
             }
         }
         // Logical cells are half a tile wide, so a span of 12 cells gives 12/2 + 1 = 7 tiles.
-        float lengthX = (minX - maxX) / 2 + 1;
+        float lengthX = (maxX - minX) / 2 + 1;
         float lengthY = (maxY - minY) / 2 + 1;
         float resultScale = 1;
         if (_mainCamera.aspect < 1f)
@@ -3522,9 +3517,9 @@ public class MainGameManager : MonoBehaviour {
         boneCtrl.GetComponent<ChangeSpriteController>().BoneColor = boneToCopy.GetComponent<ChangeSpriteController>().BoneColor;
         boneCtrl.shadow.GetComponent<ChangeSpriteController>().BoneColor = originalColor;
         boneCtrl.lightBox.GetComponent<ChangeSpriteController>().BoneColor = originalColor;
-        Color c1 = boneCtrl.shadow.GetComponent<SpriteRenderer>().color;
-        c1.a = newBone.transform.localPosition.z == 0 ? 1f : 1f;
-        boneCtrl.shadow.GetComponent<SpriteRenderer>().color = c1;
+        Color shadowColor = boneCtrl.shadow.GetComponent<SpriteRenderer>().color;
+        shadowColor.a = newBone.transform.localPosition.z == 0 ? 1f : 1f;
+        boneCtrl.shadow.GetComponent<SpriteRenderer>().color = shadowColor;
         boneCtrl.name = "BoneCopied";
         boneCtrl.gameFieldCoords = boneToCopy.gameFieldCoords;
         _bonesOnGameField.Add(newBone);
@@ -3574,7 +3569,7 @@ public class MainGameManager : MonoBehaviour {
         for (int i = 0; i < _currentFloorBoneControllersCache.Count; i++)
         {
             BoneController bc = _currentFloorBoneControllersCache[i];
-            if (bc.Symbol == ch && IfVectorsNear((SerializableVector3) bc.gameFieldCoords, pos) && (bc.gameFieldCoords != (Vector3) pos))
+            if (bc.Symbol == ch && IfVectorsNear(bc.gameFieldCoords, pos) && (bc.gameFieldCoords != pos))
             {
                 return true;
             }
@@ -3584,7 +3579,7 @@ public class MainGameManager : MonoBehaviour {
 
     bool IfVectorsNear(SerializableVector3 v1, SerializableVector3 v2)
     {
-        SerializableVector3 vd = (SerializableVector3) ((Vector3) v2 - (Vector3) v1);
+        SerializableVector3 vd = (Vector3) v2 - (Vector3) v1;
         if ((Mathf.Abs(vd.x) <= 2f) && (Mathf.Abs(vd.y) <= 2f) && (vd.z == 0))
         {
             return true;
@@ -3717,8 +3712,7 @@ public class MainGameManager : MonoBehaviour {
             {
                 if (i == charIndex)
                 {
-                    BoneColor boneChar = (BoneColor)Random.Range(1, 4);
-                    res[i] = boneChar;
+                    res[i] = (BoneColor)Random.Range(1, 4);
                 }
                 else
                 {
@@ -3829,11 +3823,10 @@ public class MainGameManager : MonoBehaviour {
     {
         float boneWidthMultiplyer = 0.84f;
         float boneHeightMultiplyer = 0.69f;
-        Vector3 resultLocalPos = new Vector3
+        return new Vector3
         (-7 * _boneSpriteSize.x * boneWidthMultiplyer * 0.5f + _boneSpriteSize.x * boneWidthMultiplyer * 0.5f + _boneSpriteSize.x * boneWidthMultiplyer / 2 * coords.x,
         -7 * _boneSpriteSize.y* boneHeightMultiplyer * 0.5f + _boneSpriteSize.y * boneHeightMultiplyer * 0.5f + _boneSpriteSize.y * boneHeightMultiplyer / 2 * coords.y + upperLayersOffset * coords.z,
             coords.z);
-        return resultLocalPos;
     }
 
     bool IfWordIsInWords(string word)
