@@ -3671,25 +3671,25 @@ public class MainGameManager : MonoBehaviour {
     /// </summary>
     int GetColorRuleIndex(int maxPointsToSpendOnWord)
     {
-        float missionPointStep = 0.18f;
-        int phaseFactorInt = Mathf.Clamp(Mathf.RoundToInt(_currDiffColorFactor / missionPointStep), 1, 6);
+        float colorFactorStep = 0.18f;
+        int phaseFactorInt = Mathf.Clamp(Mathf.RoundToInt(_currDiffColorFactor / colorFactorStep), 1, 6);
         phaseFactorInt = 6 - phaseFactorInt;
         int[] templateRuleSet = DifficaltTemplates.ColorChanceTemplates[phaseFactorInt];
-        int maxLength = 0;
+        int weightSum = 0;
         for (int i = 0; i < maxPointsToSpendOnWord; i++)
         {
-            maxLength += templateRuleSet[i];
+            weightSum += templateRuleSet[i];
         }
-        int rand = Random.Range(0, maxLength);
+        int rand = Random.Range(0, weightSum);
         for (int i = maxPointsToSpendOnWord - 1; i >= 0; i--)
         {
-            if ((maxLength - templateRuleSet[i]) <= rand)
+            if ((weightSum - templateRuleSet[i]) <= rand)
             {
                 return i + 1;
             }
             else
             {
-                maxLength -= templateRuleSet[i];
+                weightSum -= templateRuleSet[i];
             }
         }
         return 1;
