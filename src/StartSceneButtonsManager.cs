@@ -307,7 +307,7 @@ public class StartSceneButtonsManager : MonoBehaviour {
 		
 		Toolbox.Instance.specialOfferManager.CheckAndSwitchDiscountState();
 
-		_shopCanvas = Instantiate(_shopPrefab) as GameObject;
+		_shopCanvas = Instantiate(_shopPrefab);
 
 		_shopCanvas.GetComponent<RectTransform>().SetParent(mainCanvas.transform, false);
 
@@ -317,7 +317,7 @@ public class StartSceneButtonsManager : MonoBehaviour {
 	}
 
 	private void ShowSettingsScreen() {
-		_settingsCanvas = Instantiate(_settingsPrefab) as GameObject;
+		_settingsCanvas = Instantiate(_settingsPrefab);
 		
 		_settingsCanvas.GetComponent<RectTransform>().SetParent(mainCanvas.transform, false);
 
@@ -337,7 +337,7 @@ public class StartSceneButtonsManager : MonoBehaviour {
 	/// rotating keeps it visible. Only the copy on the active canvas gets the appear animation.
 	/// </summary>
 	private void ShowSpecialScreen(GameObject specialScreenPrefabPortrait, GameObject specialScreenPrefabLandscape) {
-		_settCanvP = Instantiate(specialScreenPrefabPortrait) as GameObject;
+		_settCanvP = Instantiate(specialScreenPrefabPortrait);
 
 		RectTransform rtP = _settCanvP.GetComponent<RectTransform>();
 		rtP.SetParent(portraitMainCanvas.transform, false);
@@ -347,7 +347,7 @@ public class StartSceneButtonsManager : MonoBehaviour {
 		rtP.offsetMin = Vector2.zero;
 		rtP.offsetMax = Vector2.zero;
 
-		_settCanvL = Instantiate(specialScreenPrefabLandscape) as GameObject;
+		_settCanvL = Instantiate(specialScreenPrefabLandscape);
 		
 		RectTransform rtL = _settCanvL.GetComponent<RectTransform>();
 		rtL.SetParent(landscapeMainCanvas.transform, false);
@@ -411,7 +411,7 @@ public class StartSceneButtonsManager : MonoBehaviour {
 	}
 	
 	private void ShowInboxSwapScreen() {
-		_inboxCanvas = Instantiate(_inboxSwapPrefab) as GameObject;
+		_inboxCanvas = Instantiate(_inboxSwapPrefab);
 
 		_inboxCanvas.GetComponent<RectTransform>().SetParent(mainCanvas.transform, false);
 
