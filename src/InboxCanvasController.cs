@@ -247,7 +247,7 @@ public class InboxCanvasController : MonoBehaviour
         }
         
         List<string> sendIds = GetSelectedAndAvailableForSendUserIDs(out bool nobodySelected, out bool anybodyAvailableForSend);
-        List<string> askIds = GetSelectedAndAvailableForAskForUserIDs(out bool nobodySelected2, out bool anybodyAvailableForAsk);
+        List<string> askIds = GetSelectedAndAvailableForAskForUserIDs(out bool nobodySelectedForAsk, out bool anybodyAvailableForAsk);
         
         bool canAsk = askIds != null && askIds.Count > 0;
         bool canSend = sendIds != null && sendIds.Count > 0;
@@ -268,7 +268,7 @@ public class InboxCanvasController : MonoBehaviour
             _cantSendDownText.text = ScriptLocalization.UI.MakeSelection.ToUpper();
         }
         
-        if (!nobodySelected2 || !anybodyAvailableForAsk)
+        if (!nobodySelectedForAsk || !anybodyAvailableForAsk)
         {
             _cantAskDownText.text = ScriptLocalization.UI.WaitUntil.ToUpper();
         }
