@@ -308,7 +308,7 @@ public class ShopCanvasController : MonoBehaviour
         {
             // Staggers the potions by 0.2 s each: the fourth potion (i = 3) starts 0.6 s after the
             // first.
-            var i_ = i / 10F * 2f;
+            var delay = i / 10F * 2f;
             var potion = Instantiate(_potionPrefab, startPoint, Quaternion.identity);
             potion.transform.SetParent(GetComponent<RectTransform>(), false);
             potion.transform.position = startPoint;
@@ -319,7 +319,7 @@ public class ShopCanvasController : MonoBehaviour
                 potion.GetComponent<Animator>().SetTrigger("ColorGreen");
             // The lifetime covers the stagger delay plus both flight phases and 0.1 s of slack, so
             // a potion is not removed while it is still flying.
-            potion.GetComponent<RemoveObject>().removeTime = potionFlyUpTime + potionFlyDownTime + 0.1F + i_;
+            potion.GetComponent<RemoveObject>().removeTime = potionFlyUpTime + potionFlyDownTime + 0.1F + delay;
             potion.GetComponent<RemoveObject>().StartRemoveTimer();
 
             var last = i == numberOfPotions - 1;
@@ -331,7 +331,7 @@ public class ShopCanvasController : MonoBehaviour
                     new Vector3(Random.Range(-100F, 100F),
                         Random.Range(-200, 0)),
                     potionFlyUpTime, false)
-                .SetRelative().SetDelay(i_)
+                .SetRelative().SetDelay(delay)
                 .SetEase(Ease.OutCirc).OnStart(PlayPotionStartSound)
                 .OnComplete(() => { FlyPotionToHintsPhase2(potion, last); });
         }
@@ -341,13 +341,13 @@ public class ShopCanvasController : MonoBehaviour
     {
         for (var i = 0; i < numberOfSpins; i++)
         {
-            var i_ = i / 10F * 2f;
+            var delay = i / 10F * 2f;
             var chip = Instantiate(_chipPrefab, startPoint, Quaternion.identity);
             chip.transform.SetParent(GetComponent<RectTransform>(), false);
             chip.transform.position = startPoint;
             // The fixed 0.5 s must match the duration of FlyChipToChipsPhase2, or chips are
             // removed mid-flight or linger after landing.
-            chip.GetComponent<RemoveObject>().removeTime = potionFlyUpTime + 0.5F + 0.1F + i_;
+            chip.GetComponent<RemoveObject>().removeTime = potionFlyUpTime + 0.5F + 0.1F + delay;
             chip.GetComponent<RemoveObject>().StartRemoveTimer();
 
             chip.transform
@@ -355,7 +355,7 @@ public class ShopCanvasController : MonoBehaviour
                     new Vector3(Random.Range(-200F, 100F),
                         Random.Range(-100F, 100F)),
                     potionFlyUpTime, false)
-                .SetRelative().SetDelay(i_)
+                .SetRelative().SetDelay(delay)
                 .SetEase(Ease.OutCirc).OnStart(PlayPotionStartSound)
                 .OnComplete(() => { FlyChipToChipsPhase2(chip); });
         }
