@@ -405,7 +405,7 @@ public class ShopCanvasController : MonoBehaviour
 
         for (var i = 0; i < regularElementControllers.Length; i++)
         {
-            var in_ = regularElementControllers[i];
+            var element = regularElementControllers[i];
             // An active subscription takes priority over a running discount when a row is styled.
             if (_sp.SubscriptionActive)
             {
@@ -413,17 +413,17 @@ public class ShopCanvasController : MonoBehaviour
                 var vipSubHintsNumber =
                     _inAppManager.CalcHintsNumberBySubscriptionActive(_sp.ShopValues[i]);
                 var discount = _inAppManager.CalcRealProcentAfterDiscount(vipSubHintsNumber, i);
-                in_.hintsNumberText.text = _sp.ShopValues[i].ToString();
-                in_.specialOfferHintsNumberText.text = "+" + (vipSubHintsNumber - _sp.ShopValues[i]);
+                element.hintsNumberText.text = _sp.ShopValues[i].ToString();
+                element.specialOfferHintsNumberText.text = "+" + (vipSubHintsNumber - _sp.ShopValues[i]);
                 // Hides the countdown container two levels above the timer text, because
                 // subscription bonuses have no end time.
-                in_.specialOfferTimerText.transform.parent.parent.gameObject.SetActive(false);
-                in_.specialOfferBlock.SetActive(true);
-                in_.centerElement.SetActive(false);
-                in_.discountText.text = discount + "% " + ScriptLocalization.Popups.Discount;
+                element.specialOfferTimerText.transform.parent.parent.gameObject.SetActive(false);
+                element.specialOfferBlock.SetActive(true);
+                element.centerElement.SetActive(false);
+                element.discountText.text = discount + "% " + ScriptLocalization.Popups.Discount;
                 // During the tutorial the first row stays plain even for subscribers.
                 if (i == 0 && !_sp.TutorialFinishedAll)
-                    in_.specialOfferBlock.SetActive(false);
+                    element.specialOfferBlock.SetActive(false);
             }
             else if (isDiscountOn && elDiscountId == i)
             {
@@ -433,12 +433,12 @@ public class ShopCanvasController : MonoBehaviour
                     _inAppManager.CalcHintsNumberBySpecialOfferDiscount(_sp.ShopValues[i], perc);
                 var discount = _inAppManager.CalcRealProcentAfterDiscount(discountHintsNumber, i);
 
-                in_.hintsNumberText.text = _sp.ShopValues[i].ToString();
-                in_.specialOfferHintsNumberText.text = "+" + (discountHintsNumber - _sp.ShopValues[i]);
-                in_.discountText.text = discount + "% " + ScriptLocalization.Popups.Discount;
-                in_.specialOfferBlock.SetActive(true);
-                in_.centerElement.SetActive(false);
-                in_.StartTimerFrom(timeSec);
+                element.hintsNumberText.text = _sp.ShopValues[i].ToString();
+                element.specialOfferHintsNumberText.text = "+" + (discountHintsNumber - _sp.ShopValues[i]);
+                element.discountText.text = discount + "% " + ScriptLocalization.Popups.Discount;
+                element.specialOfferBlock.SetActive(true);
+                element.centerElement.SetActive(false);
+                element.StartTimerFrom(timeSec);
             }
             else
             {
@@ -447,10 +447,10 @@ public class ShopCanvasController : MonoBehaviour
                 int discount;
                 discount = _inAppManager.CalcRealProcentAfterDiscount(_sp.ShopValues[i], i);
 
-                in_.discountText.text = discount + "% " + ScriptLocalization.Popups.Discount;
+                element.discountText.text = discount + "% " + ScriptLocalization.Popups.Discount;
             }
 
-            in_.hintsText.text = WWConstants.HintsStringForNumber(_sp.ShopValues[i]).ToUpper();
+            element.hintsText.text = WWConstants.HintsStringForNumber(_sp.ShopValues[i]).ToUpper();
 
             regularElementControllers[i].priceText.text = _inAppManager.GetPriceForHintsInApp(i);
         }
