@@ -92,9 +92,7 @@ public class FBLeaderboardCanvasController : MonoBehaviour
         // the Toolbox is gone at shutdown.
         if (transform.parent.gameObject.activeSelf && HMSingleton<Toolbox>.Instance != null)
         {
-            StatePersister statePersister = HMSingleton<Toolbox>.Instance.statePersister;
-
-            statePersister.SpecialScreenClosed();
+            HMSingleton<Toolbox>.Instance.statePersister.SpecialScreenClosed();
         }
     }
     #endregion

@@ -150,8 +150,7 @@ public class InboxCanvasController : MonoBehaviour
         // Tells the state persister the special screen closed only while the parent is still
         // active, not during a parent teardown, and not once the Toolbox is gone at shutdown.
         if (transform.parent.gameObject.activeSelf && Toolbox.Instance != null) {
-            var sp = Toolbox.Instance.statePersister;
-            sp.SpecialScreenClosed();
+            Toolbox.Instance.statePersister.SpecialScreenClosed();
         }
     }
 
