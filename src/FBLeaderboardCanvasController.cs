@@ -148,8 +148,6 @@ public class FBLeaderboardCanvasController : MonoBehaviour
 
     private void UpdateTopList()
     {
-        var currentLevelPack = HMSingleton<Toolbox>.Instance.statePersister.LastOpenedLevelPack;
-
         List<Dictionary<string, object>> friends = HMSingleton<Toolbox>.Instance.parseManager.fbFriends;
 
         // A null list leaves the current rows as they are, while an empty list clears them.
