@@ -92,9 +92,7 @@ public class FBLeaderboardCanvasController : MonoBehaviour
         // the Toolbox is gone at shutdown.
         if (transform.parent.gameObject.activeSelf && HMSingleton<Toolbox>.Instance != null)
         {
-            StatePersister statePersister = HMSingleton<Toolbox>.Instance.statePersister;
-
-            statePersister.SpecialScreenClosed();
+            HMSingleton<Toolbox>.Instance.statePersister.SpecialScreenClosed();
         }
     }
     #endregion
@@ -150,8 +148,6 @@ public class FBLeaderboardCanvasController : MonoBehaviour
 
     private void UpdateTopList()
     {
-        var currentLevelPack = HMSingleton<Toolbox>.Instance.statePersister.LastOpenedLevelPack;
-
         List<Dictionary<string, object>> friends = HMSingleton<Toolbox>.Instance.parseManager.fbFriends;
 
         // A null list leaves the current rows as they are, while an empty list clears them.

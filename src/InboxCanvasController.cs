@@ -150,8 +150,7 @@ public class InboxCanvasController : MonoBehaviour
         // Tells the state persister the special screen closed only while the parent is still
         // active, not during a parent teardown, and not once the Toolbox is gone at shutdown.
         if (transform.parent.gameObject.activeSelf && Toolbox.Instance != null) {
-            var sp = Toolbox.Instance.statePersister;
-            sp.SpecialScreenClosed();
+            Toolbox.Instance.statePersister.SpecialScreenClosed();
         }
     }
 
@@ -247,7 +246,7 @@ public class InboxCanvasController : MonoBehaviour
         }
         
         List<string> sendIds = GetSelectedAndAvailableForSendUserIDs(out bool nobodySelected, out bool anybodyAvailableForSend);
-        List<string> askIds = GetSelectedAndAvailableForAskForUserIDs(out bool nobodySelected2, out bool anybodyAvailableForAsk);
+        List<string> askIds = GetSelectedAndAvailableForAskForUserIDs(out bool nobodySelectedForAsk, out bool anybodyAvailableForAsk);
         
         bool canAsk = askIds != null && askIds.Count > 0;
         bool canSend = sendIds != null && sendIds.Count > 0;
@@ -268,7 +267,7 @@ public class InboxCanvasController : MonoBehaviour
             _cantSendDownText.text = ScriptLocalization.UI.MakeSelection.ToUpper();
         }
         
-        if (!nobodySelected2 || !anybodyAvailableForAsk)
+        if (!nobodySelectedForAsk || !anybodyAvailableForAsk)
         {
             _cantAskDownText.text = ScriptLocalization.UI.WaitUntil.ToUpper();
         }

@@ -308,7 +308,7 @@ public class ShopCanvasController : MonoBehaviour
         {
             // Staggers the potions by 0.2 s each: the fourth potion (i = 3) starts 0.6 s after the
             // first.
-            var i_ = i / 10F * 2f;
+            var delay = i / 10F * 2f;
             var potion = Instantiate(_potionPrefab, startPoint, Quaternion.identity);
             potion.transform.SetParent(GetComponent<RectTransform>(), false);
             potion.transform.position = startPoint;
@@ -319,7 +319,7 @@ public class ShopCanvasController : MonoBehaviour
                 potion.GetComponent<Animator>().SetTrigger("ColorGreen");
             // The lifetime covers the stagger delay plus both flight phases and 0.1 s of slack, so
             // a potion is not removed while it is still flying.
-            potion.GetComponent<RemoveObject>().removeTime = potionFlyUpTime + potionFlyDownTime + 0.1F + i_;
+            potion.GetComponent<RemoveObject>().removeTime = potionFlyUpTime + potionFlyDownTime + 0.1F + delay;
             potion.GetComponent<RemoveObject>().StartRemoveTimer();
 
             var last = i == numberOfPotions - 1;
@@ -331,7 +331,7 @@ public class ShopCanvasController : MonoBehaviour
                     new Vector3(Random.Range(-100F, 100F),
                         Random.Range(-200, 0)),
                     potionFlyUpTime, false)
-                .SetRelative().SetDelay(i_)
+                .SetRelative().SetDelay(delay)
                 .SetEase(Ease.OutCirc).OnStart(PlayPotionStartSound)
                 .OnComplete(() => { FlyPotionToHintsPhase2(potion, last); });
         }
@@ -341,13 +341,13 @@ public class ShopCanvasController : MonoBehaviour
     {
         for (var i = 0; i < numberOfSpins; i++)
         {
-            var i_ = i / 10F * 2f;
+            var delay = i / 10F * 2f;
             var chip = Instantiate(_chipPrefab, startPoint, Quaternion.identity);
             chip.transform.SetParent(GetComponent<RectTransform>(), false);
             chip.transform.position = startPoint;
             // The fixed 0.5 s must match the duration of FlyChipToChipsPhase2, or chips are
             // removed mid-flight or linger after landing.
-            chip.GetComponent<RemoveObject>().removeTime = potionFlyUpTime + 0.5F + 0.1F + i_;
+            chip.GetComponent<RemoveObject>().removeTime = potionFlyUpTime + 0.5F + 0.1F + delay;
             chip.GetComponent<RemoveObject>().StartRemoveTimer();
 
             chip.transform
@@ -355,7 +355,7 @@ public class ShopCanvasController : MonoBehaviour
                     new Vector3(Random.Range(-200F, 100F),
                         Random.Range(-100F, 100F)),
                     potionFlyUpTime, false)
-                .SetRelative().SetDelay(i_)
+                .SetRelative().SetDelay(delay)
                 .SetEase(Ease.OutCirc).OnStart(PlayPotionStartSound)
                 .OnComplete(() => { FlyChipToChipsPhase2(chip); });
         }
@@ -405,7 +405,7 @@ public class ShopCanvasController : MonoBehaviour
 
         for (var i = 0; i < regularElementControllers.Length; i++)
         {
-            var in_ = regularElementControllers[i];
+            var element = regularElementControllers[i];
             // An active subscription takes priority over a running discount when a row is styled.
             if (_sp.SubscriptionActive)
             {
@@ -413,17 +413,17 @@ public class ShopCanvasController : MonoBehaviour
                 var vipSubHintsNumber =
                     _inAppManager.CalcHintsNumberBySubscriptionActive(_sp.ShopValues[i]);
                 var discount = _inAppManager.CalcRealProcentAfterDiscount(vipSubHintsNumber, i);
-                in_.hintsNumberText.text = _sp.ShopValues[i].ToString();
-                in_.specialOfferHintsNumberText.text = "+" + (vipSubHintsNumber - _sp.ShopValues[i]);
+                element.hintsNumberText.text = _sp.ShopValues[i].ToString();
+                element.specialOfferHintsNumberText.text = "+" + (vipSubHintsNumber - _sp.ShopValues[i]);
                 // Hides the countdown container two levels above the timer text, because
                 // subscription bonuses have no end time.
-                in_.specialOfferTimerText.transform.parent.parent.gameObject.SetActive(false);
-                in_.specialOfferBlock.SetActive(true);
-                in_.centerElement.SetActive(false);
-                in_.discountText.text = discount + "% " + ScriptLocalization.Popups.Discount;
+                element.specialOfferTimerText.transform.parent.parent.gameObject.SetActive(false);
+                element.specialOfferBlock.SetActive(true);
+                element.centerElement.SetActive(false);
+                element.discountText.text = discount + "% " + ScriptLocalization.Popups.Discount;
                 // During the tutorial the first row stays plain even for subscribers.
                 if (i == 0 && !_sp.TutorialFinishedAll)
-                    in_.specialOfferBlock.SetActive(false);
+                    element.specialOfferBlock.SetActive(false);
             }
             else if (isDiscountOn && elDiscountId == i)
             {
@@ -433,12 +433,12 @@ public class ShopCanvasController : MonoBehaviour
                     _inAppManager.CalcHintsNumberBySpecialOfferDiscount(_sp.ShopValues[i], perc);
                 var discount = _inAppManager.CalcRealProcentAfterDiscount(discountHintsNumber, i);
 
-                in_.hintsNumberText.text = _sp.ShopValues[i].ToString();
-                in_.specialOfferHintsNumberText.text = "+" + (discountHintsNumber - _sp.ShopValues[i]);
-                in_.discountText.text = discount + "% " + ScriptLocalization.Popups.Discount;
-                in_.specialOfferBlock.SetActive(true);
-                in_.centerElement.SetActive(false);
-                in_.StartTimerFrom(timeSec);
+                element.hintsNumberText.text = _sp.ShopValues[i].ToString();
+                element.specialOfferHintsNumberText.text = "+" + (discountHintsNumber - _sp.ShopValues[i]);
+                element.discountText.text = discount + "% " + ScriptLocalization.Popups.Discount;
+                element.specialOfferBlock.SetActive(true);
+                element.centerElement.SetActive(false);
+                element.StartTimerFrom(timeSec);
             }
             else
             {
@@ -447,10 +447,10 @@ public class ShopCanvasController : MonoBehaviour
                 int discount;
                 discount = _inAppManager.CalcRealProcentAfterDiscount(_sp.ShopValues[i], i);
 
-                in_.discountText.text = discount + "% " + ScriptLocalization.Popups.Discount;
+                element.discountText.text = discount + "% " + ScriptLocalization.Popups.Discount;
             }
 
-            in_.hintsText.text = WWConstants.HintsStringForNumber(_sp.ShopValues[i]).ToUpper();
+            element.hintsText.text = WWConstants.HintsStringForNumber(_sp.ShopValues[i]).ToUpper();
 
             regularElementControllers[i].priceText.text = _inAppManager.GetPriceForHintsInApp(i);
         }
