@@ -57,7 +57,7 @@ public class OfferPopupController : MonoBehaviour
     /// </summary>
     private int[] _potionFactor = new int[] { 4, 10, 50, 40 };
 
-    private int _currentPotionFactor;
+    private int _currentPotionCount;
 
     private int _currentPotionPlus;
 
@@ -192,13 +192,13 @@ public class OfferPopupController : MonoBehaviour
 		// The hint count is split into potion groups. For example, 40 hints at factor 10 fly 4
 		// potions, each worth 10.
 		_currentPotionPlus = _potionFactor[inAppIndex];
-		_currentPotionFactor = hintsNumber / _currentPotionPlus;
+		_currentPotionCount = hintsNumber / _currentPotionPlus;
 
 		_performingBuy = false;
 
 		if (dowunUIBlockController != null)
         {
-            dowunUIBlockController.FlyPotionsFromCenter(_currentPotionFactor, true, _currentPotionPlus);
+            dowunUIBlockController.FlyPotionsFromCenter(_currentPotionCount, true, _currentPotionPlus);
         }
 	}
 

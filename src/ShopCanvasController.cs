@@ -56,7 +56,7 @@ public class ShopCanvasController : MonoBehaviour
     /// </summary>
     private readonly int[] _potionFactor = {4, 10, 50, 40, 90};
     private int _hintsOnHintsImage;
-    private int _currentPotionFactor;
+    private int _currentPotionCount;
     private int _currentPotionPlus;
 
     private bool _buyTutorialHintsButtonPressed;
@@ -230,14 +230,14 @@ public class ShopCanvasController : MonoBehaviour
         _currentPotionPlus = _potionFactor[hintsInAppIndex];
         // Integer division, so any remainder is not shown by a potion; the last potion's catch
         // resets the counter to the real total.
-        _currentPotionFactor = hintsNumber / _currentPotionPlus;
-        if (_currentPotionFactor <= 0)
-            _currentPotionFactor = 1;
+        _currentPotionCount = hintsNumber / _currentPotionPlus;
+        if (_currentPotionCount <= 0)
+            _currentPotionCount = 1;
 
         var buttonCenter = hintsInAppIndex == kBigInAppIndex
             ? _bigInappPrice.transform.position
             : regularElementButtons[hintsInAppIndex].transform.position;
-        FlyPotionToHints(buttonCenter, _currentPotionFactor);
+        FlyPotionToHints(buttonCenter, _currentPotionCount);
 
         _sp.UpdateHintsButtonNumber();
 
