@@ -471,11 +471,11 @@ public class DownUIBlockController : MonoBehaviour
         }
     }
 
-    void OnApplicationFocus(bool pauseStatus)
+    void OnApplicationFocus(bool hasFocus)
     {
-        // The parameter is actually the focus state, so this refreshes on gaining focus.
+        // This refreshes on gaining focus.
         // OnApplicationPause covers resuming.
-        if (pauseStatus)
+        if (hasFocus)
         {
             UpdateButtonsTimers();
         }
