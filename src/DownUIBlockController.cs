@@ -170,7 +170,7 @@ public class DownUIBlockController : MonoBehaviour
     {
         for (int i = 0; i < numberOfPotions; i++)
         {
-            float delay = (((float)i) / 10f) * 2f;
+            float delay = (i / 10f) * 2f;
 
             GameObject potion;
 
