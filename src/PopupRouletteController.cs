@@ -522,7 +522,7 @@ public class PopupRouletteController : MonoBehaviour
             // Chips start 0.2 s apart; each is removed after its delay plus flight plus 0.6 s.
             var delay = i / 10.0f * 2;
 
-            var obj = (GameObject)Instantiate(chipPrefab, startPoint, Quaternion.identity);
+            var obj = Instantiate(chipPrefab, startPoint, Quaternion.identity);
             obj.transform.SetParent(GetComponent<RectTransform>(), false);
             obj.transform.position = startPoint;
             obj.GetComponent<RemoveObject>().removeTime = flightDuration + 0.5f + 0.1f + (delay);
