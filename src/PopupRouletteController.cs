@@ -522,18 +522,18 @@ public class PopupRouletteController : MonoBehaviour
             // Chips start 0.2 s apart; each is removed after its delay plus flight plus 0.6 s.
             var delay = i / 10.0f * 2;
 
-            var obj = Instantiate(chipPrefab, startPoint, Quaternion.identity);
-            obj.transform.SetParent(GetComponent<RectTransform>(), false);
-            obj.transform.position = startPoint;
-            obj.GetComponent<RemoveObject>().removeTime = flightDuration + 0.5f + 0.1f + (delay);
-            obj.GetComponent<RemoveObject>().StartRemoveTimer();
+            var chip = Instantiate(chipPrefab, startPoint, Quaternion.identity);
+            chip.transform.SetParent(GetComponent<RectTransform>(), false);
+            chip.transform.position = startPoint;
+            chip.GetComponent<RemoveObject>().removeTime = flightDuration + 0.5f + 0.1f + (delay);
+            chip.GetComponent<RemoveObject>().StartRemoveTimer();
 
-            obj.transform.DOMove(new Vector3(Random.Range(-200f, 100f), Random.Range(-100f, 100f)), flightDuration)
+            chip.transform.DOMove(new Vector3(Random.Range(-200f, 100f), Random.Range(-100f, 100f)), flightDuration)
                 .SetRelative()
                 .SetDelay(delay)
                 .SetEase(Ease.OutCirc)
                 .OnStart(PlayPotionStartSound)
-                .OnComplete(() => FlyChipToChipsPhase2(obj));
+                .OnComplete(() => FlyChipToChipsPhase2(chip));
         }
     }
 
@@ -542,11 +542,11 @@ public class PopupRouletteController : MonoBehaviour
         Toolbox.Instance.soundManager.PlayPotionDropStartSound();
     }
 
-    private void FlyChipToChipsPhase2(GameObject obj)
+    private void FlyChipToChipsPhase2(GameObject chip)
     {
         // The target is offset from the button by -138 scaled with the popup, so it stays right if
         // the popup is scaled.
-        obj.transform.DOMove(rouletteButton.position + new Vector3(-138 * GetComponent<RectTransform>().localScale.x, -138 * GetComponent<RectTransform>().localScale.y), 0.5f)
+        chip.transform.DOMove(rouletteButton.position + new Vector3(-138 * GetComponent<RectTransform>().localScale.x, -138 * GetComponent<RectTransform>().localScale.y), 0.5f)
                     .SetEase(Ease.InSine)
                     .OnComplete(ChipCatchedByRouletteButton);
     }
