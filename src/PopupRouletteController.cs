@@ -482,8 +482,7 @@ public class PopupRouletteController : MonoBehaviour
         var secondsLeft = HMSingleton<TimeManager>.Instance.FireTimeWithTimeInterval(Toolbox.Instance.statePersister.RouletteTimeToAddSpins, "RouletteCanAddSpinsTimer");
         if (secondsLeft >= 1)
         {
-            var str = ConvertSecondsToString(secondsLeft);
-            timerText.text = str;
+            timerText.text = ConvertSecondsToString(secondsLeft);
         }
         else
         {
@@ -617,8 +616,7 @@ public class PopupRouletteController : MonoBehaviour
 
 
         // Hours are not zero-padded, so 3725 seconds reads "1:02:05".
-        string res = hours.ToString() + ":" + minutesStr + ":" + secsStr;
-        return res;
+        return hours.ToString() + ":" + minutesStr + ":" + secsStr;
     }
     #endregion
 
