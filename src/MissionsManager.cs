@@ -41,8 +41,7 @@ public class MissionsManager : MonoBehaviour
 		// Kept across scene loads and registered in the Toolbox so other code can reach it.
 		DontDestroyOnLoad (gameObject);
 
-		Toolbox instance = Toolbox.Instance;
-		instance.missionsManager = this;
+		Toolbox.Instance.missionsManager = this;
 	}
 	private void Start ()
 	{
@@ -135,8 +134,7 @@ public class MissionsManager : MonoBehaviour
 			// reads FullyPassedPacks.
 			if (!quick) {
 				if (mission.taskType == MissionsDB.MissionTaskType.GetAllStarsInNLevels) {
-					int targ = sp.FullyPassedPacks;
-					mission.currentProgress = (float)targ / mission.targetValue;
+					mission.currentProgress = (float)sp.FullyPassedPacks / mission.targetValue;
 				}
 			}
 			else if (mission.taskType == MissionsDB.MissionTaskType.GetAllStarsInNLevels) {
@@ -155,9 +153,7 @@ public class MissionsManager : MonoBehaviour
 	/// </summary>
 	public void MarkMissionAsRewarded (string idToMark, bool checkAllMissions = false)
 	{
-		Toolbox instance = Toolbox.Instance;
-		FacebookManager fm = instance.facebookManager;
-		fm.RegisterEventMissionsClaim (idToMark);
+		Toolbox.Instance.facebookManager.RegisterEventMissionsClaim (idToMark);
 
 		for (int i = 0; i < currentShowingMissionsList.Count; i++) {
 			if (currentShowingMissionsList [i].id == idToMark) {
