@@ -121,10 +121,10 @@ public class MissionsManager : MonoBehaviour
 				mission.currentProgress = (float)sp.MissionSpinsPerformedNumber / mission.targetValue;
 			}
 			else if (mission.taskType == MissionsDB.MissionTaskType.OpenFreeBag) {
-				mission.currentProgress = (float)sp.MissionOpenFreeBagNumber / (float)mission.targetValue;
+				mission.currentProgress = (float)sp.MissionOpenFreeBagNumber / mission.targetValue;
 			}
 			else if (mission.taskType == MissionsDB.MissionTaskType.UseHints) {
-				mission.currentProgress = (float)sp.MissionHintsUsedNumber / (float)mission.targetValue;
+				mission.currentProgress = (float)sp.MissionHintsUsedNumber / mission.targetValue;
 			}
 			else if (mission.taskType == MissionsDB.MissionTaskType.SolveWOHints) {
 				if (sp.MissionSolvedWOHints)
