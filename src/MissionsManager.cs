@@ -448,60 +448,60 @@ public class MissionsManager : MonoBehaviour
 			
 			targetLvlPackOpen += sp.OpenLvlPackTargetAddition;
 			if (targetLvlPackOpen <= 175) {
-				MissionsDB.MissionStruct mPoints = new MissionsDB.MissionStruct ("MissionOpenLvlPack_" + targetLvlPackOpen,
+				MissionsDB.MissionStruct mLvlPack = new MissionsDB.MissionStruct ("MissionOpenLvlPack_" + targetLvlPackOpen,
 				                                                                "Missions/OpenLvlPack",
 				                                                                MissionsDB.MissionTaskType.OpenLevelPackN,  MissionsDB.MissionRewardType.Spin, 
 				                                                                1, targetLvlPackOpen, 0);
 				
-				_allMissionsList.Add (mPoints);
+				_allMissionsList.Add (mLvlPack);
 				createNextMission = true;
 				
 			}
 
 			targetSpin += sp.SpinWheelTargetAddition;
 			if (targetSpin <= 420) {
-				MissionsDB.MissionStruct mPoints = new MissionsDB.MissionStruct ("MissionSpinWheelofFortune_" + targetSpin,
+				MissionsDB.MissionStruct mSpin = new MissionsDB.MissionStruct ("MissionSpinWheelofFortune_" + targetSpin,
 				                                                                "Missions/SpinWheelofFortune",
 				                                                                MissionsDB.MissionTaskType.SpinWheelOfFortNTimes,  MissionsDB.MissionRewardType.Hint, 
 				                                                                1, targetSpin, 0);
 				
-				_allMissionsList.Add (mPoints);
+				_allMissionsList.Add (mSpin);
 				createNextMission = true;
 				
 			}
 
 			targetFullyPassedLevelPacks += sp.GetAllStarsTargetAddition;
 			if (targetFullyPassedLevelPacks <= 180) {
-				MissionsDB.MissionStruct mPoints = new MissionsDB.MissionStruct ("MissionGetAllStars_" + targetFullyPassedLevelPacks,
+				MissionsDB.MissionStruct mAllStars = new MissionsDB.MissionStruct ("MissionGetAllStars_" + targetFullyPassedLevelPacks,
 				                                                                "Missions/GetAllStars",
 				                                                                MissionsDB.MissionTaskType.GetAllStarsInNLevels,  MissionsDB.MissionRewardType.Hint, 
 				                                                                5, targetFullyPassedLevelPacks, 0);
 				
-				_allMissionsList.Add (mPoints);
+				_allMissionsList.Add (mAllStars);
 				createNextMission = true;
 				
 			}
 
 			targetFreeBag += sp.OpenFreeBagTargetAddition;
 			if (targetFreeBag <= 790) {
-				MissionsDB.MissionStruct mPoints = new MissionsDB.MissionStruct ("MissionOpenFreeBag_" + targetFreeBag,
+				MissionsDB.MissionStruct mFreeBag = new MissionsDB.MissionStruct ("MissionOpenFreeBag_" + targetFreeBag,
 				                                                                "Missions/OpenChest",
 				                                                                MissionsDB.MissionTaskType.OpenFreeBag,  MissionsDB.MissionRewardType.Hint, 
 				                                                                1, targetFreeBag, 0);
 				
-				_allMissionsList.Add (mPoints);
+				_allMissionsList.Add (mFreeBag);
 				createNextMission = true;
 				
 			}
 
 			targetUseHints += sp.UseHintsTargetAddition;
 			if (targetUseHints <= 6700) {
-				MissionsDB.MissionStruct mPoints = new MissionsDB.MissionStruct ("MissionUseHints_" + targetUseHints,
+				MissionsDB.MissionStruct mUseHints = new MissionsDB.MissionStruct ("MissionUseHints_" + targetUseHints,
 				                                                                "Missions/UseHints",
 				                                                                MissionsDB.MissionTaskType.UseHints,  MissionsDB.MissionRewardType.Spin, 
 				                                                                1, targetUseHints, 0);
 				
-				_allMissionsList.Add (mPoints);
+				_allMissionsList.Add (mUseHints);
 				createNextMission = true;
 				
 			}
