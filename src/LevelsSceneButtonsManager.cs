@@ -231,10 +231,10 @@ public class LevelsSceneButtonsManager : MonoBehaviour {
 
 		// The callback only logs. Nothing else in this class waits for the leaderboard view to
 		// close.
-		NPBinding.GameServices.ShowLeaderboardUIWithGlobalID("SCORE_LEADERBOARD", eLeaderboardTimeScope.ALL_TIME, on_leader => 
+		NPBinding.GameServices.ShowLeaderboardUIWithGlobalID("SCORE_LEADERBOARD", eLeaderboardTimeScope.ALL_TIME, error => 
 		{
 			// Service View finished with error, if any
-			Debug.Log("Closed leaderboard UI: " + on_leader);
+			Debug.Log("Closed leaderboard UI: " + error);
 		});
 	}
 	
