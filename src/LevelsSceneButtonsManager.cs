@@ -56,8 +56,8 @@ public class LevelsSceneButtonsManager : MonoBehaviour {
 
 	public Canvas levelsSceneMainCanvas;
 
-	private GameObject _settCanvL,
-					   _settCanvP;
+	private GameObject _specialCanvL,
+					   _specialCanvP;
 
 	private GameObject _shopCanvL,
 					   _shopCanvP;
@@ -180,11 +180,11 @@ public class LevelsSceneButtonsManager : MonoBehaviour {
 	/// together.
 	/// </summary>
 	public void SpecialScreenClosed() {
-		if (_settCanvL != null) {
-			Destroy(_settCanvL);
+		if (_specialCanvL != null) {
+			Destroy(_specialCanvL);
 		}
-		if (_settCanvP != null) {
-			Destroy(_settCanvP);
+		if (_specialCanvP != null) {
+			Destroy(_specialCanvP);
 		}
 		
 		Toolbox.Instance.soundManager.PlayPopupSound();
@@ -476,8 +476,8 @@ public class LevelsSceneButtonsManager : MonoBehaviour {
 		if (Toolbox.Instance.tutorialManager.currentTutorialStep == WWConstants.TutorialStep.ShowLevelsSceneForMission) {
 			// Both controllers come from the pair ShowSpecialScreen just built for the missions
 			// prefabs, so this must run after ShowMissionsScreen and before another special screen
-			// replaces _settCanvP and _settCanvL.
-			Toolbox.Instance.tutorialManager.MissionsSceneShowMission(_settCanvP.GetComponent<MissionsCanvasController>(), _settCanvL.GetComponent<MissionsCanvasController>());
+			// replaces _specialCanvP and _specialCanvL.
+			Toolbox.Instance.tutorialManager.MissionsSceneShowMission(_specialCanvP.GetComponent<MissionsCanvasController>(), _specialCanvL.GetComponent<MissionsCanvasController>());
 		}
 	}
 	#endregion Down UI buttons
@@ -550,8 +550,8 @@ public class LevelsSceneButtonsManager : MonoBehaviour {
 	/// is triggered to appear.
 	/// </summary>
 	private void ShowSpecialScreen(GameObject specialScreenPrefabPortrait, GameObject specialScreenPrefabLandscape) {
-		_settCanvP = Instantiate(specialScreenPrefabPortrait);
-		RectTransform srtp = _settCanvP.GetComponent<RectTransform>();
+		_specialCanvP = Instantiate(specialScreenPrefabPortrait);
+		RectTransform srtp = _specialCanvP.GetComponent<RectTransform>();
 		srtp.SetParent(portraitMainCanvas.transform, false);
 		srtp.localScale = Vector3.one;
 		srtp.anchorMin = Vector2.zero;
@@ -559,8 +559,8 @@ public class LevelsSceneButtonsManager : MonoBehaviour {
 		srtp.offsetMin = Vector2.zero;
 		srtp.offsetMax = Vector2.zero;
 
-		_settCanvL = Instantiate(specialScreenPrefabLandscape);
-		RectTransform srtl = _settCanvL.GetComponent<RectTransform>();
+		_specialCanvL = Instantiate(specialScreenPrefabLandscape);
+		RectTransform srtl = _specialCanvL.GetComponent<RectTransform>();
 		srtl.SetParent(landscapeMainCanvas.transform, false);
 		srtl.localScale = Vector3.one;
 		srtl.anchorMin = Vector2.zero;
@@ -571,10 +571,10 @@ public class LevelsSceneButtonsManager : MonoBehaviour {
 		// The inactive orientation's copy is not sent the Appear trigger because its animator is
 		// not running while its canvas is inactive.
 		if (portraitMainCanvas.gameObject.activeSelf) {
-			_settCanvP.GetComponent<Animator>().SetTrigger("Appear");
+			_specialCanvP.GetComponent<Animator>().SetTrigger("Appear");
 		}
 		if (landscapeMainCanvas.gameObject.activeSelf) {
-			_settCanvL.GetComponent<Animator>().SetTrigger("Appear");
+			_specialCanvL.GetComponent<Animator>().SetTrigger("Appear");
 		}
 
 		Toolbox.Instance.soundManager.PlayPopupSound();

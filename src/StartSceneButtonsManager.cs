@@ -42,8 +42,8 @@ public class StartSceneButtonsManager : MonoBehaviour {
 	public string sceneToPlay;
 	
 	
-	private GameObject _settCanvL;
-	private GameObject _settCanvP;
+	private GameObject _specialCanvL;
+	private GameObject _specialCanvP;
 	
 	private GameObject _inboxCanvas;
 	
@@ -184,12 +184,12 @@ public class StartSceneButtonsManager : MonoBehaviour {
 	/// Both orientation copies of a special screen exist together, so both are destroyed.
 	/// </summary>
 	public void SpecialScreenClosed() {
-		if(_settCanvL != null) {
-			Destroy(_settCanvL);
+		if(_specialCanvL != null) {
+			Destroy(_specialCanvL);
 		}
 
-		if(_settCanvP != null) {
-			Destroy(_settCanvP);
+		if(_specialCanvP != null) {
+			Destroy(_specialCanvP);
 		}
 
 		_sp.gameState = WWConstants.GameState.WaitingTurn;
@@ -337,9 +337,9 @@ public class StartSceneButtonsManager : MonoBehaviour {
 	/// rotating keeps it visible. Only the copy on the active canvas gets the appear animation.
 	/// </summary>
 	private void ShowSpecialScreen(GameObject specialScreenPrefabPortrait, GameObject specialScreenPrefabLandscape) {
-		_settCanvP = Instantiate(specialScreenPrefabPortrait);
+		_specialCanvP = Instantiate(specialScreenPrefabPortrait);
 
-		RectTransform rtP = _settCanvP.GetComponent<RectTransform>();
+		RectTransform rtP = _specialCanvP.GetComponent<RectTransform>();
 		rtP.SetParent(portraitMainCanvas.transform, false);
 		rtP.localScale = Vector3.one;
 		rtP.anchorMin = Vector2.zero;
@@ -347,9 +347,9 @@ public class StartSceneButtonsManager : MonoBehaviour {
 		rtP.offsetMin = Vector2.zero;
 		rtP.offsetMax = Vector2.zero;
 
-		_settCanvL = Instantiate(specialScreenPrefabLandscape);
+		_specialCanvL = Instantiate(specialScreenPrefabLandscape);
 		
-		RectTransform rtL = _settCanvL.GetComponent<RectTransform>();
+		RectTransform rtL = _specialCanvL.GetComponent<RectTransform>();
 		rtL.SetParent(landscapeMainCanvas.transform, false);
 		rtL.localScale = Vector3.one;
 		rtL.anchorMin = Vector2.zero;
@@ -358,11 +358,11 @@ public class StartSceneButtonsManager : MonoBehaviour {
 		rtL.offsetMax = Vector2.zero;
 
 		if(portraitMainCanvas.gameObject.activeSelf) {
-			_settCanvP.GetComponent<Animator>().SetTrigger("Appear");
+			_specialCanvP.GetComponent<Animator>().SetTrigger("Appear");
 		}
 
 		if(landscapeMainCanvas.gameObject.activeSelf) {
-			_settCanvL.GetComponent<Animator>().SetTrigger("Appear");
+			_specialCanvL.GetComponent<Animator>().SetTrigger("Appear");
 		}
 
 		HM.Toolbox.Instance.soundManager.PlayPopupSound();
