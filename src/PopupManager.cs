@@ -441,7 +441,7 @@ public class PopupManager : MonoBehaviour {
 
         if (mainCanvas != null) {
 
-            _currentPopup = Instantiate (gotFriendsLeavesAndAskForPopupPrefab) as GameObject;
+            _currentPopup = Instantiate (gotFriendsLeavesAndAskForPopupPrefab);
             _currentPopup.GetComponent <RectTransform> ().SetParent (mainCanvas, false);
 
             _currentPopup.GetComponent <GotFriendsLeavesAndAskForController> ().friendIDsSend = friendSendIDs;
@@ -473,7 +473,7 @@ public class PopupManager : MonoBehaviour {
 
         if (mainCanvas != null) {
 
-            _currentPopup = Instantiate (languagePopupPrefab) as GameObject;
+            _currentPopup = Instantiate (languagePopupPrefab);
             _currentPopup.GetComponent <RectTransform> ().SetParent (mainCanvas, false);
 
             Toolbox.Instance.soundManager.PlayPopupSound ();
@@ -500,7 +500,7 @@ public class PopupManager : MonoBehaviour {
 
         if (mainCanvas != null) {
 
-            _currentPopup = Instantiate (friendsMessageSentPopupPrefab) as GameObject;
+            _currentPopup = Instantiate (friendsMessageSentPopupPrefab);
             _currentPopup.GetComponent <RectTransform> ().SetParent (mainCanvas, false);
 
             Toolbox.Instance.soundManager.PlayPopupSound ();
@@ -528,7 +528,7 @@ public class PopupManager : MonoBehaviour {
 
         if (mainCanvas != null) {
 
-            _currentPopup = Instantiate (friendsMesssageNotSendPopupPrefab) as GameObject;
+            _currentPopup = Instantiate (friendsMesssageNotSendPopupPrefab);
             _currentPopup.GetComponent <RectTransform> ().SetParent (mainCanvas, false);
 
             Toolbox.Instance.soundManager.PlayPopupSound ();
@@ -571,7 +571,7 @@ public class PopupManager : MonoBehaviour {
             // even if the popup is closed at once.
             SecurePlayerPrefs.SetBool(key, true);
 
-            _currentPopup = Instantiate (newsPopupPrefab) as GameObject;
+            _currentPopup = Instantiate (newsPopupPrefab);
             _currentPopup.GetComponent<NewsPopupController>().messasgeIndex = messageIndex;
             _currentPopup.GetComponent <RectTransform> ().SetParent (mainCanvas, false);
 
@@ -626,9 +626,9 @@ public class PopupManager : MonoBehaviour {
                 _sp.LastPackVipPopupShowed = _sp.LastOpenedLevelPack;
 
             if (withoutFrame)
-                _currentPopup = Instantiate(vipPopupPrefab) as GameObject;
+                _currentPopup = Instantiate(vipPopupPrefab);
             else
-                _currentPopup = Instantiate(vipPopupFramePrefab) as GameObject;
+                _currentPopup = Instantiate(vipPopupFramePrefab);
 
             VipPopupController vpc = _currentPopup.GetComponent<VipPopupController>();
 
@@ -671,7 +671,7 @@ public class PopupManager : MonoBehaviour {
         }
 
         if (mainCanvas != null) {
-            _currentPopup = Instantiate(notifyPopupPrefab) as GameObject;
+            _currentPopup = Instantiate(notifyPopupPrefab);
             _currentPopup.GetComponent<RectTransform>().SetParent(mainCanvas, false);
 
             Toolbox.Instance.soundManager.PlayPopupSound();
@@ -717,7 +717,7 @@ public class PopupManager : MonoBehaviour {
 
             Toolbox.Instance.facebookManager.RegisterEventPopupFacebookShow();
 
-            _currentPopup = Instantiate (facebookSignInPopupPrefab) as GameObject;
+            _currentPopup = Instantiate (facebookSignInPopupPrefab);
             _currentPopup.GetComponent <RectTransform> ().SetParent (mainCanvas, false);
 
             Toolbox.Instance.soundManager.PlayPopupSound ();
@@ -738,10 +738,10 @@ public class PopupManager : MonoBehaviour {
 
         // Unlike the others this does not check the canvases for null and puts a popup on both
         // orientation canvases; CloseCurrentPopup destroys the landscape copy.
-        _currentPopup = Instantiate (dailyPuzzlePortraitPopupPrefab) as GameObject;
+        _currentPopup = Instantiate (dailyPuzzlePortraitPopupPrefab);
         _currentPopup.GetComponent <RectTransform> ().SetParent (portraitCanvas, false);
 
-        _currentPopupLandscape = Instantiate (dailyPuzzleLandscapePopupPrefab) as GameObject;
+        _currentPopupLandscape = Instantiate (dailyPuzzleLandscapePopupPrefab);
         _currentPopupLandscape.GetComponent <RectTransform> ().SetParent (landscapeCanvas, false);
 
         if (portraitCanvas.gameObject.activeSelf) {
@@ -784,7 +784,7 @@ public class PopupManager : MonoBehaviour {
 
             Toolbox.Instance.facebookManager.RegisterEventPopupRateUsShow ();
 
-            _currentPopup = Instantiate (ratePopupPrefab) as GameObject;
+            _currentPopup = Instantiate (ratePopupPrefab);
             _currentPopup.GetComponent <RectTransform> ().SetParent (mainCanvas, false);
 
             Toolbox.Instance.soundManager.PlayPopupSound ();
@@ -804,7 +804,7 @@ public class PopupManager : MonoBehaviour {
 
             // Pending spins are added before the popup reads the count.
             _sp.CheckIfNeedToAddNewSpins();
-            _currentPopup = Instantiate(roulettePopupPrefab) as GameObject;
+            _currentPopup = Instantiate(roulettePopupPrefab);
             _currentPopup.GetComponent<RectTransform>().SetParent(mainCanvas, false);
             Toolbox.Instance.soundManager.PlayPopupSound();
             _popupActive = true;
@@ -838,7 +838,7 @@ public class PopupManager : MonoBehaviour {
 
         if (mainCanvas != null) {
 
-            _currentPopup = Instantiate (failedToConnectPopupPrefab) as GameObject;
+            _currentPopup = Instantiate (failedToConnectPopupPrefab);
             _currentPopup.GetComponent <RectTransform> ().SetParent (mainCanvas, false);
 
             Toolbox.Instance.soundManager.PlayPopupSound ();
@@ -871,7 +871,7 @@ public class PopupManager : MonoBehaviour {
 
         if (mainCanvas != null) {
 
-            _currentPopup = Instantiate (offerPopupPrefab) as GameObject;
+            _currentPopup = Instantiate (offerPopupPrefab);
             _currentPopup.GetComponent <RectTransform> ().SetParent (mainCanvas, false);
             _currentPopup.GetComponent <OfferPopupController> ().dowunUIBlockController = downUIBlockController;
 
@@ -885,7 +885,7 @@ public class PopupManager : MonoBehaviour {
         if (_popupActive) {return;}
 
         if (mainCanvas != null) {
-            _currentPopup = Instantiate(resetProgressPopupPrefab) as GameObject;
+            _currentPopup = Instantiate(resetProgressPopupPrefab);
             _currentPopup.GetComponent<RectTransform>().SetParent(mainCanvas, false);
 
             Toolbox.Instance.soundManager.PlayPopupSound();
@@ -901,7 +901,7 @@ public class PopupManager : MonoBehaviour {
             // The game stays in the settings state until CloseCurrentPopup sees the pot
             // controller.
             Toolbox.Instance.statePersister.gameState = WWConstants.GameState.SettingsScreen;
-            _currentPopup = Instantiate(potPopupPrefab) as GameObject;
+            _currentPopup = Instantiate(potPopupPrefab);
             _currentPopup.GetComponent<RectTransform>().SetParent(mainCanvas, false);
             _currentPopup.GetComponent<PotPopupController>().potBtnCtrl = btnCtrl;
             _currentPopup.GetComponent<PotPopupController>().btnManager = btnManager;
@@ -916,7 +916,7 @@ public class PopupManager : MonoBehaviour {
         if (_popupActive) { return; }
 
         if (mainCanvas != null) {
-            _currentPopup = Instantiate(noInternetPopupPrefab) as GameObject;
+            _currentPopup = Instantiate(noInternetPopupPrefab);
             _currentPopup.GetComponent<RectTransform>().SetParent(mainCanvas, false);
             Toolbox.Instance.soundManager.PlayPopupSound();
 
@@ -929,7 +929,7 @@ public class PopupManager : MonoBehaviour {
         if (_popupActive) { return; }
 
         if (mainCanvas != null) {
-            _currentPopup = Instantiate(wentWrongPopupPrefab) as GameObject;
+            _currentPopup = Instantiate(wentWrongPopupPrefab);
             _currentPopup.GetComponent<RectTransform>().SetParent(mainCanvas, false);
             Toolbox.Instance.soundManager.PlayPopupSound();
 
@@ -1080,7 +1080,7 @@ public class PopupManager : MonoBehaviour {
     /// </summary>
     void InstantinateNewHintsPopus (bool forTokens = false) {
 
-        _newHintsCurrentPopupPortrait = Instantiate (newHintsPopupPrefabPortrait) as GameObject;
+        _newHintsCurrentPopupPortrait = Instantiate (newHintsPopupPrefabPortrait);
         _newHintsCurrentPopupPortrait.GetComponent <RectTransform> ().SetParent (portraitCanvas, false);
 
         if (portraitCanvas.gameObject.activeSelf) {
@@ -1089,7 +1089,7 @@ public class PopupManager : MonoBehaviour {
             _newHintsCurrentPopupPortrait.GetComponent <NewHintsCanvasController> ().firstStarted = true;
         }
 
-        _newHintsCurrentPopupLandscape = Instantiate (newHintsPopupPrefabLandscape) as GameObject;
+        _newHintsCurrentPopupLandscape = Instantiate (newHintsPopupPrefabLandscape);
         _newHintsCurrentPopupLandscape.GetComponent <RectTransform> ().SetParent (landscapeCanvas, false);
 
         if (landscapeCanvas.gameObject.activeSelf) {
@@ -1273,7 +1273,7 @@ public class PopupManager : MonoBehaviour {
 
     void AnimateLeafsParticle (Vector3 pos) {
 
-        GameObject go = Instantiate (_leafParticlePrefab) as GameObject;
+        GameObject go = Instantiate (_leafParticlePrefab);
         go.transform.SetParent (mainCanvas, false);
         go.transform.position = pos;
     }
@@ -1287,7 +1287,7 @@ public class PopupManager : MonoBehaviour {
         if (_popupActive) { return; }
 
         if (mainCanvas != null) { 
-            _currentPopup = Instantiate(vipPopupFramePrefab) as GameObject;
+            _currentPopup = Instantiate(vipPopupFramePrefab);
             VipPopupController vpc = _currentPopup.GetComponent<VipPopupController>();
             vpc.calledFromShop = false;
             vpc.popupState = VipPopupController.State.Subscribed;
@@ -1304,7 +1304,7 @@ public class PopupManager : MonoBehaviour {
         if (_popupActive) { return; }
 
         if (mainCanvas != null) {
-            _currentPopup = Instantiate(vipPopupPrefab) as GameObject;
+            _currentPopup = Instantiate(vipPopupPrefab);
             VipPopupController vpc = _currentPopup.GetComponent<VipPopupController>();
             vpc.calledFromShop = false;
             vpc.popupState = VipPopupController.State.FreeTrialOnly;
@@ -1321,7 +1321,7 @@ public class PopupManager : MonoBehaviour {
         if (_popupActive) { return; }
 
         if (mainCanvas != null) {
-            _currentPopup = Instantiate(vipPopupPrefab) as GameObject;
+            _currentPopup = Instantiate(vipPopupPrefab);
             VipPopupController vpc = _currentPopup.GetComponent<VipPopupController>();
             vpc.calledFromShop = false;
             vpc.popupState = VipPopupController.State.FreeTrialOnly;
@@ -1338,7 +1338,7 @@ public class PopupManager : MonoBehaviour {
         if (_popupActive) { return; }
 
         if (mainCanvas != null) {
-            _currentPopup = Instantiate(vipPopupFramePrefab) as GameObject;
+            _currentPopup = Instantiate(vipPopupFramePrefab);
             VipPopupController vpc = _currentPopup.GetComponent<VipPopupController>();
             vpc.calledFromShop = false;
             vpc.popupState = VipPopupController.State.AllSubscriptions;

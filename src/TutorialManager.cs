@@ -1181,7 +1181,7 @@ public class TutorialManager : MonoBehaviour
 		{
 			Destroy(_movingHand);
 		}
-		_movingHand = Instantiate(handPrefabWorld) as GameObject;
+		_movingHand = Instantiate(handPrefabWorld);
 		_movingHandLightDisk = _movingHand.transform.Find("LightDisk").gameObject;
 		_movingHandAnimator = _movingHand.GetComponent<Animator>();
 	}
@@ -1192,7 +1192,7 @@ public class TutorialManager : MonoBehaviour
 		{
 			Destroy(_indefiniteHand);
 		}
-		_indefiniteHand = Instantiate(handIndefinitePrefabUI) as GameObject;
+		_indefiniteHand = Instantiate(handIndefinitePrefabUI);
 		// The false argument keeps the prefab's local layout, instead of preserving its world
 		// position, under this canvas.
 		_indefiniteHand.transform.SetParent(transform, false);
