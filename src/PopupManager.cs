@@ -582,12 +582,12 @@ public class PopupManager : MonoBehaviour {
     }
 
     public void ShowVipPopupOnLevelsSceneWhenPossible() {
-        int _p = _sp.LastOpenedLevelPack;
+        int lastOpenedPack = _sp.LastOpenedLevelPack;
 
         // Shows once per qualifying pack: every Period1 packs below pack 20 and every Period2
         // packs from 20 on. Example with a period of 5: packs 5, 10 and 15 qualify. Pack 0 also
         // passes the modulo test. A period of 0 would throw.
-        bool showVipPopupSoon = (_sp.LastPackVipPopupShowed != _p) && (_p % (_p < 20 ? _sp.VIPPopupShowPacksPeriod1 : _sp.VIPPopupShowPacksPeriod2) == 0)
+        bool showVipPopupSoon = (_sp.LastPackVipPopupShowed != lastOpenedPack) && (lastOpenedPack % (lastOpenedPack < 20 ? _sp.VIPPopupShowPacksPeriod1 : _sp.VIPPopupShowPacksPeriod2) == 0)
                               && !_sp.SubscriptionActive && Toolbox.Instance.inAppManager.InfoRecieved
                               && !Toolbox.Instance.specialOfferManager.DiscountActive;
 
