@@ -34,8 +34,8 @@ public class PopupManager : MonoBehaviour {
         public int spinsNumber;
         public int leavesNumber;
         public bool soon;
-        public string[] friendIDs;
-        public string[] friendIDs2;
+        public string[] friendSendIDs;
+        public string[] friendAskIDs;
         public int messageIndex;
         public bool woFrame;
     }
@@ -397,7 +397,7 @@ public class PopupManager : MonoBehaviour {
                 bool withoutFrame = pq.woFrame;
                 ShowVipPopup(false, false, soon, withoutFrame);
             } else if (pq.pType == PopupType.GotFriendsLeavesAndAskFor) {
-                ShowGotFriendsLeavesAndAskForPopup(pq.friendIDs, pq.friendIDs2, pq.leavesNumber);
+                ShowGotFriendsLeavesAndAskForPopup(pq.friendSendIDs, pq.friendAskIDs, pq.leavesNumber);
             } else if (pq.pType == PopupType.FriendsMessageSent) {
                 ShowFriendsSendPopup();
             } else if (pq.pType == PopupType.FriendsMessageNotSent) {
@@ -424,8 +424,8 @@ public class PopupManager : MonoBehaviour {
         PopupQ pq;
         pq = new PopupQ();
         pq.pType = PopupType.GotFriendsLeavesAndAskFor;
-        pq.friendIDs = friendSendIDs;
-        pq.friendIDs2 = friendAskIDs;
+        pq.friendSendIDs = friendSendIDs;
+        pq.friendAskIDs = friendAskIDs;
         pq.leavesNumber = numberOfLeaves;
 
         _popupsQueue.Enqueue (pq);
