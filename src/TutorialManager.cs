@@ -643,7 +643,7 @@ public class TutorialManager : MonoBehaviour
 			// the levels screen reflects the tutorial.
 			_sp.TutorialFinishedUntillMission = true;
 			MarkLevelsPassedAfterTutorial();
-			StartCoroutine(StartLevel6_LightHomeBookButton_Part2(homeBookButton));
+			StartCoroutine(StartLevel4_LightHomeBookButton_Part2(homeBookButton));
 
 		}
 	}
@@ -962,7 +962,7 @@ public class TutorialManager : MonoBehaviour
 	}
 
 
-	IEnumerator StartLevel6_LightHomeBookButton_Part2(Transform homeBookButton)
+	IEnumerator StartLevel4_LightHomeBookButton_Part2(Transform homeBookButton)
 	{
 		yield return new WaitForSeconds(.2f);
 		ShowTutorialLightAtScreenPos(homeBookButton, Vector3.zero, 1.5f, 1.5f);
