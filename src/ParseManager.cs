@@ -1059,16 +1059,16 @@ public class ParseManager : MonoBehaviour
             if (oneSignalUserID != null) user[kOneSignalUserIDParseKey] = oneSignalUserID;
             if (oneSignalPushToken != null) user[kPushTokenParseKey] = oneSignalPushToken;
 
-            var t1 = user.SaveAsync();
+            var userSaveTask = user.SaveAsync();
 
-            while (!t1.IsCompleted)
+            while (!userSaveTask.IsCompleted)
             {
                 yield return null;
             }
 
-            if (t1.IsFaulted)
+            if (userSaveTask.IsFaulted)
             {
-                MyDebug.LogRed("PM: Error posting score to server: " + t1.Exception.ToString());
+                MyDebug.LogRed("PM: Error posting score to server: " + userSaveTask.Exception.ToString());
                 
             }
             else
@@ -1125,16 +1125,16 @@ public class ParseManager : MonoBehaviour
                 bool updated = false;
                 while (!updated)
                 {
-                    var t1 = user.SaveAsync();
+                    var userSaveTask = user.SaveAsync();
 
-                    while (!t1.IsCompleted)
+                    while (!userSaveTask.IsCompleted)
                     {
                         yield return null;
                     }
 
-                    if (t1.IsFaulted)
+                    if (userSaveTask.IsFaulted)
                     {
-                        MyDebug.LogRed("PM: Error posting score & opened pack to server: " + t1.Exception.ToString());
+                        MyDebug.LogRed("PM: Error posting score & opened pack to server: " + userSaveTask.Exception.ToString());
                         yield return new WaitForSeconds(Toolbox.Instance.statePersister.ConnectTimeout);
                     }
                     else
