@@ -356,9 +356,9 @@ public class LevelsSceneManager : MonoBehaviour
         // Rate-us is offered at PackToStartShowingRateUs and then at every 10th pack after it. For
         // example, with a start of 5, it is offered at 5, 15 and 25, but only on an update that
         // actually unlocked a pack.
-        var newStarsGoldenSet = ((_sp.LastSelectedAsNewLevelPack - _sp.PackToStartShowingRateUs) % 10 == 0);
+        var isRateUsRepeatPack = ((_sp.LastSelectedAsNewLevelPack - _sp.PackToStartShowingRateUs) % 10 == 0);
         
-        if (onePackIsNewThisUpdate && (_sp.LastSelectedAsNewLevelPack == (_sp.PackToStartShowingRateUs) || newStarsGoldenSet))
+        if (onePackIsNewThisUpdate && (_sp.LastSelectedAsNewLevelPack == (_sp.PackToStartShowingRateUs) || isRateUsRepeatPack))
         {
             _popupManager.ShowRateUsPopupWhenPossible();
         }
