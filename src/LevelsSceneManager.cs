@@ -467,10 +467,8 @@ public class LevelsSceneManager : MonoBehaviour
 
     private int GetCurrentLPPageNumber()
     {
-        int lp = _sp.CurrentLevelPack;
         // Six packs per page, with integer division. For example, pack 13 is on page 2.
-        int pageNumber = lp/6;
-        return pageNumber;
+        return _sp.CurrentLevelPack/6;
     }
 
     private void UpdateSwipeDetecters()
@@ -527,8 +525,7 @@ public class LevelsSceneManager : MonoBehaviour
         if (_allLevelPackViewsArray == null || _allLevelPackViewsArray.Count <= 0) return;
         for (int i = 0; i < _allLevelPackViewsArray.Count; i++)
         {
-            var tempObject = _allLevelPackViewsArray[i];
-            tempObject.SetActive(false);
+            _allLevelPackViewsArray[i].SetActive(false);
         }
     }
 
