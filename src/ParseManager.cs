@@ -458,10 +458,9 @@ public class ParseManager : MonoBehaviour
             }
         }
 
-        var ar = _friendsProgressDataCahe.ToArray();
-        var str = JsonUtility.ToJson(new FriendsProgressContainer() {arr = ar});
+        var json = JsonUtility.ToJson(new FriendsProgressContainer() {arr = _friendsProgressDataCahe.ToArray()});
 
-        SecurePlayerPrefs.SetString(kParseFriendsDataCacheKey, str);
+        SecurePlayerPrefs.SetString(kParseFriendsDataCacheKey, json);
     }
     
     /// <summary>
