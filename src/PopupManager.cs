@@ -1130,7 +1130,7 @@ public class PopupManager : MonoBehaviour {
 
         // While the tutorial is at step 0 the VIP popup is destroyed after one second instead of
         // at once, which leaves its own closing to play out first.
-        if (Toolbox.Instance.tutorialManager.currentTutorialStep == 0 && _vipPopupOpened) {
+        if (Toolbox.Instance.tutorialManager.currentTutorialStep == WWConstants.TutorialStep.Zero && _vipPopupOpened) {
             Destroy(_currentPopup, 1f);
         } else {
             Destroy(_currentPopup);
