@@ -356,9 +356,9 @@ public class LevelsSceneManager : MonoBehaviour
         // Rate-us is offered at PackToStartShowingRateUs and then at every 10th pack after it. For
         // example, with a start of 5, it is offered at 5, 15 and 25, but only on an update that
         // actually unlocked a pack.
-        var newStarsGoldenSet = ((_sp.LastSelectedAsNewLevelPack - _sp.PackToStartShowingRateUs) % 10 == 0);
+        var isRateUsRepeatPack = ((_sp.LastSelectedAsNewLevelPack - _sp.PackToStartShowingRateUs) % 10 == 0);
         
-        if (onePackIsNewThisUpdate && (_sp.LastSelectedAsNewLevelPack == (_sp.PackToStartShowingRateUs) || newStarsGoldenSet))
+        if (onePackIsNewThisUpdate && (_sp.LastSelectedAsNewLevelPack == (_sp.PackToStartShowingRateUs) || isRateUsRepeatPack))
         {
             _popupManager.ShowRateUsPopupWhenPossible();
         }
@@ -467,10 +467,8 @@ public class LevelsSceneManager : MonoBehaviour
 
     private int GetCurrentLPPageNumber()
     {
-        int lp = _sp.CurrentLevelPack;
         // Six packs per page, with integer division. For example, pack 13 is on page 2.
-        int pageNumber = lp/6;
-        return pageNumber;
+        return _sp.CurrentLevelPack/6;
     }
 
     private void UpdateSwipeDetecters()
@@ -527,8 +525,7 @@ public class LevelsSceneManager : MonoBehaviour
         if (_allLevelPackViewsArray == null || _allLevelPackViewsArray.Count <= 0) return;
         for (int i = 0; i < _allLevelPackViewsArray.Count; i++)
         {
-            var tempObject = _allLevelPackViewsArray[i];
-            tempObject.SetActive(false);
+            _allLevelPackViewsArray[i].SetActive(false);
         }
     }
 
