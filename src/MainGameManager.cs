@@ -1392,8 +1392,7 @@ public class MainGameManager : MonoBehaviour {
                             (int) currentFloorPositions[positionIndexInList].y, c].color;
 
                         GameObject bone = Instantiate(bonePrefab, bonesContainer, false);
-                        Vector3 boneLocalPos = worldPos;
-                        boneLocalPos = new Vector3(boneLocalPos.x, boneLocalPos.y, -boneLocalPos.z);
+                        Vector3 boneLocalPos = new Vector3(worldPos.x, worldPos.y, -worldPos.z);
                         bone.transform.localPosition = boneLocalPos;
 
                         BoneController boneContr = bone.GetComponent<BoneController>();
